@@ -1,0 +1,11 @@
+namespace Ion.Sdk.Ddr
+{
+    /// <summary>
+    /// Type of a fuse value.
+    /// </summary>
+    public enum FuseValueType
+    {
+        ShortCircuitCurrent = 1,
+        LoopImpedance = 2,
+    }
+}

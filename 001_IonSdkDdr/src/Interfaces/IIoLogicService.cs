@@ -1,0 +1,14 @@
+using Solromex.Ion.SqlIo.Access.Extensions;
+using Solromex.Ion.SqlIo.Access.IO;
+using System.Collections.Generic;
+
+namespace Ion.Sdk.Ddr.Interfaces
+{
+    /// <summary>
+    /// Returns the list of items of type T.
+    /// </summary>
+    public interface IIoLogicService<T>
+    {
+        List<T> GetList();
+    }
+}

@@ -1,0 +1,11 @@
+using Ion.Sdk.Ddr.Models.Base;
+using Ion.Sdk.Sdk.Utilities.BigDataHelpers;
+using System.Diagnostics;
+
+namespace Ion.Sdk.Ddr.Models.ProfileModels
+{
+	[DebuggerDisplay("ProfileParameterValueInfo: Id = {" + nameof(Id) + "}; Name = {" + nameof(Name) + "}")]
+	public class ProfileParameterValueInfo : BaseParameterValueInfo
+	{
+	}
+}

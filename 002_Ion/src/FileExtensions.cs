@@ -1,0 +1,7 @@
+internal static class FileExtensions
+{
+    public static class ProjectExtensions
+    {
+        public const string PadfxExtension = ".padfx";
+    }
+}

@@ -1,0 +1,4 @@
+internal interface IValueResolver
+{
+    string Resolve(string name, string fallback = null);
+}

@@ -1,0 +1,34 @@
+using System.IO;
+
+namespace Ion.Sdk.Ici.Communication.Ipp
+{
+    internal enum IppFileType : int
+    {
+        GeneralFile = 0,
+        Directory,
+        SymbolicLink,
+    }
+
+    [System.Diagnostics.DebuggerDisplay("{FullPath}")]
+    internal class IppFileInfo
+    {
+        private string name;
+        private string path;
+        private long size;
+        private IppFileType type;
+
+        public string Name => this.name;
+        public string Path => this.path;
+        public string FullPath => System.IO.Path.Combine(this.path, this.name);
+        public long Size => size;
+        public IppFileType FileType => this.type;
+
+        public IppFileInfo(string name, string path, IppFileType type, long size = 0)
+        {
+            this.name = name;
+            this.path = path;
+            this.type = type;
+            this.size = size;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using Ion.Sdk.Logging;
+using Ion.Sdk.Padfx;
+
+namespace Ion.Sdk.Ici.Communication.Padfx
+{
+    class PadfxIsOnlineWorker : InstrumentChannelWorkerBase<bool>
+    {
+        string filePath;
+
+        public PadfxIsOnlineWorker(string filePath, InstrumentChannel instrumentChannel) : base(instrumentChannel)
+        {
+            this.filePath = filePath;
+        }
+
+        /// <summary>
+        /// Always reports online; no file or connection is checked.
+        /// </summary>
+        bool IsOnline()
+        {
+            ReportProgress(100);
+            return true;
+        }
+
+        protected override bool DoWork()
+        {
+            return IsOnline();
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using Ion.Sdk.Ddr;
+using Ion.Sdk.Ddr.Models.CommonModels;
+using Ion.Sdk.Ici.Communication.Ipp;
+using Ion.Sdk.Ici.Communication.Standard.CommonPocoObjects;
+using Ion.Sdk.Ici.Communication.Standard.Factories;
+using Ion.Sdk.Ici.Communication.Standard.MI3102.Translator;
+using Ion.Sdk.Ici.Data;
+using Ion.Sdk.Ici.Data.Projects;
+using Ion.Sdk.Idi;
+using Ion.Sdk.Ipp;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Ion.Sdk.Ici.Communication
+{
+	internal class ProjectImportWorker : InstrumentChannelWorkerBase<bool>
+	{
+		public ProjectImportWorker(IppConnection ippConnection, IciProject iciProject, InstrumentChannel instrumentChannel) : base(instrumentChannel)
+		{
+			this._ippConnection = ippConnection;
+			bool flag = iciProject == null;
+			if (flag)
+			{
+				throw new ArgumentNullException("iciProject");
+			}
+			this._project = iciProject;
+		}
+
+		public ProjectImportWorker(IppConnection ippConnection, Workspace workspace, InstrumentChannel instrumentChannel) : base(instrumentChannel)
+		{
+			this._ippConnection = ippConnection;
+			bool flag = workspace == null;
+			if (flag)
+			{
+				throw new ArgumentNullException("workspace");
+			}
+			this._workspace = workspace;
+		}
+
+		protected override async Task<bool> DoWork()
+		{
+			bool flag = this._project == null;
+			if (flag)
+			{
+				IciProject project = await this._workspace.ToObjectAsync<IciProject>();
+				this._project = project;
+			}
+			return await this.SendProject(this._project);
+		}
+
+		private Task<bool> SendProject(IciProject project)
+		{
+			return IppTools.UseIppCommunication<bool>(this._ippConnection, (IppConnection c) => this.SendProject(c, project));
+		}
+
+		private Task<bool> SendProject(IppConnection ippConnection, IciProject project)
+		{
+			Mi3102MainProjectTranslator translator = new Mi3102MainProjectTranslator();
+			project.Instruments.Clear();
+			CommandResult<IEnumerable<string>> infoResult = InstrumentCommands2.GetInfo(ippConnection, new Func<bool>(this.ShouldCancel));
+			IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(infoResult.Value.ToList<string>());
+			project.Instruments.Add(instrument);
+			Encoding languageEncoding = InstrumentCommands2.GetEncoding(instrument.Language);
+			SimpleRegionInfo regionInfo = DataDisplayInfos.InstrumentVariantInfoList.Single((InstrumentVariantInfo x) => x.Code == instrument.ProfileCode).SimpleRegionInfoList[0];
+			RegionChildMask rcm = new RegionChildMask(regionInfo.Id, (long)regionInfo.ChildMask);
+			IEnumerable<IciProjectResource> resources = translator.Decompile(project, rcm);
+			project.Resources.AddRange(resources);
+			CommandResult<bool> clearMemoryResult = InstrumentCommands2.ClearInternalMemory(ippConnection, new Func<bool>(this.ShouldCancel));
+			bool flag = clearMemoryResult.WasCanceled;
+			if (flag)
+			{
+				this.HandlePossibleCancelRequest();
+			}
+			this.ReportProgress(0);
+			int totalFileCount = 0;
+			foreach (IciProjectResource file in project.Resources)
+			{
+				totalFileCount += Encoding.UTF8.GetString(file.Read()).Split(new char[]
+				{
+					'\r'
+				}).Length;
+			}
+			int fileNumber = 0;
+			foreach (IciProjectResource resourceFile in project.Resources)
+			{
+				string[] files = Encoding.UTF8.GetString(resourceFile.Read()).Split(new char[]
+				{
+					'\r'
+				});
+				for (int i = 0; i < files.Length; i++)
+				{
+					string file2 = files[i];
+					fileNumber++;
+					bool flag2 = string.IsNullOrEmpty(file2);
+					if (!flag2)
+					{
+						CommandResult<bool> result = InstrumentCommands2.UploadStructure(ippConnection, file2 + ".dup.txt", languageEncoding, new Func<bool>(this.ShouldCancel));
+						this.ReportProgress(100 * fileNumber / totalFileCount);
+						bool wasCanceled = result.WasCanceled;
+						if (wasCanceled)
+						{
+							this.HandlePossibleCancelRequest();
+						}
+					}
+				}
+			}
+			this.ReportProgress(100);
+			return Task.FromResult<bool>(true);
+		}
+
+		private readonly IppConnection _ippConnection;
+
+		private IciProject _project;
+
+		private readonly Workspace _workspace;
+	}
+}

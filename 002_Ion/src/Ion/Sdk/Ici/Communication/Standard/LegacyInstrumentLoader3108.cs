@@ -1,0 +1,74 @@
+using Ion.Sdk.Ici.Communication.Standard.MI3108.Translator;
+using System.Collections.Generic;
+using System.Text;
+using Ion.Sdk.Ici.Data;
+using Ion.Sdk.Ici.Data.Projects;
+using Ion.Sdk.Ddr;
+using Ion.Sdk.Ici.Communication.Standard.CommonPocoObjects;
+using System.Linq;
+
+namespace Ion.Sdk.Ici.Communication.Standard
+{
+    internal class LegacyInstrumentLoader3108 : ILegacyInstrumentLoader
+    {
+        public IciProject LoadLegacyInstruments(List<string> instrument, List<string> data)
+        {
+            var regions = "";
+            var instructions = "";
+
+            var regionBlocks = new List<string>();
+            var instructionBlocks = new List<string>();
+
+            foreach (var line in data)
+            {
+                if (line.StartsWith(ProjectResourceKeys.Regions))
+                {
+                    if (!string.IsNullOrEmpty(regions)) regionBlocks.Add(regions);
+                    regions = EnsureTrailingNewlineAlt(line);
+                }
+                else
+                {
+                    if (!string.IsNullOrEmpty(regions)) regions += EnsureTrailingNewlineAlt(line);
+                    if (line.StartsWith(ProjectResourceKeys.Instructions))
+                    {
+                        if (!string.IsNullOrEmpty(instructions)) instructionBlocks.Add(instructions);
+                        instructions = EnsureTrailingNewlineAlt(line);
+                    }
+                    else
+                    {
+                        if (!string.IsNullOrEmpty(instructions)) instructions += EnsureTrailingNewlineAlt(line);
+                    }
+                }
+            }
+
+            if (!string.IsNullOrEmpty(regions) && regions.StartsWith(ProjectResourceKeys.Regions)) regionBlocks.Add(regions);
+            if (!string.IsNullOrEmpty(instructions) && instructions.StartsWith(ProjectResourceKeys.Instructions)) instructionBlocks.Add(instructions);
+            var resources = new List<IciProjectResource>
+            {
+                new IciProjectResource.Buffer(ProjectResourceKeys.Regions, string.Empty, Encoding.UTF8.GetBytes(string.Join("\r\n", regionBlocks))),
+                new IciProjectResource.Buffer(ProjectResourceKeys.Instructions, string.Empty, Encoding.UTF8.GetBytes(string.Join("\r\n", instructionBlocks))),
+                new IciProjectResource.Buffer(ProjectResourceKeys.Instruments, string.Empty, Encoding.UTF8.GetBytes(string.Join("\r\n", instrument)))
+            };
+
+            var mainTranslator = new Mi3108MainProjectTranslator();
+            var project = mainTranslator.Compile(resources);
+            return project;
+        }
+
+        public IEnumerable<IciProjectResource> Decompile(IciProject project)
+        {
+            var inst = project.Instruments.First();
+            var region = DataDisplayInfos.InstrumentVariantInfoList.Single(i => i.Code == inst.ProfileCode).SimpleRegionInfoList[0];
+            var mainTranslator = new Mi3108MainProjectTranslator();
+            var matricesData = mainTranslator.Decompile(project, new RegionChildMask(region.Id, region.ChildMask));
+            return matricesData;
+        }
+
+        public bool CanDecompile { get; } = true;
+
+        internal static string EnsureTrailingNewlineAlt(string line)
+        {
+            return line.EndsWith(";") ? line : line + ";";
+        }
+    }
+}

@@ -1,0 +1,88 @@
+namespace Ion.Sdk.Ici.Communication.Standard
+{
+    using Ion.Sdk.Ici.Communication.Standard;
+    using Ion.Sdk.Ici.Data.AutoSequences;
+    using Ion.Sdk.Ici.Data.Projects;
+    using Ion.Sdk.Ici.Data.Tests;
+    using Ion.Sdk.Ipp;
+    using System;
+    using System.Collections.Generic;
+
+    internal abstract class StandardInstrumentChannelBase : SerialInstrumentChannelBase
+    {
+        #region Public Methods
+
+        #region Overriden from InstrumentChannelBase
+
+        protected override IInstrumentChannelWorker<bool> _IsOnline()
+        {
+            return new PresenceCheckWorker2(IppConnection, this);
+        }
+
+        protected override IInstrumentChannelWorker<bool> _IsLicensed()
+        {
+            return new LicenseCheckWorker4(IppConnection, this);
+        }
+
+        protected override IInstrumentChannelWorker<IEnumerable<IciProjectInfo>> _GetProjectList()
+        {
+            return new StandardGetProjectListWorker(this);
+        }
+
+        protected override IInstrumentChannelWorker<IEnumerable<IciAutoSequenceGroupInfo>> _GetAutotestGroupList()
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override IInstrumentChannelWorker<IciAutoSequenceGroup> _DownloadAutotestGroup(IciAutoSequenceGroupInfo info)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override IInstrumentChannelWorker<string> _UploadAutotestGroup(IciAutoSequenceGroup autosequencegroup)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override IInstrumentChannelWorker<bool> _SelectAutotestGroup(string autotestGroupName)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override ITestRunWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
+        #endregion
+
+        #region Protected Methods
+
+        #region Overriden from InstrumentChannelBase
+
+        internal override IInstrumentChannelWorker<InstrumentInfo> __GetInstrumentInfo()
+        {
+            return new StandardGetInstrumentInfoWorker(IppConnection, this);
+        }
+
+        #endregion
+
+        #endregion
+
+
+        #region Constructor
+
+        internal StandardInstrumentChannelBase(IppConnection ippConnection, InstrumentInfo instrumentInfo) : base(ippConnection, instrumentInfo)
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ion.Sdk.Ici
+{
+    public interface IEthernetConnectionInfo : IConnectionInfo
+    {
+        string Address { get; }
+
+        int Port { get; }
+    }
+}

@@ -1,0 +1,5 @@
+internal class PositionIndexes
+{
+    public int FirstIndex { get; set; } = 1;
+    public int SecondIndex { get; set; }
+}

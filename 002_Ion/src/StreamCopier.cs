@@ -1,0 +1,13 @@
+using System;
+using System.IO;
+
+internal static class StreamCopier
+{
+	/// <summary>
+	/// Only forwards its arguments; what the returned bool means is decided by StreamCopier2.
+	/// </summary>
+	public static bool CopyStream(Stream stream, long itemsCount, Stream destination, Func<bool> cancelRequested, Action<int> progress)
+	{
+		return StreamCopier2.CopyStreamWithProgress(stream, itemsCount, destination, cancelRequested, progress);
+	}
+}

@@ -1,0 +1,5 @@
+internal enum ToggleState
+{
+    Disabled = 0,
+    Enabled = 1,
+}

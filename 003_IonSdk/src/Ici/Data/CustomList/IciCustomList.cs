@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Ion.Sdk.Ici.Data.CustomList
+{
+// ReSharper disable once InconsistentNaming
+    internal class IciCustomList : List<IciCustomListParameter>
+    {
+    }
+}

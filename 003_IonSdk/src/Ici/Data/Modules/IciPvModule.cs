@@ -1,0 +1,44 @@
+using System;
+using Ion.Sdk.Ici.Data.Common;
+using Ion.Sdk.Ici.Data.Measurements;
+
+namespace Ion.Sdk.Ici.Data.Modules
+{
+    internal class IciPvModule : IciBaseParameterWithGenericValue
+    {
+        public string Guid { get; set; }
+
+        public override IciBaseParameter Copy()
+        {
+            // The copy keeps the region object itself rather than a copy of it, so both modules
+            // share one region.
+            return new IciPvModule(this)
+            {
+                Guid = Guid
+            };
+        }
+
+        /// <summary>
+        /// Defaults to id -1 with an empty region and an empty guid.
+        /// </summary>
+        public IciPvModule() : this(-1, new IciRegion(), "")
+        {
+        }
+
+        public IciRegion InRegion { get; set; } = new IciRegion();
+
+        public IciPvModule(int id, IciRegion inRegion, string guid = "")
+            : base(id)
+        {
+            // Modules always carry their value as a key-values array.
+            Type = GenericValueType.KeyValuesArray;
+
+            InRegion = inRegion;
+            Guid = guid;
+        }
+        internal IciPvModule(IciPvModule other)
+            : this(other.ParameterId, other.InRegion, other.Guid)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Ion.Sdk.Idi.Base
+{
+  internal class Empty
+  {
+  }
+}

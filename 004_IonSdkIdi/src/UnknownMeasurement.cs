@@ -1,0 +1,24 @@
+using System;
+
+namespace Ion.Sdk.Idi
+{
+    using ID = Int32;
+    using Ddr = Ion.Sdk.Ddr;
+
+    internal class UnknownMeasurement : Measurement
+    {
+        /// <summary>
+        /// Always invalid, whatever identifier or region it holds.
+        /// </summary>
+        public override bool IsValid { get => false; }
+        
+        internal override bool IsModifiable { get => false; }
+
+        internal void SetStatus(Ddr.GeneralStatus newStatus) => status = newStatus;
+        
+        /// <summary>
+        /// Passes null to the base and keeps the unrecognised identifier in BaseId instead.
+        /// </summary>
+        internal UnknownMeasurement(ID mid, Region r) : base(null, r) => BaseId = mid;
+    }
+}
