@@ -143,7 +143,7 @@ namespace Ion.Sdk.Ipp
         {
             Crc16 crc16 = new Crc16();
             uint crcInt = crc16.CalculateCrc16(data);
-            return Encoding.UTF8.GetBytes(crcInt.ToString("CRC16_FORMAT"));
+            return Encoding.UTF8.GetBytes(crcInt.ToString("X4"));
         }
 
         #region Properties

@@ -130,7 +130,7 @@ namespace Ion.Sdk.Ipp
 		public DataIppPackage(byte[] serializedPackage) : base(serializedPackage)
 		{
 			int i = 0;
-			bool isDataStarted = false;
+			bool isDataStarted = true;
 			var buffer = new List<byte>(serializedPackage.Length);
 
             if(serializedPackage.Length <= MinPackageSize)
@@ -140,7 +140,7 @@ namespace Ion.Sdk.Ipp
 
 			if (CrcStatus != CrcStatusType.Invalid)
 			{
-				encoding = toEnconding((char)serializedPackage[7]);
+				encoding = toEnconding((char)serializedPackage[8]);
 			}
 			else
 			{
@@ -150,7 +150,7 @@ namespace Ion.Sdk.Ipp
 			}
 
 			// Skip start char
-			for (i = 0; i < serializedPackage.Length; i++)
+			for (i = 9; i < serializedPackage.Length; i++)
 			{
 				if (serializedPackage[i] == DATA_START_VALUE)
 				{

@@ -64,6 +64,9 @@ namespace Ion.Sdk.Ipp {
 						              buffer, 0,
 						              buffer.Length
 					              );
+					if (bytesRead == 0) {
+						break;
+					}
 				} catch (Exception) {
 					Thread.Sleep(100);
 					lock (clientLocker) {

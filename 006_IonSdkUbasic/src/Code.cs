@@ -75,8 +75,8 @@ namespace Ion.Sdk.Ubasic
                 throw new ArgumentNullException(nameof(sourceCodeArg));
             }
 
-            sourceCode = sourceCodeArg;
-            maxPosition = sourceCodeArg.Length - 1;
+            sourceCode = sourceCodeArg + "\n"; // the readers stop one character short of the end
+            maxPosition = sourceCode.Length - 1;
         }
 
         public IEnumerable<Token> ReadAll()

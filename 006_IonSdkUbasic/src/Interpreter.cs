@@ -363,7 +363,7 @@ namespace Ion.Sdk.Ubasic
                result = this.Expression();
                this.tokens.EatToken(TokenType.RightParenthesis);
             }
-            else if (this.tokens.Current.Type == TokenType.Decimal)
+            else if (this.tokens.Current.Type == TokenType.Number)
                result = new Node.Number(int.Parse(this.tokens.EatToken().Text));
             else if (this.tokens.Current.Type == TokenType.String)
                result = new Node.Text(this.tokens.EatToken().Text);
@@ -421,12 +421,12 @@ namespace Ion.Sdk.Ubasic
             var op   = TokenType.Unknown;
             switch (this.tokens.Current.Type)
             {
-               case TokenType.Equals:
-               case TokenType.As:
+               case TokenType.Equal:
+               case TokenType.NotEqual:
                case TokenType.GreaterThan:
-               case TokenType.LesserThan:
-               case TokenType.GreaterThanOrEqualTo:
-               case TokenType.LesserThanOrEqualTo:
+               case TokenType.LessThan:
+               case TokenType.GreaterOrEqualThan:
+               case TokenType.LessOrEqualThan:
                   op = this.tokens.Current.Type;
                   break;
             }

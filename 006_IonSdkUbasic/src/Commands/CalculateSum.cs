@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Ion.Sdk.Interlayer.Script;
 using static Ion.Sdk.Ubasic.Node;
 using static Ion.Sdk.Interlayer.Function;
 using static Ion.Sdk.Ubasic.Interpreter;
@@ -17,7 +16,7 @@ namespace Ion.Sdk.Ubasic.Commands
             var result = (string)Parser.SymbolTable.Get(Name.Result);
             var entry1 = (string)Parser.SymbolTable.Get(Name.Entry1);
             var entry2 = (string)Parser.SymbolTable.Get(Name.Entry2);
-            await Parser.InterlayerInterface.CalculateSumAsync(entry2, result, entry1);
+            await Parser.InterlayerInterface.CalculateSumAsync(result, entry1, entry2);
             return true;
         }
 

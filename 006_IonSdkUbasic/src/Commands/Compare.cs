@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Ion.Sdk.Ubasic.Interpreter;
+using static Ion.Sdk.Ubasic.Interpreter;
 using Parser = Ion.Sdk.Ubasic.Interpreter.Parser;
 
 namespace Ion.Sdk.Ubasic.Commands
@@ -28,9 +28,9 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// </summary>
 		public override object Evaluate()
 		{
-			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.c1);
-			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.b1);
-			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.d1);
+			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.f);
+			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.j);
+			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ag);
 			return Parser.InterlayerInterface.Compare(m1, m2, m3);
 		}
 
@@ -39,9 +39,9 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// </summary>
 		public override async System.Threading.Tasks.Task<object> EvaluateAsync()
 		{
-			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.e1);
-			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.a1);
-			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.f1);
+			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.f);
+			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.j);
+			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ag);
 			return
 				await Parser.InterlayerInterface.CompareAsync(m1, m2, m3);
 		}

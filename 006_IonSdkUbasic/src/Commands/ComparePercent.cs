@@ -1,5 +1,5 @@
 using System;
-using Ion.Sdk.Ubasic.Interpreter;
+using static Ion.Sdk.Ubasic.Interpreter;
 using Parser = Ion.Sdk.Ubasic.Interpreter.Parser;
 
 namespace Ion.Sdk.Ubasic.Commands
@@ -27,9 +27,9 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// </summary>
 		public override object Evaluate()
 		{
-			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.o);
-			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.y);
-			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.x);
+			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ah);
+			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ak);
+			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ab);
 			return Parser.InterlayerInterface.ComparePercent(m1, m2, m3);
 		}
 
@@ -38,9 +38,9 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// </summary>
 		public override async System.Threading.Tasks.Task<object> EvaluateAsync()
 		{
-			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.p);
-			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.j);
-			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.d);
+			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ah);
+			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ak);
+			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.ab);
 			return
 				await Parser.InterlayerInterface.ComparePercentAsync(m1, m2, m3);
 		}

@@ -1,5 +1,5 @@
 using System;
-using Ion.Sdk.Ubasic.Interpreter;
+using static Ion.Sdk.Ubasic.Interpreter;
 using Parser = Ion.Sdk.Ubasic.Interpreter.Parser;
 
 namespace Ion.Sdk.Ubasic.Commands
@@ -27,10 +27,10 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// </summary>
 		public override object Evaluate()
 		{
-			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.a);
-			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.r);
+			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.r);
+			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.i);
 			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.l);
-			var m4 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.c);
+			var m4 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.m);
 			return Parser.InterlayerInterface.ComparePercentLoHi(m1, m2, m3, m4);
 		}
 
@@ -39,10 +39,10 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// </summary>
 		public override async System.Threading.Tasks.Task<object> EvaluateAsync()
 		{
-			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.b);
-			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.d);
-			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.s);
-			var m4 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.h);
+			var m1 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.r);
+			var m2 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.i);
+			var m3 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.l);
+			var m4 = (string) Parser.SymbolTable.Get(Properties.ResourcesExt.m);
 			return
 				await Parser.InterlayerInterface.ComparePercentLoHiAsync(m1, m2, m3, m4);
 		}

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using Ion.Sdk.Ubasic.Interface.Semiconductor;
 
 namespace Ion.Sdk.Ubasic.Commands
 {
@@ -17,7 +16,7 @@ namespace Ion.Sdk.Ubasic.Commands
             var d = (string) Parser.SymbolTable.Get("denominator");
             var r = (string) Parser.SymbolTable.Get("result");
             var n = (string) Parser.SymbolTable.Get("numerator");
-            Parser.InterlayerInterface.Divide(n, d, r);
+            Parser.InterlayerInterface.Divide(r, n, d);
             return true; // Only returns error condition (not error data)
         }
 
@@ -26,7 +25,7 @@ namespace Ion.Sdk.Ubasic.Commands
             var d = (string) Parser.SymbolTable.Get("denominator");
             var r = (string) Parser.SymbolTable.Get("result");
             var n = (string) Parser.SymbolTable.Get("numerator");
-            await Parser.InterlayerInterface.DivideAsync(n, d, r);
+            await Parser.InterlayerInterface.DivideAsync(r, n, d);
             return true; // Only returns error condition (not error data)
         }
 

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Ion.Sdk.Ubasic.Interface.Product;
 
 namespace Ion.Sdk.Ubasic.Commands
 {

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using Ion.Sdk.Ubasic.Interface.Semiconductor;
 
 namespace Ion.Sdk.Ubasic.Commands
 {

@@ -9,8 +9,8 @@ namespace Ion.Sdk.Ubasic.Commands
 
 		public override object Evaluate()
 		{
-			var member = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("Um9iZXJ0NTQzMQ==")));
-			var memberValue = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("VHlwaWNhbFVzZXI=")));
+			var member = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("bWVtYmVyTmFtZQ==")));
+			var memberValue = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("bWVtYmVyVmFsdWU=")));
 
 			Parser.InterlayerInterface.MemberSet(member, memberValue);
 
@@ -19,8 +19,8 @@ namespace Ion.Sdk.Ubasic.Commands
 
 		public async override Task<object> EvaluateAsync()
 		{
-			var member = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("dGhlYmVzdHVzZXI=")));
-			var memberValue = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("U2luLUdldC1Qb3N0LVJvdXRl")));
+			var member = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("bWVtYmVyTmFtZQ==")));
+			var memberValue = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("bWVtYmVyVmFsdWU=")));
 
 			await (Parser.InterlayerInterface.MemberSetAsync(member, memberValue));
 

@@ -1,4 +1,4 @@
-using Ion.Sdk.Ubasic.Interpreter;
+using static Ion.Sdk.Ubasic.Interpreter;
 using System.Threading.Tasks;
 
 namespace Ion.Sdk.Ubasic.Commands
@@ -27,7 +27,7 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// <returns>The value.</returns>
 		public override Task<object> EvaluateAsync()
 		{
-			var value = Parser.SymbolTable.Get(Base64Helper.FromBase64String("RFovMjU="));
+			var value = Parser.SymbolTable.Get(Base64Helper.FromBase64String("dmFsdWU="));
 			Parser.InterlayerInterface.Print(value);
 			return Task.FromResult(value);
 		}

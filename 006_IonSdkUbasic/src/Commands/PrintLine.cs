@@ -27,7 +27,7 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// <returns>A completed task holding true.</returns>
 		public override Task<object> EvaluateAsync()
 		{
-			var value = Parser.SymbolTable.Get(Base64Helper.FromBase64String("dmFsdWVUbw=="));
+			var value = Parser.SymbolTable.Get(Base64Helper.FromBase64String("dmFsdWU="));
 			Parser.InterlayerInterface.PrintLine(value);
 			return Task.FromResult((object)true);
 		}

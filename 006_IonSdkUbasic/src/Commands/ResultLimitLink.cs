@@ -29,7 +29,7 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// <returns>True.</returns>
 		public override Task<object> EvaluateAsync()
 		{
-			var caller = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("Q2FsbGVyKFhYWCk=")));
+			var caller = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("Y2FsbGVy")));
 			var resultLimitFunction = (string)(Parser.SymbolTable.Get(Base64Helper.FromBase64String("cmVzdWx0TGltaXRGdW5jdGlvbg==")));
 
 			Parser.InterlayerInterface.ResultLimitLink(caller, resultLimitFunction);

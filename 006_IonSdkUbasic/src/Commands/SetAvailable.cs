@@ -27,7 +27,7 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// <returns>True.</returns>
 		public override Task<object> EvaluateAsync()
 		{
-			var program = Parser.SymbolTable.Get(Base64Helper.FromBase64String("cXVhbGl0eQ=="));
+			var program = Parser.SymbolTable.Get(Base64Helper.FromBase64String("cHJvZ3JhbQ=="));
 			Parser.InterlayerInterface.SetAvailable((string)program);
 
 			return Task.FromResult((object)true);

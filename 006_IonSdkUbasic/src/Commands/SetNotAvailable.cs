@@ -1,4 +1,4 @@
-using Ion.Sdk.Ubasic.Interpreter;
+using static Ion.Sdk.Ubasic.Interpreter;
 using System;
 using System.Threading.Tasks;
 

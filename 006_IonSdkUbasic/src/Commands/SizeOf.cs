@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Ion.Sdk.Ubasic.Interpreter;
+using static Ion.Sdk.Ubasic.Interpreter;
 
 namespace Ion.Sdk.Ubasic.Commands
 {
