@@ -57,21 +57,21 @@ namespace Ion.Sdk.Ddr
         }
 
         public ParameterInfo ConvertToWrappedParameterInfo<TBaseModel>(TBaseModel input)
-           where TBaseModel : IParameterInfo
+           where TBaseModel : Models.Base.IParameterInfo
         {
             ParameterInfo output = new ParameterInfo();
-            output.SetModel((IParameterInfo)input);
+            output.SetModel((Models.Base.IParameterInfo)input);
             return output;
         }
 
         public IEnumerable<ParameterInfo> ConvertListToWrappedParameterInfo<TBaseModel>(List<TBaseModel> input)
-           where TBaseModel : IParameterInfo
+           where TBaseModel : Models.Base.IParameterInfo
         {
             var outputList = new List<ParameterInfo>();
             foreach (var item in input)
             {
                 ParameterInfo output = new ParameterInfo();
-                output.SetModel((IParameterInfo)item);
+                output.SetModel((Models.Base.IParameterInfo)item);
                 outputList.Add(output);
             }
             return outputList;
@@ -90,7 +90,7 @@ namespace Ion.Sdk.Ddr
             return outputList;
         }
 
-        public IEnumerable<IParameterValueInfo> GetParameterValueInfoList(IParameterInfo model)
+        public IEnumerable<IParameterValueInfo> GetParameterValueInfoList(Models.Base.IParameterInfo model)
         {
             // Matching is on the exact runtime type, so a subclass of a listed model falls through
             // to the null result; callers must handle null.
@@ -119,7 +119,7 @@ namespace Ion.Sdk.Ddr
             return null;
         }
 
-        public string GetParameterText(IParameterInfo model, LanguageInfo languageInfo)
+        public string GetParameterText(Models.Base.IParameterInfo model, LanguageInfo languageInfo)
         {
             // Text lookups use only the parameter Id; when no translation exists for the language,
             // the stored caption is returned.
@@ -190,9 +190,9 @@ namespace Ion.Sdk.Ddr
         /// Output order follows the input: each master region, then its child regions in the order
         /// GetMaskValues yields them; duplicate inputs add duplicate entries.
         /// </summary>
-        public List<RegionInfo> ConvertSimpleRegionToRegionInfo(List<SimpleRegionInfo> simpleRegions)
+        public List<Models.CommonModels.RegionInfo> ConvertSimpleRegionToRegionInfo(List<SimpleRegionInfo> simpleRegions)
         {
-            var regionsList = new List<RegionInfo>();
+            var regionsList = new List<Models.CommonModels.RegionInfo>();
 
             // Both dictionaries are fetched once per call rather than once per region.
             var masterRegions = DataProvider.Default.GetMasterRegionsDict();

@@ -188,7 +188,7 @@ namespace Ion.Sdk.Ddr {
 
 			localStopWatch.Stop();
 			if (_tranDiagnostic.ContainsKey(typeof(T))) {
-				_tranDiagnostic[typeof(T)] = _diagnostic[typeof(T)].Add(localStopWatch.Elapsed);
+				_tranDiagnostic[typeof(T)] = _tranDiagnostic[typeof(T)].Add(localStopWatch.Elapsed);
 			} else {
 				_tranDiagnostic[typeof(T)] = localStopWatch.Elapsed;
 			}
@@ -334,7 +334,7 @@ namespace Ion.Sdk.Ddr {
 		}
 
 		/// <inheritdoc />
-		public override T? GetModel<T>(int id, bool checkExistence = false) {
+		public override T GetModel<T>(int id, bool checkExistence = false) {
 			// Without checkExistence, an unknown id throws KeyNotFoundException.
 			if (!checkExistence) {
 				return GetLargeDictionary<T>()[id] as T;
@@ -349,7 +349,7 @@ namespace Ion.Sdk.Ddr {
 		}
 
 		/// <inheritdoc />
-		public override T? GetGuIdModel<T>(string guId, bool checkExistence = false) {
+		public override T GetGuIdModel<T>(string guId, bool checkExistence = false) {
 			// Without checkExistence, an unknown guid throws KeyNotFoundException.
 			if (!checkExistence) {
 				return GetLargeGuIdDictionary<T>()[guId] as T;
@@ -464,7 +464,7 @@ namespace Ion.Sdk.Ddr {
 		}
 
 		/// <inheritdoc />
-		public override TTRan? GetTranModelOnlyId<TTRan, T>(int langId, int id) {
+		public override TTRan GetTranModelOnlyId<TTRan, T>(int langId, int id) {
 			if (!_dictionaryTranslator.ContainsKey(typeof(T))) {
 				StoreInfoTranslator<TTRan, T>();
 			}

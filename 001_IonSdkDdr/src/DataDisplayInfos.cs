@@ -153,8 +153,8 @@ public static class DataDisplayInfos
     /// Exposed as the interface while the concrete FuseTypeInfo is built, so callers depend only on
     /// IFuseTypeInfo.
     /// </summary>
-    public static IEnumerable<Fuses.IFuseTypeInfo> FuseTypeInfoList =>
-        BaseWrapper.Default.ConvertListToWrapped<Fuses.FuseTypeInfo, Ion.Sdk.Ddr.Models.FuseModels.FuseTypeInfo>(DataProvider.Default.GetList<Ion.Sdk.Ddr.Models.FuseModels.FuseTypeInfo>());
+    public static IEnumerable<IFuseTypeInfo> FuseTypeInfoList =>
+        BaseWrapper.Default.ConvertListToWrapped<FuseTypeInfo, Ion.Sdk.Ddr.Models.FuseModels.FuseTypeInfo>(DataProvider.Default.GetList<Ion.Sdk.Ddr.Models.FuseModels.FuseTypeInfo>());
 
     public static IEnumerable<SoGenericGroupInfo> SoGenericGroupInfoList =>
         BaseWrapper.Default.ConvertListToWrapped<SoGenericGroupInfo, Ion.Sdk.Ddr.Models.CommonModels.SoGenericGroupInfo>(DataProvider.Default.GetList<Ion.Sdk.Ddr.Models.CommonModels.SoGenericGroupInfo>());
@@ -165,8 +165,8 @@ public static class DataDisplayInfos
     /// <summary>
     /// Exposed as IFuseInfo over the concrete FuseInfo, the same way as FuseTypeInfoList.
     /// </summary>
-    public static IEnumerable<Fuses.IFuseInfo> FuseInfoList =>
-        BaseWrapper.Default.ConvertListToWrapped<Fuses.FuseInfo, Ion.Sdk.Ddr.Models.FuseModels.FuseInfo>(DataProvider.Default.GetList<Ion.Sdk.Ddr.Models.FuseModels.FuseInfo>());
+    public static IEnumerable<IFuseInfo> FuseInfoList =>
+        BaseWrapper.Default.ConvertListToWrapped<FuseInfo, Ion.Sdk.Ddr.Models.FuseModels.FuseInfo>(DataProvider.Default.GetList<Ion.Sdk.Ddr.Models.FuseModels.FuseInfo>());
 
     /// <summary>
     /// Only the first version record is used. An empty version list makes First throw

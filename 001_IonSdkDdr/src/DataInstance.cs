@@ -59,7 +59,7 @@ namespace Ion.Sdk.Ddr
             { typeof(Models.StructureObjectsModels.StructureParameterInfo),typeof(Repositories.Translation.ParameterParametersInfo)},
             {typeof(Models.MeasurementModels.MeasurementParameterInfo),typeof(Repositories.Translation.ParameterMeasurementParameterInfo)},
             { typeof(Models.ProfileModels.ProfileParameterInfo),typeof(Repositories.Translation.ParameterProfileParametersInfo)},
-            { typeof(OptionalParameterInfo),typeof(Repositories.Translation.ParameterOptionalParametersInfo)},
+            { typeof(Models.OptionalParameterModels.OptionalParameterInfo),typeof(Repositories.Translation.ParameterOptionalParametersInfo)},
             { typeof(Models.CommonModels.LanguageInfo),typeof(Repositories.Translation.LanguageInfo)},
             { typeof(Models.StructureObjectsModels.StructureObjectInfo),typeof(Repositories.Translation.BaseObjectStructureObjectsInfo)},
             { typeof(Models.MeasurementModels.MeasurementResultInfo),typeof(Repositories.Translation.BaseObjectMeasurementResultInfo)},
@@ -135,7 +135,7 @@ namespace Ion.Sdk.Ddr
             { typeof(Models.StructureObjectsModels.StructureParameterInfo),typeof(Repositories.StructureObjects.StructureParameterInfo)},
 
             { typeof(Models.CommonModels.VersionInfo),typeof(Repositories.Common.VersionInfo)},
-            { typeof(OptionalParameterInfo),typeof(Repositories.OptionalParameter.OptionalParameterInfo)},
+            { typeof(Models.OptionalParameterModels.OptionalParameterInfo),typeof(Repositories.OptionalParameter.OptionalParameterInfo)},
             { typeof(Models.OptionalParameterModels.OptionalParameterValueInfo),typeof(Repositories.OptionalParameter.OptionalParameterValueInfo)},
         };
 

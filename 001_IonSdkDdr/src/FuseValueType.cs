@@ -7,5 +7,7 @@ namespace Ion.Sdk.Ddr
     {
         ShortCircuitCurrent = 1,
         LoopImpedance = 2,
+        // Name 004 (Fuse) uses for the short-circuit current type.
+        Current = ShortCircuitCurrent,
     }
 }

@@ -1,9 +1,9 @@
-using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.PropertiesModels;
 using System.Collections.Generic;
 
 namespace Ion.Sdk.Ddr.Interfaces
 {
+    using Ion.Sdk.Ddr.Models.CommonModels;
+    using Ion.Sdk.Ddr.Models.PropertiesModels;
     /// <summary>
     /// Flat form of a parameter for export, referring to its values by id.
     /// </summary>

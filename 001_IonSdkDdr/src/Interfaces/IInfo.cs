@@ -1,4 +1,3 @@
-using Ion.Sdk.Ddr.Mapper;
 using Ion.Sdk.Ddr.Models.Base;
 
 namespace Ion.Sdk.Ddr.Interfaces

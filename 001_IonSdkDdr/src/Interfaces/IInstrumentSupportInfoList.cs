@@ -1,8 +1,8 @@
-using Ion.Sdk.Ddr.Models.InstrumentModels;
 using System.Collections.Generic;
 
 namespace Ion.Sdk.Ddr.Interfaces
 {
+    using Ion.Sdk.Ddr.Models.InstrumentModels;
     /// <summary>
     /// Lists the instruments that support an item.
     /// </summary>

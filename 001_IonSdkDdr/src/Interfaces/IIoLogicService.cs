@@ -1,5 +1,3 @@
-using Solromex.Ion.SqlIo.Access.Extensions;
-using Solromex.Ion.SqlIo.Access.IO;
 using System.Collections.Generic;
 
 namespace Ion.Sdk.Ddr.Interfaces

@@ -1,15 +1,15 @@
 using System;
-using Ion.Sdk.Ddr.Extensions;
-using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.InstrumentModels;
-using Ion.Sdk.Ddr.Models.MeasurementModels;
-using Ion.Sdk.Ddr.Models.PropertiesModels;
-using Ion.Sdk.Ddr.Models.StructureObjectsModels;
 using ProtoBuf;
 using ProtoBuf.Meta;
 
 namespace Ion.Sdk.Ddr.Repositories
 {
+    using Ion.Sdk.Ddr.Extensions;
+    using Ion.Sdk.Ddr.Models.CommonModels;
+    using Ion.Sdk.Ddr.Models.InstrumentModels;
+    using Ion.Sdk.Ddr.Models.MeasurementModels;
+    using Ion.Sdk.Ddr.Models.PropertiesModels;
+    using Ion.Sdk.Ddr.Models.StructureObjectsModels;
     #region Common
 
     /// <summary>

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Ion.Sdk.Framework
 {
-	internal static class Extensions
+	internal static partial class Extensions
 	{
 		public static Dictionary<TKey, TItem> CreateIndex<TKey, TItem>(this IEnumerable<TItem> list, Func<TItem, TKey> getKeyFunc)
 		{

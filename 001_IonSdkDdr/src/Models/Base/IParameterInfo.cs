@@ -1,10 +1,10 @@
-using Ion.Sdk.Ddr.Interfaces;
-using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.PropertiesModels;
 using System.Collections.Generic;
 
 namespace Ion.Sdk.Ddr.Models.Base
 {
+    using Ion.Sdk.Ddr.Interfaces;
+    using Ion.Sdk.Ddr.Models.CommonModels;
+    using Ion.Sdk.Ddr.Models.PropertiesModels;
     /// <summary>
     /// Editable parameter model that refers to its type, unit, prefix, values and formulas by id.
     /// </summary>

@@ -1,12 +1,11 @@
-using Ion.Sdk.Ddr.Models.Base;
-using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.InstrumentModels;
-using Ion.Sdk.Sdk.Utilities.BigDataHelpers;
 using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace Ion.Sdk.Ddr.Models.MeasurementModels
 {
+    using Ion.Sdk.Ddr.Models.Base;
+    using Ion.Sdk.Ddr.Models.CommonModels;
+    using Ion.Sdk.Ddr.Models.InstrumentModels;
     /// <summary>
     /// Axis of a graph stream; as a child object, its parent is the stream.
     /// </summary>

@@ -1,11 +1,10 @@
-using Ion.Sdk.Ddr.Models.Base;
-using Ion.Sdk.Ddr.Models.InstrumentModels;
-using Ion.Sdk.Sdk.Utilities.BigDataHelpers;
 using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace Ion.Sdk.Ddr.Models.MeasurementModels
 {
+	using Ion.Sdk.Ddr.Models.Base;
+	using Ion.Sdk.Ddr.Models.InstrumentModels;
 	/// <summary>
 	/// Graph stream, which refers to its axes by id.
 	/// </summary>

@@ -1,5 +1,4 @@
 using Ion.Sdk.Ddr.Models.Base;
-using Ion.Sdk.Sdk.Utilities.BigDataHelpers;
 using System.Collections.Generic;
 using System.Diagnostics;
 

@@ -1,14 +1,13 @@
-using Ion.Sdk.Ddr.Interfaces;
-using Ion.Sdk.Ddr.Models.Base;
-using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.InstrumentModels;
-using Ion.Sdk.Ddr.Models.PropertiesModels;
-using Ion.Sdk.Sdk.Utilities.BigDataHelpers;
 using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace Ion.Sdk.Ddr.Models.MeasurementModels
 {
+	using Ion.Sdk.Ddr.Interfaces;
+	using Ion.Sdk.Ddr.Models.Base;
+	using Ion.Sdk.Ddr.Models.CommonModels;
+	using Ion.Sdk.Ddr.Models.InstrumentModels;
+	using Ion.Sdk.Ddr.Models.PropertiesModels;
 	/// <summary>
 	/// Measurement parameter, with the same members as StructureParameterInfo except for
 	/// GenericGroupInfoId.

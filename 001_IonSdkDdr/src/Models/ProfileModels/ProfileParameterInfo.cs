@@ -1,15 +1,14 @@
-using Ion.Sdk.Ddr.Interfaces;
-using Ion.Sdk.Ddr.Models.Base;
-using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.InstrumentModels;
-using Ion.Sdk.Ddr.Models.PropertiesModels;
-using Ion.Sdk.Ddr.Models.StructureObjectsModels;
-using Ion.Sdk.Sdk.Utilities.BigDataHelpers;
 using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace Ion.Sdk.Ddr.Models.ProfileModels
 {
+	using Ion.Sdk.Ddr.Interfaces;
+	using Ion.Sdk.Ddr.Models.Base;
+	using Ion.Sdk.Ddr.Models.CommonModels;
+	using Ion.Sdk.Ddr.Models.InstrumentModels;
+	using Ion.Sdk.Ddr.Models.PropertiesModels;
+	using Ion.Sdk.Ddr.Models.StructureObjectsModels;
 	/// <summary>
 	/// Profile parameter; it keeps its flags directly on the class and also has the PC and
 	/// instrument property objects.

@@ -1,14 +1,13 @@
-using Ion.Sdk.Ddr.Interfaces;
-using Ion.Sdk.Ddr.Models.Base;
-using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.InstrumentModels;
-using Ion.Sdk.Ddr.Models.PropertiesModels;
-using Ion.Sdk.Sdk.Utilities.BigDataHelpers;
 using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace Ion.Sdk.Ddr.Models.StructureObjectsModels
 {
+	using Ion.Sdk.Ddr.Interfaces;
+	using Ion.Sdk.Ddr.Models.Base;
+	using Ion.Sdk.Ddr.Models.CommonModels;
+	using Ion.Sdk.Ddr.Models.InstrumentModels;
+	using Ion.Sdk.Ddr.Models.PropertiesModels;
 	/// <summary>
 	/// Parameter of a structure object; besides the shared parameter shape it carries formula links
 	/// and a generic group id.

@@ -1,4 +1,4 @@
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -62,6 +62,8 @@ namespace Ion.Sdk.Ici.Data
 					propInfo.SetValue (this, propInfo.GetValue (originalInstance, null), null);
 				}
 			}
+
+			this.Licences = originalInstance.Licences.ConvertAll (licence => new InstrumentLicences { Id = licence.Id, Value = licence.Value });
 		}
 		#endregion // Constructors
 

@@ -1,7 +1,7 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Tests;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -62,13 +62,14 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
         }
 
         /// <summary>
-        /// Deep copy of ids, status, header, footer, steps and properties. Comment and UserGuid are
-        /// not carried over, so a copy has them null.
+        /// Deep copy of ids, status, comment, header, footer, steps and properties.
         /// </summary>
         internal IciAutoSequence(IciAutoSequence source) : this() {
             Guid = source.Guid;
             BaseGuid = source.BaseGuid;
             InstrumentGuid = source.InstrumentGuid;
+            UserGuid = source.UserGuid;
+            Comment = source.Comment;
             Status = source.Status;
             header = source.header.Copy();
             footer = source.footer.Copy();

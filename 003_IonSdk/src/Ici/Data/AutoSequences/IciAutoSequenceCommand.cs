@@ -4,6 +4,11 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
     /// base constructor.
     /// </summary>
     abstract class IciAutoSequenceCommand : IciDataObject<IciAutoSequenceCommand> {
+        /// <summary>
+        /// Type name that marks a measurement command in project files.
+        /// </summary>
+        internal const string MeasurementCheck = nameof(MeasurementCheck);
+
         public int Index { get; set; }
 
         internal IciAutoSequenceCommand() { }

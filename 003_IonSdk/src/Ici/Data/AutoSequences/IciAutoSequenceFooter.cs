@@ -19,9 +19,10 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
         }
 
         /// <summary>
-        /// Only commands are copied; Name is left null in the copy.
+        /// Copies the name and the commands.
         /// </summary>
         internal IciAutoSequenceFooter(IciAutoSequenceFooter source) : this() {
+            Name = source.Name;
             foreach (var command in source.commands) {
                 commands.Add(command.Copy());
             }

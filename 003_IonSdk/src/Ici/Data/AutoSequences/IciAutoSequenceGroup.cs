@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Ion.Sdk.Ici.Data.Projects;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.AutoSequences {
     /// <summary>

@@ -22,8 +22,7 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
         }
 
         /// <summary>
-        /// Copies Index, Count and commands only; the step's properties are not copied, so the copy
-        /// starts with an empty property list.
+        /// Copies Index, Count, commands and properties.
         /// </summary>
         internal IciAutoSequenceStep(IciAutoSequenceStep source) : this() {
             Index = source.Index;
@@ -31,6 +30,10 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
 
             foreach (var command in source.commands) {
                 commands.Add(command.Copy());
+            }
+
+            foreach (var property in source.properties) {
+                properties.Add(property.Copy());
             }
         }
     }

@@ -20,10 +20,11 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
         }
 
         /// <summary>
-        /// Copies Index, Id and each parameter. Type is not assigned here, so a copy has Type null.
+        /// Copies Index, Id, Type and each parameter.
         /// </summary>
         internal IciStandardAutoSequenceCommand(IciStandardAutoSequenceCommand source) : base(source) {
             Id = source.Id;
+            Type = source.Type;
 
             parameters = new List<IciAutoSequenceCommandParameter>();
 

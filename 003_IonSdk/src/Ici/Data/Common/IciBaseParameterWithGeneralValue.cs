@@ -1,3 +1,5 @@
+using Ion.Sdk.Ici.Data.VintageGenObjects;
+
 namespace Ion.Sdk.Ici.Data.Common
 {
 // ReSharper disable once InconsistentNaming
@@ -35,6 +37,7 @@ namespace Ion.Sdk.Ici.Data.Common
         internal IciBaseParameterWithGeneralValue(IciBaseParameterWithGeneralValue other)
             : this(other.ParameterId, other.Value)
         {
+            BoolDefines = new VintageBoolDefines(other.BoolDefines);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Ion.Sdk.Ici.Data.VintageGenObjects;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,7 +10,13 @@ namespace Ion.Sdk.Ici.Data.Common {
     class IciBaseParameterWithGenericValue : IciBaseParameter {
         public enum GenericValueType {
             AffiliationFromFile,
-            KeyValuesArray
+            KeyValuesArray,
+            Matches,
+            KeyValueCollection,
+            NotAffiliatedText,
+            ContainedParameters,
+            Composite,
+            Value
         }
         public GenericValueType Type { get; set; }
         public List<GenericValue> Values { get; }
@@ -34,6 +41,7 @@ namespace Ion.Sdk.Ici.Data.Common {
         /// </summary>
         internal IciBaseParameterWithGenericValue(IciBaseParameterWithGenericValue source) : this(source.ParameterId) {
             Type = source.Type;
+            BoolDefines = new VintageBoolDefines(source.BoolDefines);
 
             source.Values.ForEach(value => {
                 Values.Add(new GenericValue { Id = value.Id, Value = value.Value });

@@ -1,4 +1,5 @@
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Ici.Data.VintageGenObjects;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.Measurements
 {
@@ -32,6 +33,7 @@ namespace Ion.Sdk.Ici.Data.Measurements
         internal IciMeasurementLimit(IciMeasurementLimit other)
             : this(other.LimitId, other.Value)
         {
+            BoolDefines = new VintageBoolDefines(other.BoolDefines);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Ion.Sdk.Ici.Data.VintageGenObjects;
 using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.Measurements
@@ -35,6 +36,7 @@ namespace Ion.Sdk.Ici.Data.Measurements
         internal IciMeasurementParameter(IciMeasurementParameter parameter)
             : this(parameter.ParameterId, parameter.Value)
         {
+            BoolDefines = new VintageBoolDefines(parameter.BoolDefines);
         }
     }
 }

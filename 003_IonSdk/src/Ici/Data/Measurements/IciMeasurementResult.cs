@@ -1,5 +1,6 @@
+using Ion.Sdk.Ici.Data.VintageGenObjects;
 using Ion.Sdk.Ddr;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.Measurements
 {
@@ -45,6 +46,7 @@ namespace Ion.Sdk.Ici.Data.Measurements
         internal IciMeasurementResult(IciMeasurementResult other)
             : this(other.ResultId, other.Value, other.Status)
         {
+            BoolDefines = new VintageBoolDefines(other.BoolDefines);
         }
     }
 }

@@ -1,4 +1,5 @@
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Ici.Data.VintageGenObjects;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.Measurements
 {
@@ -31,6 +32,7 @@ namespace Ion.Sdk.Ici.Data.Measurements
         /// </summary>
         internal IciParameter(IciParameter other) : this(other.ParameterId, other.Value)
         {
+            BoolDefines = new VintageBoolDefines(other.BoolDefines);
         }
     }
 }

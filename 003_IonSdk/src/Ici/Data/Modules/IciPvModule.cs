@@ -10,8 +10,6 @@ namespace Ion.Sdk.Ici.Data.Modules
 
         public override IciBaseParameter Copy()
         {
-            // The copy keeps the region object itself rather than a copy of it, so both modules
-            // share one region.
             return new IciPvModule(this)
             {
                 Guid = Guid
@@ -37,8 +35,10 @@ namespace Ion.Sdk.Ici.Data.Modules
             Guid = guid;
         }
         internal IciPvModule(IciPvModule other)
-            : this(other.ParameterId, other.InRegion, other.Guid)
+            : base(other)
         {
+            InRegion = new IciRegion(other.InRegion);
+            Guid = other.Guid;
         }
     }
 }

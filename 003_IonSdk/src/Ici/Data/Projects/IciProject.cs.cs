@@ -85,11 +85,12 @@ namespace Ion.Sdk.Ici.Data.Projects
 
         public override IciProject Copy()
         {
-            var project = new IciProject();
+            var project = new IciProject(this);
 
             // KeyValuePair is a struct holding two strings, so each added entry is an independent
             // copy of the pair.
             project.Metadata.AddRange(Metadata);
+            project.Log.AddRange(Log.Select(message => new IciLogMessage { Type = message.Type, Text = message.Text }));
 
             return project;
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Ion.Sdk.Ddr;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.Tests
 {

@@ -1,6 +1,6 @@
 using System.Linq;
 using Ion.Sdk.Ddr;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.Tests
 {

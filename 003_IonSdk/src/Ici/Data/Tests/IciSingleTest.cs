@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.Measurements;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Ici.Data.Tests
 {
