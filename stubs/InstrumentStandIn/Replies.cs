@@ -1,0 +1,36 @@
+// Instrument stand-in: the spellings of the reply tokens and terminators the host side reads (002: IIppToken,
+// IppConstants.Tags, IppUtility.Replies/Tags, ICS.STANDARD.COM.CTYPE3.RESULT). They are kept here in one place
+// so that they can be aligned with the host's constants.
+namespace InstrumentStandIn;
+
+internal static class Replies
+{
+    // IPP replies, each one package holding TAG:VALUE or a bare token.
+    public const string Done = "DONE";
+    public const string Ser = "SER";
+    public const string LastSer = "LAST";
+    public const string Value = "VALUE";
+    public const string Error = "ERROR";
+    public const string Info = "INFO";
+    public const string Progress = "PROGRESS";
+    public const string OutFile = "OUTFILE";
+    public const string FileData = "FILEDATA";
+    public const string FileTag = "F";
+    public const string DirectoryTag = "D";
+    public const string Project = "PROJECT";
+    public const string Autotest = "AUTOTEST";
+    public const string MaxModules = "MAX_MODULES";
+    public const string ModuleRow = "modulerow";
+
+    // Error numbers: 9 is the one the host reads as "no such file".
+    public const int ErrInvalid = 1;
+    public const int ErrNotFound = 9;
+
+    // Textual replies end with one of these lines.
+    public const string TextEndOk = "END 0";
+    public const string TextEndError = "END 1";
+
+    public static string Tag(string tag, object value) => tag + ":" + value;
+
+    public static string Err(int number) => Error + " " + number;
+}
