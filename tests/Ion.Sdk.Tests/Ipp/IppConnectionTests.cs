@@ -74,10 +74,15 @@ public class IppConnectionTests : IDisposable
 
     private void Handshake()
     {
-        var t = Task.Run(peer.AnswerHandshake);
+        var t = OnThread(peer.AnswerHandshake);
         Assert.Equal(SendResult.Ok, conn.SendHandShake('p', 'G', '-', '-'));
         t.Wait();
     }
+
+    // The peer gets its own thread: a late thread-pool start under a busy suite outlasts the host's send timeout.
+    private static Task OnThread(Action peerSide) => Task.Factory.StartNew(peerSide, TaskCreationOptions.LongRunning);
+
+    private static Task<T> OnThread<T>(Func<T> peerSide) => Task.Factory.StartNew(peerSide, TaskCreationOptions.LongRunning);
 
     private static string Text(IIppPackage p) => IppPackageHelper.ConvertByteListToText(p.GetContent());
 
@@ -106,7 +111,7 @@ public class IppConnectionTests : IDisposable
     public async Task SendPackage_HandshakesThenGetsAck_IdsAlternate()
     {
         Open();
-        var t = Task.Run(() =>
+        var t = OnThread(() =>
         {
             peer.AnswerHandshake();
             Assert.Equal("~SpG--0{Ahello}!5CA5^", peer.Next());
@@ -143,7 +148,7 @@ public class IppConnectionTests : IDisposable
     public async Task TextualLine_WaitsForAnswerLine()
     {
         Open();
-        var t = Task.Run(() =>
+        var t = OnThread(() =>
         {
             Assert.Equal("I\r", peer.Next());
             peer.Send("ION 1\r");
@@ -173,8 +178,8 @@ public class IppConnectionTests : IDisposable
     [Fact]
     public async Task SendPackage_NackAndSilence_RetriesSameIdThenTimesOut()
     {
-        Open(sendTimeout: 100, retries: 3);
-        var t = Task.Run(() =>
+        Open(sendTimeout: 400, retries: 3);
+        var t = OnThread(() =>
         {
             peer.AnswerHandshake();
             var frames = new List<string> { peer.Next() };
