@@ -25,11 +25,14 @@ internal sealed class Instrument
     public int ComBufSize { get; private set; } = 4096;
     public int MaxPvModules { get; private set; }
     public int PvModuleRow { get; private set; }
+    public int CodePage { get; private set; } = 1250;
+    public string CrcMarker { get; private set; } = string.Empty;
     public string SelectedAutotestGroup { get; set; }
 
     private string LicenceFile => Path.Combine(Store, "licences.txt");
 
     // instrument.json: { "mode": "ipp", "properties": { "20": "ID", ... }, "comBufSize": 4096, "maxPvModules": 20, "pvModuleRow": 0 }
+    // or, for an older family, { "mode": "text", "properties": { "14": "<profile code>", "6": "<language>" }, "codePage": 1250, "crc": ";!" }.
     // Each "<id>=<value>" argument sets a property after the file is read.
     public static Instrument Load(string store, IEnumerable<string> settings)
     {
@@ -44,6 +47,8 @@ internal sealed class Instrument
             if (root.TryGetProperty("comBufSize", out var size)) instrument.ComBufSize = size.GetInt32();
             if (root.TryGetProperty("maxPvModules", out var max)) instrument.MaxPvModules = max.GetInt32();
             if (root.TryGetProperty("pvModuleRow", out var row)) instrument.PvModuleRow = row.GetInt32();
+            if (root.TryGetProperty("codePage", out var codePage)) instrument.CodePage = codePage.GetInt32();
+            if (root.TryGetProperty("crc", out var crc)) instrument.CrcMarker = crc.GetString();
             if (root.TryGetProperty("properties", out var properties))
                 foreach (var property in properties.EnumerateObject())
                     instrument.Properties[int.Parse(property.Name)] = property.Value.GetString();

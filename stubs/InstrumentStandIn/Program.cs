@@ -2,7 +2,7 @@
 // 127.0.0.1 and answers the textual and IPP framings the SDK's channel speaks, from its own state (Instrument.cs).
 // Usage: InstrumentStandIn <port> <store-folder> [<property id>=<value> ...]
 // Port 0 picks a free port. The first line on stdout is the port it listens on. It runs until it is killed or its
-// standard input closes. Only the IPP mode is built ("mode": "ipp" in <store>/instrument.json).
+// standard input closes. Its mode ("mode" in <store>/instrument.json) is "ipp" or "text" (an older family).
 using System;
 using System.Linq;
 using System.Net;
@@ -23,7 +23,7 @@ internal static class Program
         }
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         var instrument = Instrument.Load(args[1], args.Skip(2));
-        if (instrument.Mode != "ipp")
+        if (instrument.Mode != "ipp" && instrument.Mode != "text")
         {
             Console.Error.WriteLine("mode not supported: " + instrument.Mode);
             return 2;

@@ -1,6 +1,6 @@
 // Instrument stand-in: the spellings of the reply tokens and terminators the host side reads (002: IIppToken,
-// IppConstants.Tags, IppUtility.Replies/Tags, ICS.STANDARD.COM.CTYPE3.RESULT). They are kept here in one place
-// so that they can be aligned with the host's constants.
+// IppConstants.Tags, IppUtility.Replies/Tags, ICS.STANDARD.COM.CTYPE3.RESULT, FilteredCommand.OkString). They are kept
+// here in one place so that they can be aligned with the host's constants.
 namespace InstrumentStandIn;
 
 internal static class Replies
@@ -29,6 +29,9 @@ internal static class Replies
     // Textual replies end with one of these lines.
     public const string TextEndOk = "END 0";
     public const string TextEndError = "END 1";
+
+    // The line that closes an older family's result record (FilteredCommand.OkString); the host reads up to it.
+    public const string RecordEnd = "OK";
 
     public static string Tag(string tag, object value) => tag + ":" + value;
 

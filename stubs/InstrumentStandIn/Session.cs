@@ -1,7 +1,7 @@
 // Instrument stand-in: one connection from a host. The device end runs 005's own IppConnection over the accepted
 // TCP connection: it answers the handshake (control packages 1 -> 2, 3), acknowledges every S package and splits
 // the byte stream into textual lines and IPP packages. Textual lines are answered by TextCommands, S packages by
-// IppCommands, with S packages from the device address to the host's address.
+// IppCommands (in the IPP mode only), with S packages from the device address to the host's address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,11 +39,11 @@ internal sealed class Session
                 if (package is TextualIppPackage)
                 {
                     lock (instrument)
-                        replies = text.Handle(TextCommands.Encoding.GetString(content).Trim());
+                        replies = text.Handle(text.Encoding.GetString(content).Trim());
                     foreach (var line in replies)
-                        connection.SendPackage(new TextualIppPackage(line, TextCommands.Encoding));
+                        connection.SendPackage(new TextualIppPackage(line, text.Encoding));
                 }
-                else if (package is StandardIppPackage request)
+                else if (package is StandardIppPackage request && instrument.Mode == "ipp")
                 {
                     lock (instrument)
                         replies = ipp.Handle(IppPackageHelper.ConvertByteListToText(content).Trim());
