@@ -29,10 +29,14 @@ internal sealed class Instrument
     public string CrcMarker { get; private set; } = string.Empty;
     public string SelectedAutotestGroup { get; set; }
 
+    // The measurements the BlackBox mode runs (BlackBoxMode.cs).
+    public Dictionary<string, List<string>> Measurements { get; } = new Dictionary<string, List<string>>();
+
     private string LicenceFile => Path.Combine(Store, "licences.txt");
 
     // instrument.json: { "mode": "ipp", "properties": { "20": "ID", ... }, "comBufSize": 4096, "maxPvModules": 20, "pvModuleRow": 0 }
     // or, for an older family, { "mode": "text", "properties": { "14": "<profile code>", "6": "<language>" }, "codePage": 1250, "crc": ";!" }.
+    // The IPP mode's BlackBox runs the measurements in "measurements": { "1": [1, 2] } (measurement id -> its result ids).
     // Each "<id>=<value>" argument sets a property after the file is read.
     public static Instrument Load(string store, IEnumerable<string> settings)
     {
@@ -49,6 +53,9 @@ internal sealed class Instrument
             if (root.TryGetProperty("pvModuleRow", out var row)) instrument.PvModuleRow = row.GetInt32();
             if (root.TryGetProperty("codePage", out var codePage)) instrument.CodePage = codePage.GetInt32();
             if (root.TryGetProperty("crc", out var crc)) instrument.CrcMarker = crc.GetString();
+            if (root.TryGetProperty("measurements", out var measurements))
+                foreach (var measurement in measurements.EnumerateObject())
+                    instrument.Measurements[measurement.Name] = measurement.Value.EnumerateArray().Select(result => result.ToString()).ToList();
             if (root.TryGetProperty("properties", out var properties))
                 foreach (var property in properties.EnumerateObject())
                     instrument.Properties[int.Parse(property.Name)] = property.Value.GetString();

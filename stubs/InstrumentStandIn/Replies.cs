@@ -22,6 +22,10 @@ internal static class Replies
     public const string MaxModules = "MAX_MODULES";
     public const string ModuleRow = "modulerow";
 
+    // BlackBox mode (BlackBoxMode.cs): the acknowledgement of BLACKBOX and RESET, and the name of an error line.
+    public const string BlackBoxAck = "ResultAcknowledgeNotification";
+    public const string BlackBoxError = "Error";
+
     // Error numbers: 9 is the one the host reads as "no such file".
     public const int ErrInvalid = 1;
     public const int ErrNotFound = 9;

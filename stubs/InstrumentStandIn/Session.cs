@@ -1,7 +1,8 @@
 // Instrument stand-in: one connection from a host. The device end runs 005's own IppConnection over the accepted
 // TCP connection: it answers the handshake (control packages 1 -> 2, 3), acknowledges every S package and splits
 // the byte stream into textual lines and IPP packages. Textual lines are answered by TextCommands, S packages by
-// IppCommands (in the IPP mode only), with S packages from the device address to the host's address.
+// IppCommands or, for the BlackBox commands, BlackBoxMode (in the IPP mode only), with S packages from the device
+// address to the host's address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,15 +28,22 @@ internal sealed class Session
         using var connection = new IppConnection(link, 2000, 500, 3);
         using var ipp = new IppCommands(instrument);
         var text = new TextCommands(instrument);
+        var blackBox = new BlackBoxMode(instrument);
+        StandardIppPackage last = null;
         try
         {
             connection.Open();
             while (!link.IsClosed)
             {
+                // Lines the BlackBox mode sends unasked (a timed pause that ends), to the host of the last S package.
+                List<string> replies;
+                lock (instrument)
+                    replies = blackBox.Tick();
+                foreach (var line in replies)
+                    connection.SendPackage(IppPackageHelper.CreateStandardPackage(line, DataIppPackage.Encoding.Utf8, last.ToDevice, last.FromDevice));
                 if (connection.ReceivePackage(out var package, 500) != IppConnection.ReceiveResult.Ok)
                     continue;
                 var content = (package.GetContent() ?? new List<byte>()).ToArray();
-                List<string> replies;
                 if (package is TextualIppPackage)
                 {
                     lock (instrument)
@@ -45,8 +53,10 @@ internal sealed class Session
                 }
                 else if (package is StandardIppPackage request && instrument.Mode == "ipp")
                 {
+                    last = request;
+                    var command = IppPackageHelper.ConvertByteListToText(content).Trim();
                     lock (instrument)
-                        replies = ipp.Handle(IppPackageHelper.ConvertByteListToText(content).Trim());
+                        replies = BlackBoxMode.Owns(command) ? blackBox.Handle(command) : ipp.Handle(command);
                     foreach (var line in replies)
                         if (connection.SendPackage(IppPackageHelper.CreateStandardPackage(line, DataIppPackage.Encoding.Utf8, request.ToDevice, request.FromDevice)) != IppConnection.SendResult.Ok)
                             break;
