@@ -40,7 +40,7 @@ internal class AutoSequenceGroupWorker2 : IppInstrumentChannelWorkerBase<IciAuto
   long m_currentFileSize;
   private void HaveProgressUploading(int progress)
   {
-    ReportProgress((50 + (Int32)((100 * (m_bytesSent + m_currentFileSize * progress / 100) / m_totalBytesToSend)) / 2));
+    ReportProgress((50 + (Int32)((100 * (m_bytesSent + m_currentFileSize * progress / 100) / Math.Max(m_totalBytesToSend, 1L))) / 2));
   }
 
   #endregion
@@ -83,7 +83,7 @@ internal class AutoSequenceGroupWorker2 : IppInstrumentChannelWorkerBase<IciAuto
 
     // Generate the autotest group XML files from the autotest group in the IPP device's memory.
 
-    exportedAutotestGroupPath = System.IO.Path.Combine(
+    exportedAutotestGroupPath = IppUtility.Paths.Combine(
       IppUtility.Paths.EXPORT_PROJECT_PATH,
       m_info.Name);
 

@@ -46,7 +46,7 @@ internal class AutoSequenceGroupsWorker : InstrumentChannelWorkerBase<IEnumerabl
         {
             foreach (var taggedValue in result.Value)
             {
-                if (taggedValue.Tag == IppHeaders.ProjectListTag)
+                if (taggedValue.Tag == IppUtility.Tags.AUTOTEST_TEXT)
                 {
                     autoSequenceGroupsInfo.Add(IciAutoSequenceGroupInfo.CreateFrom(taggedValue.Value));
                 }

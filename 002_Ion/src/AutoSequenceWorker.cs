@@ -9,6 +9,7 @@ using Ion.Sdk.Idi;
 using Ion.Sdk.Ici;
 using Ion.Sdk.Ici.Communication.Atmpx;
 using Ion.Sdk.Ipp;
+using InstrumentInfo = Ion.Sdk.Ici.InstrumentInfo;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Data.AutoSequences;
 
@@ -68,7 +69,7 @@ internal class AutoSequenceWorker : IppInstrumentChannelWorkerBase<string>
         long totalFileKBytes = this._progressUploadTotalKBytes;
         long completedKBytes = this._progressUploadCompletedKBytes;
         long fileKBytes = this._progressUploadKB;
-        long d1 = 100L * (value * fileKBytes / 100L + completedKBytes) / totalFileKBytes;
+        long d1 = totalFileKBytes == 0 ? 100L : 100L * (value * fileKBytes / 100L + completedKBytes) / totalFileKBytes;
         ReportProgress((int)d1 / 2);
     }
 
@@ -157,17 +158,17 @@ internal class AutoSequenceWorker : IppInstrumentChannelWorkerBase<string>
                     // remember the size of the current file
                     _progressUploadKB = projectFile.Length;
 
-                    string destinationFilename = Path.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH,
+                    string destinationFilename = IppUtility.Paths.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH,
                         group.Name,
                         projectFile.RelativePath,
                         projectFile.Name);
 
                     var uploadResult = IppTools.UploadFile(
-                            connection: connection,
+                            ippConnection: connection,
                             inputStream: memStream,
-                            destinationFilename: destinationFilename,
-                            shouldCancelCallback: ShouldCancel,
-                            progressCallback: HandleProgressUpload);
+                            destinationPath: destinationFilename,
+                            shouldCancelMethod: ShouldCancel,
+                            reportProgressMethod: HandleProgressUpload);
 
                     if (uploadResult.WasError)
                     {
@@ -183,15 +184,15 @@ internal class AutoSequenceWorker : IppInstrumentChannelWorkerBase<string>
                 }
             }
 
-            var projectWorkspaceDirectory = Path.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH, group.Name);
+            var projectWorkspaceDirectory = IppUtility.Paths.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH, group.Name);
 
             var convertResult = IppTools.ConvertXmlToAutotestGroup(
-                    connection: connection,
-                    groupDirectory: projectWorkspaceDirectory,
-                    autotestGroupName: group.Name,
-                    useAutotestGroupName: false,
-                    shouldCancelCallback: ShouldCancel,
-                    progressCallback: HandleProgressDecompile);
+                    ippConnection: connection,
+                    sourcePath: projectWorkspaceDirectory,
+                    autosequenceGroupName: group.Name,
+                    isProfileAutotest: false,
+                    shouldCancelMethod: ShouldCancel,
+                    reportProgressMethod: HandleProgressDecompile);
 
             if (convertResult.WasError)
             {

@@ -28,15 +28,15 @@ internal class BlackBoxAutoSequenceWorker : BlackBoxWorker<BlackBoxAutoSequenceR
         SequenceName = sequenceName;
     }
 
-    public event EventHandler<BlackBoxEventArgs<(int SequenceStepIndex, int SequenceStepCount, IciSingleTest SingleTest)>> Progressed;
+    public event EventHandler<BlackBoxEventArgs<(int, int, IciSingleTest)>> Progressed;
 
-    public event EventHandler<BlackBoxEventArgs<(int SequenceStepIndex, int SequenceStepCount, IciSingleTest SingleTest)>> Notified;
+    public event EventHandler<BlackBoxEventArgs<(int, int, IciSingleTest)>> Notified;
 
     public event EventHandler<BlackBoxStepEndDecisionEventArgs> StepEndDecided;
 
     public event EventHandler<BlackBoxPauseEventArgs> Paused;
 
-    public event EventHandler<BlackBoxResultEventArgs<(int SequenceStepIndex, int SequenceStepCount, IciSingleTest SingleTest)>> ResultReceived;
+    public event EventHandler<BlackBoxResultEventArgs<(int, int, IciSingleTest)>> ResultReceived;
 
     public event EventHandler<BlackBoxResultEventArgs<(int SequenceStepIndex, int SequenceStepCount, int? Index, int MeasurementId, IciMeasurementGraphStream IciMeasurementGraphStream)>> GraphStreamReceived;
 
@@ -405,17 +405,17 @@ internal class BlackBoxAutoSequenceWorker : BlackBoxWorker<BlackBoxAutoSequenceR
             // All nodes are created before any are linked, so a check box can name a parent that
             // arrives later in the list. A repeated guid keeps the last node created for it, and
             // both check boxes then resolve to that same node.
-            checkBoxes.ForEach(checkBox => inspectionsByGuid[checkBox.Payload.Item3] = new IciCustomInspection { Name = checkBox.Payload.Item1, Guid = checkBox.Payload.Item3 });
+            checkBoxes.ForEach(checkBox => inspectionsByGuid[checkBox.Payload.Id] = new IciCustomInspection { Name = checkBox.Payload.Name, Guid = checkBox.Payload.Id });
 
             foreach (BlackBoxResponse.Inspection.CheckBox checkBox in checkBoxes)
             {
-                IciCustomInspection inspection = inspectionsByGuid[checkBox.Payload.Item3];
+                IciCustomInspection inspection = inspectionsByGuid[checkBox.Payload.Id];
                 // A parent guid that matches no check box, including any root marker the
                 // instrument sends, attaches the node directly under the root inspection.
-                IciCustomInspection parent = inspectionsByGuid.TryGetValue(checkBox.Payload.Item4, out IciCustomInspection found) ? found : rootInspection;
+                IciCustomInspection parent = inspectionsByGuid.TryGetValue(checkBox.Payload.ParentId, out IciCustomInspection found) ? found : rootInspection;
                 inspection.Parent = parent;
                 parent.Children.Add(inspection);
-                inspection.DataType = await GetDataTypeIdAsync(checkBox.Payload.Item2);
+                inspection.DataType = await GetDataTypeIdAsync(checkBox.Payload.StatusValues);
             }
         }
     }

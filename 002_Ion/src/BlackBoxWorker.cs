@@ -8,7 +8,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Ion.Sdk.Ici;
-using Ion.Sdk.Ici.Channel.BlackBox.Message;
+using static Ion.Sdk.Ici.Channel.BlackBox.Message;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ipp;
 
@@ -842,7 +842,7 @@ internal abstract partial class BlackBoxWorker<T> : IBlackBoxResultWorker<T>, IB
     while (m_instrumentConnection.ArePackagesAvailable)
     {
       IIppPackage package;
-      if (m_instrumentConnection.ReceivePackage(out package) != IppConnection.ReceiveResult.Success)
+      if (m_instrumentConnection.ReceivePackage(out package) != IppConnection.ReceiveResult.Ok)
       {
         continue;
       }

@@ -137,7 +137,7 @@ internal class ConfigDownloadChannel : IppInstrumentChannelWorkerBase<string>
             this.HandlePossibleCancelRequest();
         }
 
-        return Task.FromResult(CompressToFile(this.destinationDirectory, $"config_{DateTime.Now}.zip"));
+        return Task.FromResult(CompressToFile(this.destinationDirectory, $"config_{DateTime.Now:yyyyMMdd_HHmmss}.zip"));
     }
 
     #endregion

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Threading.Tasks;
 using Ion.Sdk.Ici;
+using Ion.Sdk.Ici.Properties;
 using Ion.Sdk.Ipp;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Data.CustomList;

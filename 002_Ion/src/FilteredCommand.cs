@@ -5,6 +5,11 @@ using Ion.Sdk.Ici.Communication;
 
 internal class FilteredCommand : Command
 {
+    /// <summary>
+    /// The text a reply holds when the instrument accepted the command.
+    /// </summary>
+    public const string OkString = "OK";
+
     private Encoding encoding = Encoding.UTF8;
 
     public Func<IEnumerable<string>, bool> Filter

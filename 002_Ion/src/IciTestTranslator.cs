@@ -1,6 +1,7 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Data.Measurements;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
 internal partial class MeasurementTranslator2

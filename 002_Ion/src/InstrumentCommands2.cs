@@ -282,6 +282,7 @@ internal static class InstrumentCommands2
     /// <returns>the corresponding encoding</returns>
     internal static Encoding GetEncoding(string encodingName)
     {
+        StandardUtility.RegisterEncodingProvider();
         if (!EncodingMapper.Value.ContainsKey(encodingName))
         {
             System.Diagnostics.Debug.WriteLine("Encoding table not supported for name: " + encodingName + ". UTF8 used by default.");

@@ -12,6 +12,7 @@ using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ipp;
+using InstrumentInfo = Ion.Sdk.Ici.InstrumentInfo;
 
 internal abstract class InstrumentImportWorker : IppInstrumentChannelWorkerBase<bool>
 {
@@ -56,7 +57,7 @@ internal abstract class InstrumentImportWorker : IppInstrumentChannelWorkerBase<
 
     private void ReportProgressTargetInstrument(int progressPercentage)
     {
-        ReportProgress((int)(100 * (progressPercentage * this.bytesTransferredCurrent / 100 + this.bytesTransferred) / this.bytesTotal) / 2);
+        ReportProgress((int)(100 * (progressPercentage * this.bytesTransferredCurrent / 100 + this.bytesTransferred) / Math.Max(this.bytesTotal, 1L)) / 2);
     }
 
     private void ReportProgressSourceInstrument(int progressPercentage)
@@ -243,7 +244,7 @@ internal abstract class InstrumentImportWorker : IppInstrumentChannelWorkerBase<
                     this.bytesTransferredCurrent = resource.Length;
                     var upLoadResult = IppTools.UploadFile(this.connection,
                                         reader,
-                                        Path.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH, project.Name,
+                                        IppUtility.Paths.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH, project.Name,
                                                         resource.RelativePath, resource.Name),
                                         this.ShouldCancel, this.ReportProgressTargetInstrument);
 
@@ -262,7 +263,7 @@ internal abstract class InstrumentImportWorker : IppInstrumentChannelWorkerBase<
             }
 
             // Target instrument converts project
-            var projectPath = Path.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH, project.Name);
+            var projectPath = IppUtility.Paths.Combine(IppUtility.Paths.IMPORT_PROJECT_PATH, project.Name);
             var convertResult = IppTools.ConvertXmlToProject(this.connection, projectPath,
                                                                 project.Name, ShouldCancel, ReportProgressSourceInstrument);
 
@@ -351,7 +352,7 @@ internal abstract class InstrumentImportWorker : IppInstrumentChannelWorkerBase<
 
                 // Upload the converted project to the instrument
                 var uploadResult = IppTools.UploadDirectory(this.connection,
-                                            Path.Combine(IppUtility.Paths.PROJECTS_PATH, projectName),
+                                            IppUtility.Paths.Combine(IppUtility.Paths.PROJECTS_PATH, projectName),
                                             tempLocalDirectory,
                                             ShouldCancel,
                                             ReportProgress);

@@ -9,6 +9,7 @@ using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Communication.Standard.MI3309.Translator;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Measurements;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
 #endregion

@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
 using System.Text;
-using Ion.Sdk.Ici.Communication.Standard.MI3003.Translator;
 using Ion.Sdk.Ici.Communication.Standard.MI3102.Translator;
 using Ion.Sdk.Ici.Data.Common;
-using Ion.Sdk.Ici.Data.Management;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Shared;
-using Ion.Sdk.Shared.Extensions;
 
 internal partial class MeasurementTranslator2
 {
@@ -40,7 +37,7 @@ internal partial class MeasurementTranslator2
     /// <param name="iciParameterToAdd">The parameter to be added to the measurement instance.</param>
     private static void AddParameterToMeasurement(IciMeasurement iciMeasurement, IciBaseParameter iciParameterToAdd)
     {
-        if (iciParameterToAdd != null && iciMeasurement.Parameters.Any(p => string.CompareOrdinal(p.ParameterId, iciParameterToAdd.ParameterId) == 0))
+        if (iciParameterToAdd != null && iciMeasurement.Parameters.Any(p => p.ParameterId == iciParameterToAdd.ParameterId))
         {
             throw new ArgumentException("The parameter is already added to the measurement instance.");
         }
@@ -55,7 +52,7 @@ internal partial class MeasurementTranslator2
     /// <param name="iciMeasurementResultToAdd">The result to be added to the measurement instance.</param>
     private static void AddResultToMeasurement(IciMeasurement iciMeasurement, IciMeasurementResult iciMeasurementResultToAdd)
     {
-        if (iciMeasurementResultToAdd != null && iciMeasurement.Results.Any(r => string.CompareOrdinal(r.ResultId, iciMeasurementResultToAdd.ResultId) == 0))
+        if (iciMeasurementResultToAdd != null && iciMeasurement.Results.Any(r => r.ResultId == iciMeasurementResultToAdd.ResultId))
         {
             throw new ArgumentException("The result is already added to the measurement instance.");
         }
@@ -70,7 +67,7 @@ internal partial class MeasurementTranslator2
     /// <param name="iciMeasurementLimitToAdd">The limit to be added to the measurement instance.</param>
     private static void AddLimitToMeasurement(IciMeasurement iciMeasurement, IciMeasurementLimit iciMeasurementLimitToAdd)
     {
-        if (iciMeasurementLimitToAdd != null && iciMeasurement.Limits.Any(l => string.CompareOrdinal(l.LimitId, iciMeasurementLimitToAdd.LimitId) == 0))
+        if (iciMeasurementLimitToAdd != null && iciMeasurement.Limits.Any(l => l.LimitId == iciMeasurementLimitToAdd.LimitId))
         {
             throw new ArgumentException("The limit is already added to the measurement instance.");
         }

@@ -1,6 +1,7 @@
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Communication.Standard.MI3102.Translator;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 using System;
 using System.Collections.Generic;
@@ -209,7 +210,7 @@ internal partial class MeasurementTranslator2
         });
     }
 
-    public static Ion.Sdk.Ici.Data.Tests.IciTest TranslateTest(System.String[] parameters, System.Nullable<System.Int32> testId, System.Int32 measurementId, System.Int64 timeStamp, List<MeasurementTranslateError> errors)
+    public static Ion.Sdk.Ici.Data.IciTest TranslateTest(System.String[] parameters, System.Nullable<System.Int32> testId, System.Int32 measurementId, System.Int64 timeStamp, List<MeasurementTranslateError> errors)
     {
         var filter = new FunctionFilter();
 

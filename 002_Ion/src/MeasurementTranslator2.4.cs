@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Communication.Standard.MI3102.Translator;
 using Ion.Sdk.Ici.Data.Common;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
 internal partial class MeasurementTranslator2
@@ -142,7 +143,7 @@ internal partial class MeasurementTranslator2
             var resultCount = ParseResultRecord(measurement, columns, start + 28, formatVersion.GetValueOrDefault());
 
             var graphCount = int.Parse(columns[start + 28 + resultCount]);
-            BuildGraphs(measurement, columns, start + 28 + resultCount + 1, graphCount);
+            MeasurementTranslator2.BuildGraphs(measurement, columns, start + 28 + resultCount + 1, graphCount);
 
             if (formatVersion >= 3)
             {

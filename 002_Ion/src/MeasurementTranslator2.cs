@@ -10,6 +10,21 @@ using Ion.Sdk.Shared;
 internal partial class MeasurementTranslator2
 {
     /// <summary>
+    /// The registered translator definitions (registered on first use); the MI3102 translator shares them.
+    /// </summary>
+    internal static IReadOnlyList<TranslatorDefinedObject> DefinedObjects
+    {
+        get
+        {
+            if (translatorDefinedObjects.Count == 0)
+            {
+                RegisterDefinedObjects();
+            }
+            return translatorDefinedObjects;
+        }
+    }
+
+    /// <summary>
     /// Registers every translator definition, each with its translate function,
     /// in the translator's list of defined objects.
     /// </summary>

@@ -49,7 +49,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
     public static ProjectExportWorker Create(IppConnection ippConnection, IciProjectInfo projectInfo, InstrumentChannel instrumentChannel)
     {
         VersionInfo protocolVersion = null;
-        TransferMode dataTransferMode = TransferMode.File;
+        TransferMode dataTransferMode = TransferMode.Xml;
         InstrumentInfo instrumentInfo;
         {
             IppCommandResult<InstrumentInfo> instrumentInfo_result = IppTools.GetInstrumentInfo(ippConnection, () => false, progress => { });
@@ -67,7 +67,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
                 return new LegacyProjectWorker(ippConnection, projectInfo, instrumentChannel);
 
             byte productFamily;
-            if (byte.TryParse(instrumentInfo.GetProperty(InstrumentProperty.ProductFamily).Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
+            if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT).Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
                 return new ModernProjectWorker(ippConnection, projectInfo, instrumentChannel, productFamily);
 
             return new LegacyProjectWorker(ippConnection, projectInfo, instrumentChannel);
@@ -77,7 +77,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
             if (protocolVersion != null && protocolVersion.CompareTo(VersionInfo.Parse("1.5.485")) >= 0)
             {
                 byte productFamily;
-                if (byte.TryParse(instrumentInfo.GetProperty(InstrumentProperty.ProductFamily).Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
+                if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT).Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
                     return new ModernProjectWorker(ippConnection, projectInfo, instrumentChannel, productFamily);
             }
 
@@ -98,7 +98,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
 
         protected override async Task<IciProject> CreateProjectAsync(IppConnection ippConnection)
         {
-            var projectPath = Path.Combine(IppUtility.Paths.EXPORT_PROJECT_PATH, projectInfo.Name);
+            var projectPath = IppUtility.Paths.Combine(IppUtility.Paths.EXPORT_PROJECT_PATH, projectInfo.Name);
 
             {
                 var result = IppTools.DeleteDirectoryAll(ippConnection, IppUtility.Paths.EXPORT_PROJECT_PATH, () => ShouldCancel(), null);
@@ -145,7 +145,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
 
                         using (var stream = new MemoryStream((int)currentFileSize))
                         {
-                            var downloadResult = IppTools.DownloadFile(ippConnection, fileInfo, stream, () => ShouldCancel(), progressValue => ReportProgress(50 + (int)(((100L * (progressValue * currentFileSize / 100L + currentSize)) / totalSize)) / 2));
+                            var downloadResult = IppTools.DownloadFile(ippConnection, fileInfo, stream, () => ShouldCancel(), progressValue => ReportProgress(50 + (int)(((100L * (progressValue * currentFileSize / 100L + currentSize)) / Math.Max(totalSize, 1L))) / 2));
 
                             if (downloadResult.WasError)
                                 throw new InstrumentChannelCommunicationException();

@@ -39,7 +39,7 @@ internal class ProjectListWorker2 : InstrumentChannelWorkerBase<IEnumerable<IciP
         {
             foreach (var item in res.Value)
             {
-                if (item.Tag == "Project")
+                if (item.Tag == IppUtility.Tags.PROJECT_TEXT)
                     projInfos.Add(IciProjectInfo.CreateFrom(item.Value));
             }
 

@@ -1,3 +1,4 @@
+using Ion.Sdk.Ici.Communication.Standard.MI3295.Translator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,7 +58,7 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
         return await this.ippConnection.UseIppCommunication(
             (ippConnection2) =>
             {
-                var translator = new LegacyMainProjectTranslator();
+                var translator = new Mi3295MainProjectTranslator();
 
                 iciProject.Instruments.Clear();
 
@@ -66,7 +67,7 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
 
                 iciProject.Instruments.Add(instrument);
 
-                var resources = translator.Translate(iciProject);
+                var resources = translator.Decompile(iciProject);
 
                 Encoding encoding = InstrumentCommands2.GetEncoding(instrument.Language);
 
@@ -90,7 +91,7 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
                         var resourceName = fileNames[fileIndex];
                         if (!string.IsNullOrEmpty(resourceName))
                         {
-                            var uploadResponse = InstrumentCommands2.UploadStructure(ippConnection2, resourceName + ".zip", encoding, this.ShouldCancel);
+                            var uploadResponse = InstrumentCommands2.UploadStructure(ippConnection2, resourceName, encoding, this.ShouldCancel);
                             if (uploadResponse.WasCanceled)
                             {
                                 this.HandlePossibleCancelRequest();

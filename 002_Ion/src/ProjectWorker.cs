@@ -3,13 +3,14 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-using Ion.Sdk.ICI.Facade.Communications;
 using Ion.Sdk.Ici;
 using Ion.Sdk.Ici.Communication;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Communication.Standard.Factories;
 using Ion.Sdk.Ici.Data.Projects;
-using Ion.Sdk.Ici.Data.Resources;
+using Ion.Sdk.Ici.Communication.Standard;
+using Ion.Sdk.Ici.Communication.Standard.MI3295;
+using Ion.Sdk.Ici.Communication.Standard.MI3295.Translator;
 using Ion.Sdk.Ipp;
 
 internal class ProjectWorker :
@@ -95,7 +96,7 @@ internal class ProjectWorker :
         {
             if (line.StartsWith(ResourceTextDecoder.DecodeText("", 58952)) && !string.IsNullOrEmpty(eventBuffer))
                 eventBuffer += ResourceTextDecoder.DecodeText("", 62625);
-            eventBuffer = eventBuffer + line + Symbols.Separator;
+            eventBuffer = eventBuffer + line + CommonControlCharacters.CarriageReturn;
         }
 
         var subroutineBuffer = "";
@@ -103,18 +104,18 @@ internal class ProjectWorker :
         {
             if (line.StartsWith(ResourceTextDecoder.DecodeText("", 59727)) && !string.IsNullOrEmpty(subroutineBuffer))
                 subroutineBuffer += ResourceTextDecoder.DecodeText("", 62625);
-            subroutineBuffer = subroutineBuffer + line + Symbols.Separator;
+            subroutineBuffer = subroutineBuffer + line + CommonControlCharacters.CarriageReturn;
         }
 
         // project
         var resources = new List<IciProjectResource>(2)
         {
-            new IciProjectResource.Buffer(EventResource.Name, string.Empty, Encoding.UTF8.GetBytes(eventBuffer)),
-            new IciProjectResource.Buffer(SubroutineResource.Name, string.Empty, Encoding.UTF8.GetBytes(subroutineBuffer)),
-            new IciProjectResource.Buffer(InstrumentResource.Name, string.Empty, Encoding.UTF8.GetBytes(string.Join(Symbols.Separator.ToString(), instrumentResult.Value)))
+            new IciProjectResource.Buffer(Mi3295Utility.Defaults.StoredMeasurementResultsNameText, string.Empty, Encoding.UTF8.GetBytes(eventBuffer)),
+            new IciProjectResource.Buffer(Mi3295Utility.Defaults.StoredMeasurementNamesNameText, string.Empty, Encoding.UTF8.GetBytes(subroutineBuffer)),
+            new IciProjectResource.Buffer(Mi3295Utility.Defaults.StoredInstrumentData, string.Empty, Encoding.UTF8.GetBytes(string.Join(CommonControlCharacters.CarriageReturn, instrumentResult.Value)))
         };
 
-        var project = new LegacyMainProjectTranslator().Build(resources);
+        var project = new Mi3295MainProjectTranslator().Compile(resources);
 
         ReportProgress(100);
 

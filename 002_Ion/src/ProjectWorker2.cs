@@ -123,7 +123,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
         }
         var linesDownloaded = 0;
 
-        ChannelCommands.SetEchoStates(connection, true, encoding, ShouldCancel);
+        ChannelCommands.ConfigureDebugging(connection, true, encoding, ShouldCancel);
 
         //Now send each file down to the instrument
         foreach (var existingFileData in project.Resources)
@@ -135,16 +135,16 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
                 var lineString = line;
                 if (string.IsNullOrEmpty(lineString)) continue;
                 var downloadString = String.Concat(lineString.Remove(lineString.LastIndexOf(';')), ";PC");
-                var requestTask = ChannelCommands.SendDownloadSingleResource(connection, downloadString, encoding, ShouldCancel);
+                var requestTask = ChannelCommands.ConfigureExperimentFiles(connection, downloadString, encoding, ShouldCancel);
                 ReportProgress(100 * linesDownloaded / totalLines);
                 if (requestTask.WasCanceled)
                 {
-                    ChannelCommands.SetEchoStates(connection, false, encoding, ShouldCancel);
+                    ChannelCommands.ConfigureDebugging(connection, false, encoding, ShouldCancel);
                     HandlePossibleCancelRequest();
                 }
             }
         }
-        ChannelCommands.SetEchoStates(connection, false, encoding, ShouldCancel);
+        ChannelCommands.ConfigureDebugging(connection, false, encoding, ShouldCancel);
         ReportProgress(100);
         return Task.FromResult(true);
     }

@@ -42,7 +42,7 @@ internal class PvModuleLoader : InstrumentChannelWorkerBase<IEnumerable<IciPvMod
 		}
 		IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(mwhValues.Value.ToList());
 		Encoding encoding = InstrumentCommands2.GetEncoding(instrument.Language);
-		CommandResult<int> commandResult = ChannelCommands.GetModuleCount(connection, encoding, ShouldCancel);
+		CommandResult<int> commandResult = ChannelCommands.EstablishCommunication(connection, encoding, ShouldCancel);
 		if (commandResult.WasCanceled)
 		{
 			HandlePossibleCancelRequest();
@@ -51,7 +51,7 @@ internal class PvModuleLoader : InstrumentChannelWorkerBase<IEnumerable<IciPvMod
 		StringBuilder stringBuilder = new StringBuilder();
 		for (int i = 1; i <= count; i++)
 		{
-			CommandResult<string> commandResult2 = ChannelCommands.ReadModule(connection, i, encoding, ShouldCancel);
+			CommandResult<string> commandResult2 = ChannelCommands.GetInstrumentStatus(connection, i, encoding, ShouldCancel);
 			if (commandResult2.WasCanceled)
 			{
 				HandlePossibleCancelRequest();

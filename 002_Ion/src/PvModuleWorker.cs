@@ -64,7 +64,7 @@ internal class PvModuleWorker : InstrumentChannelWorkerBase<bool>
         var translator = new Mi3108MainProjectTranslator();
 
         var pvModulesImages = translator.DecompilePvModules(_pvModules);
-        var pvModuleBin = pvModulesImages.FirstOrDefault(a => a.Name == "PV_FRAMES.BIN");
+        var pvModuleBin = pvModulesImages.FirstOrDefault(a => a.Name == Settings2.ModuleConstants.PvModulesKey);
         var lines = Encoding.UTF8.GetString(pvModuleBin.Read()).Split(new[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 
         var infoResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
@@ -76,7 +76,7 @@ internal class PvModuleWorker : InstrumentChannelWorkerBase<bool>
         var instrument = InstrumentFactory.ParseFromMwhValues(infoResult.Value.ToList());
         var currentLanguage = InstrumentCommands2.GetEncoding(instrument.Language);
 
-        var startResult = ChannelCommands.StartPvModuleUpload(connection, currentLanguage, ShouldCancel);
+        var startResult = ChannelCommands.ResetInstrument(connection, currentLanguage, ShouldCancel);
         if (startResult.WasCanceled)
         {
             HandlePossibleCancelRequest();
@@ -90,7 +90,7 @@ internal class PvModuleWorker : InstrumentChannelWorkerBase<bool>
         foreach (var line in lines)
         {
             indexValue++;
-            var responseSet = ChannelCommands.UploadPvModuleLine(connection, indexValue, line, currentLanguage, ShouldCancel);
+            var responseSet = ChannelCommands.InitializeProtocol(connection, indexValue, line, currentLanguage, ShouldCancel);
             if (responseSet.WasCanceled)
             {
                 HandlePossibleCancelRequest();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Ion.Sdk.Ici;
 using Ion.Sdk.Ici.Communication.Ipp;
@@ -27,12 +28,13 @@ internal class PvModulesWorker2 : IppInstrumentChannelWorkerBase<int>
 
         OpenDownloadUploadMenu(client);
 
-        var file = IppTools.GetPvModulesFile(client, ShouldCancel);
+        var file = IppTools.SendCommand(client, IppUtility.Commands.CreatePvModulesFilePathCommand(), ShouldCancel);
         if (file.WasError)
             throw new InstrumentChannelCommunicationException($"Failed to get the pv_modules file. {file.ErrorNumber}", null);
         if (file.WasCanceled)
             HandlePossibleCancelRequest();
 
-        return Task.FromResult(file.Value.Item2);
+        int.TryParse(file.Value.FirstOrDefault(v => v.Tag == IppUtility.Tags.MAX_MODULES)?.Value, out var maxModules);
+        return Task.FromResult(maxModules);
     }
 }

@@ -9,7 +9,7 @@ internal class SettingLine
 {
   #region Private Fields
 
-  private static readonly Regex regex = new Regex( "(.+) \\((.+)\\)(.+)", RegexOptions.Compiled );
+  private static readonly Regex regex = new Regex( "(.+) \\((.+)\\)(.*)", RegexOptions.Compiled );
 
   [System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
   private readonly string mPrimary;

@@ -66,7 +66,7 @@ internal class SingleTestChannel : BlackBoxWorker<IciSingleTest>
     {
         // The options come from the configuration; the high-voltage password goes along with the
         // start command.
-        BlackBoxService.SendCommand(Connection, new StartSingleTest(StartTest)
+        BlackBoxService.SendCommand(ResultReceived, new StartSingleTest(StartTest)
         {
             HvPassword = _cfg.HighVoltagePassword,
             SendIntermediateResults = _cfg.SendIntermediateResults,

@@ -109,11 +109,29 @@ internal static class XmlHelpers
             return;
         }
 
-        List<XElement> children = container.Elements(childName).ToList();
+        List<XElement> children = (childName == null ? container.Elements() : container.Elements(childName)).ToList();
         if (children.Any())
         {
             callback(children);
         }
+    }
+
+    public static Task TryGetAttributeStringAsync(Action<string> callback, XAttribute source)
+    {
+        ReadTextValue(callback, source);
+        return Task.CompletedTask;
+    }
+
+    public static Task TryGetValueStringAsync(Action<string> callback, XElement source)
+    {
+        ReadTextValue(callback, source);
+        return Task.CompletedTask;
+    }
+
+    public static Task TryGetElementsAsync(XElement root, string elementName, string childName, Action<IEnumerable<XElement>> callback)
+    {
+        GetChildElements(root, elementName, childName, callback);
+        return Task.CompletedTask;
     }
 
     public static async Task GetChildElementsAsync(XElement root, string elementName, string childName, Func<IEnumerable<XElement>, Task> callback)
@@ -353,5 +371,236 @@ internal static class XmlHelpers
         public const string ChildNodesTag = "CNs";
         public const string BlockFieldTag = "BF";
         public const string BlockFieldsTag = "BFs";
+
+        // The tag names the padfx and atmpx translators write and read. Their callers name this class
+        // Keyword, PadfxConstants, PadfxSchema, PadfxContainer, Xml, Grammar, Configuration and Constants.
+        public const string RootElement = "padfx";
+        public const string Guid = "Guid";
+        public const string Id = "Id";
+        public const string Name = "Name";
+        public const string Type = "Type";
+        public const string Value = "Value";
+        public const string Header = HeaderTag;
+        public const string Region = RegionIdTag;
+        public const string Language = ChildRegionIdTag;
+        public const string Creator = "Creator";
+        public const string IonSmartQcVersion = AssemblyVersionTag;
+        public const string Owner = "Owner";
+        public const string DatabaseVersion = DatabaseVersionTag;
+        public const string LastUsedDataDisplayVersion = "LastUsedDataDisplayVersion";
+        public const string SavedDate = LastSavedDateTag;
+        public const string Metadata = "Metadata";
+        public const string Property = "Property";
+        public const string Log = LogTag;
+        public const string Message = MessageTag;
+        public const string Data = DataTag;
+        public const string ObjectTable = Data;
+        public const string StructureObject = "StructureObject";
+        public const string ObjectItem = StructureObject;
+        public const string StructureObjectId = "StructureObjectID";
+        public const string StructureObjectName = Name;
+        public const string StructureObjectParent = "ParentStructureObjectGuid";
+        public const string RootParentData = "";
+        public const string StructureObjectParameters = "Parameters";
+        public const string StructureObjectTests = "Tests";
+        public const string StructureObjectAttachments = "Resources";
+        public const string StructureObjectComment = "Comment";
+        public const string InstrumentTable = "Instruments";
+        public const string InstrumentItem = "Instrument";
+        public const string HardwareVersion = "HardwareVersion";
+        public const string MIName = "MiName";
+        public const string SoftwareVersion = "SoftwareVersion";
+        public const string UserData = "UserData";
+        public const string SerialNumber = "SerialNumber";
+        public const string CalibrationDate = "CalibrationDate";
+        public const string ProfileCode = "ProfileCode";
+        public const string UserTable = "UserTable";
+        public const string UserItem = "UserItem";
+        public const string SingleTest = "SingleTest";
+        public const string PredefinedInspection = "PredefinedInspection";
+        public const string CustomInspection = "CustomInspection";
+        public const string AutoSequence = "AutoSequence";
+        public const string AbstractInspection = "AbstractInspection";
+        public const string InspectionId = "InspectionId";
+        public const string Measurement = SingleTest;
+        public const string MeasurementGuid = Guid;
+        public const string MeasurementPlanningId = Id;
+        public const string MeasurementBaseGuid = Guid;
+        public const string MeasurementInstrumentGuids = "InstrumentGuids";
+        public const string MeasurementInstrumentGuid = "InstrID";
+        public const string MeasurementUserGuid = Creator;
+        public const string MeasurementParameters = "Params";
+        public const string MeasurementParameter = "Param";
+        public const string MeasurementParameterId = Id;
+        public const string MeasurementParameterValue = Value;
+        public const string MeasurementParameterWithGenericValue = MeasurementParameter;
+        public const string MeasurementParameterWithGenericValueId = "ID";
+        public const string MeasurementParameterWithGenericValueValues = "GenericValue";
+        public const string MeasurementParameterWithGenericValueType = Type;
+        public const string MeasurementParameterGenericValue = Value;
+        public const string MeasurementParameterGenericValueId = Id;
+        public const string MeasurementLimits = "Limits";
+        public const string MeasurementResults = "Results";
+        public const string MeasurementGraphs = "Graphs";
+        public const string MeasurementStatus = "Status";
+        public const string MeasurementComment = StructureObjectComment;
+        public const string MeasurementGraph = "Graph";
+        public const string MeasurementGraphElementGraphId = "GraphId";
+        public const string MeasurementGraphElementStreamElements = "Stream";
+        public const string StreamElement = "Stream";
+        public const string StreamElementStreamId = Id;
+        public const string StreamElementAxisElements = "Axis";
+        public const string StreamElementPointElements = "Point";
+        public const string AxisElement = "Axis";
+        public const string AxisElementAxisId = Id;
+        public const string AxisElementMin = MinTag;
+        public const string AxisElementMax = MaxTag;
+        public const string PointElementComponents = "Point";
+        public const string ResultItem = "Result";
+        public const string ResultItemResultId = Id;
+        public const string ResultItemValue = Value;
+        public const string ResultItemStatus = MeasurementStatus;
+        public const string MeasurementLimitItem = "Limit";
+        public const string MeasurementLimitItemLimitId = Id;
+        public const string MeasurementLimitItemValue = Value;
+        public const string PredefinedInspectionGuid = Guid;
+        public const string PredefinedInspectionPlanningId = InspectionId;
+        public const string PredefinedInspectionBaseGuid = "BaseGuid";
+        public const string PredefinedInspectionInstrumentGuid = "InstrumentGuid";
+        public const string PredefinedInspectionUserGuid = "UserGuid";
+        public const string PredefinedInspectionTestDateTime = "TestDateTime";
+        public const string PredefinedInspectionResult = MeasurementStatus;
+        public const string PredefinedInspectionComment = StructureObjectComment;
+        public const string PredefinedInspectionChildren = "Children";
+        public const string PredefinedInspectionChild = AbstractInspection;
+        public const string PredefinedInspectionChildId = Id;
+        public const string PredefinedInspectionChildValue = Value;
+
+        public static class TestInspection
+        {
+            public const string Self = AbstractInspection;
+            public const string ParentGuid = "ParentGuid";
+            public const string Guid = FormatTags.Guid;
+            public const string Name = FormatTags.Name;
+            public const string Scope = ScopeTag;
+            public const string BaseGuid = PredefinedInspectionBaseGuid;
+            public const string TestDateTime = PredefinedInspectionTestDateTime;
+            public const string Status = MeasurementStatus;
+            public const string Comment = StructureObjectComment;
+            public const string Tests = PredefinedInspectionChildren;
+        }
+
+        public static class TestCustomInspection
+        {
+            public const string Self = CustomInspection;
+            public const string Guid = FormatTags.Guid;
+            public const string ParentGuid = TestInspection.ParentGuid;
+            public const string GuidDefaultValue = "";
+            public const string Name = FormatTags.Name;
+            public const string Scope = ScopeTag;
+            public const string BaseGuid = PredefinedInspectionBaseGuid;
+            public const string InstrumentGuid = PredefinedInspectionInstrumentGuid;
+            public const string UserGuid = PredefinedInspectionUserGuid;
+            public const string TestDateTime = PredefinedInspectionTestDateTime;
+            public const string Status = MeasurementStatus;
+            public const string Comment = StructureObjectComment;
+            public const string Tests = PredefinedInspectionChildren;
+            public const string DataType = "DataType";
+            public const string ValueList = FormatTags.Value;
+            public const int PredefinedValueInfoDefaultIndex = 0;
+        }
+
+        public static class AutoTest
+        {
+            public static class Command
+            {
+                public const string Self = CommandTag;
+                public const string Type = FormatTags.Type;
+                public const string TestType = "measurement";
+                public const string DefaultType = "command";
+                public const string Index = IndexTag;
+                public const string Id = FormatTags.Id;
+                public const string Parameters = "Parameters";
+                public const string Tests = StructureObjectTests;
+            }
+
+            public static class CommandParameter
+            {
+                public const string Self = MeasurementParameter;
+                public const string Id = "ID";
+                public const string Value = FormatTags.Value;
+                public const string OnTheFly = "OnTheFly";
+            }
+        }
+
+        public static class Tag
+        {
+            public const string AutoSequence = FormatTags.AutoSequence;
+            public const string Version = "Version";
+            public const string BaseGuid = PredefinedInspectionBaseGuid;
+            public const string InstrumentGuid = PredefinedInspectionInstrumentGuid;
+            public const string Properties = "Properties";
+            public const string Steps = StepsTag;
+            public const string Step = StepTag;
+            public const string Index = IndexTag;
+            public const string StepCount = CountTag;
+            public const string Commands = CommandsTag;
+            public const string Result = MeasurementStatus;
+            public const string AutoTestComment = StructureObjectComment;
+            public const string Attachment = "Resource";
+            public const string Value = FormatTags.Value;
+            public const string Value1 = "Parameter";
+            public const string Value2 = "Values";
+            public const string Value3 = Value1;
+        }
+
+        public static class Attribute
+        {
+            public const string Guid = FormatTags.Guid;
+            public const string Id = "ParameterId";
+            public const string Type = FormatTags.Type;
+            public const string ValueId = FormatTags.Id;
+        }
+
+        public static class Filenames
+        {
+            public const string ExtensionMain = ".padfx";
+            public const string MainResource = "main" + ExtensionMain;
+        }
+
+        public const string PART_PROJECT_MAIN_FILENAME = "main" + EXTENSION;
+        public const string EXTENSION = ".xml";
+        public const string AUTOSEQUENCEGROUP_ELEMENT = AtTemplatesTag;
+        public const string CONTENT = "id";
+        public const string HEADER_ELEMENT = HeaderTag;
+        public const string DATABASE_VERSION_ELEMENT = DatabaseVersionTag;
+        public const string MASTER_REGION_ID_ELEMENT = RegionIdTag;
+        public const string CHILD_REGION_ID_ELEMENT = ChildRegionIdTag;
+        public const string GUID_ELEMENT = GuidTag;
+        public const string CREATOR_ELEMENT = FileCreatorTag;
+        public const string OWNER_ELEMENT = FileOwnerTag;
+        public const string ASSEMBLY_VERSION_ELEMENT = AssemblyVersionTag;
+        public const string VERSION_ELEMENT = FormatVersionTag;
+        public const string CREATIONDATE_ELEMENT = LastSavedDateTag;
+        public const string TREEVIEW_ELEMENT = TreeViewTag;
+        public const string TREEVIEW_NODE_ELEMENT = NodeTag;
+        public const string NODE_ID_ATTRIBUTE = IdTag;
+        public const string NODE_TYPE_ELEMENT = TypeTag;
+        public const string NODE_PARENTID_ELEMENT = ParentIdTag;
+        public const string NODE_NAME_ELEMENT = NameTag;
+        public const string NODE_LINK_ELEMENT = LinkTag;
+        public const string NODE_ISSHORTCUT_ELEMENT = IsShortcutTag;
+        public const string DATA_ELEMENT = DataTag;
+        public const string DATA_AUTOSEQUENCES_ELEMENT = AtsTag;
+        public const string DATA_AUTOSEQUENCE_ELEMENT = AutoSequence;
+        public const string Explorer = InspectionDefinitionsTag;
+        public const string HostInformation = HeaderTag;
+        public const string FirmwareVersion = DatabaseVersionTag;
+        public const string Pixel = FileOwnerTag;
+        public const string AgentName = FileCreatorTag;
+        public const string AgentVersion = AssemblyVersionTag;
+        public const string FxStdValueSetVersion = LastUsedDatabaseVersionTag;
+        public const string TimestampUtc = LastSavedDateTag;
+        public const string CustomInspections = DataTag;
     }
 }

@@ -13,7 +13,7 @@ namespace Ion.Sdk.Idi
     /// It is identified by the <see cref="IciProjectResource"/>'s name and relative path.
     /// </summary>
     public abstract class AttachedResource
-        : IObjectInitializer<IciProjectResource>, IResource
+        : IObjectInitializer<IciProjectResource>, IResource, ITarget
     {
         private static readonly List<ResourceConstraint> Constraints = new List<ResourceConstraint>
         {
@@ -27,7 +27,7 @@ namespace Ion.Sdk.Idi
 
             public override long Length => FileInfo.Length;
 
-            public override bool IsVirtual => System.IO.File.Exists(FileInfo.FullName);
+            public override bool IsVirtual => !System.IO.File.Exists(FileInfo.FullName);
 
             internal File() { }
 

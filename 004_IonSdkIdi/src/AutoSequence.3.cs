@@ -5,12 +5,12 @@ namespace Ion.Sdk.Idi
     using Data = Ion.Sdk.Ici.Data;
     using Ddr;
     using Framework;
+    using Mapper = Ion.Sdk.Framework.Mapper;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Tools.Common;
 
     #endregion
 
@@ -113,7 +113,6 @@ namespace Ion.Sdk.Idi
                 this.commands.AddRange(
                     AutoSequenceCommand.From(
                         source.Commands,
-                        region.Value,
                         context));
             }
             Task Load()

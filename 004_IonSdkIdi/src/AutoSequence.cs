@@ -6,8 +6,7 @@ using Ion.Sdk.Ddr;
 using Ion.Sdk.Framework;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Shared;
-using Ion.Tools.Common;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {
@@ -171,11 +170,11 @@ namespace Ion.Sdk.Idi
                     }
 
                     // Make sure the property for the person who instructed the auto sequence is always present.
-                    if (!set.Contains(InstructedPersonAutoSequenceProperty.TypeNameValue))
+                    if (!set.Contains(InstructedPersonAutoSequenceProperty.TYPE_NAME))
                     {
                         properties.Add(new InstructedPersonAutoSequenceProperty());
 
-                        set.Add(InstructedPersonAutoSequenceProperty.TypeNameValue);
+                        set.Add(InstructedPersonAutoSequenceProperty.TYPE_NAME);
                     }
                 },
                 async () =>
@@ -201,11 +200,11 @@ namespace Ion.Sdk.Idi
                     }
 
                     // Make sure the property for the person who instructed the auto sequence is always present.
-                    if (!set.Contains(InstructedPersonAutoSequenceProperty.TypeNameValue))
+                    if (!set.Contains(InstructedPersonAutoSequenceProperty.TYPE_NAME))
                     {
                         properties.Add(new InstructedPersonAutoSequenceProperty());
 
-                        set.Add(InstructedPersonAutoSequenceProperty.TypeNameValue);
+                        set.Add(InstructedPersonAutoSequenceProperty.TYPE_NAME);
                     }
                 });
 

@@ -1,5 +1,5 @@
 using Ion.Sdk.Ici.Data.AutoSequences;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -72,7 +72,7 @@ namespace Ion.Sdk.Idi
             return string.Empty;
         }
         protected internal override int Id { get; }
-        public string Value { get => Text; set => Text = value; }
+        public string Value { get => Text; set => ((ITextProperty)this).Text = value; }
         public UnknownAutoSequenceCommandParameter(int id)
         {
             Id = id;

@@ -2,7 +2,7 @@ namespace Ion.Sdk.Idi
 {
   using System;
   using Ion.Sdk.Ici.Data.Configurator;
-  using Ion.Tools.Common.Mapper;
+  using Ion.Sdk.Framework.Mapper;
 
   /// <summary>
   /// Converters a <see cref="Configurator"/> to an <see cref="IciConfigurator"/>.
@@ -15,7 +15,7 @@ namespace Ion.Sdk.Idi
     /// <inheritdoc/>
     public override object Convert(object value, Type type, params object[] parameters)
     {
-      if (value is not Initializer.IObjectInitializer<IciConfigurator> init)
+      if (value is not IObjectInitializer<IciConfigurator> init)
         return null;
 
       return init.ToObject();

@@ -1,7 +1,7 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Framework;
 using Ion.Sdk.Ici.Data.AutoSequences;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -80,7 +80,7 @@ namespace Ion.Sdk.Idi
                 commands.AddRange(
                     AutoSequenceCommand.From(
                         source.Commands,
-                        region.Value, context)
+                        context)
                 );
             };
 

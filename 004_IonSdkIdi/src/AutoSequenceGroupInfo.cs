@@ -1,13 +1,11 @@
 using System;
 using System.Xml.Serialization;
 using Ion.Sdk.Ici.Data.AutoSequences;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Ion.Tools.Common;
-using Ion.Tools.Common.Utility;
 using Microsoft.Extensions.Caching.Memory;
 
 namespace Ion.Sdk.Idi

@@ -2,7 +2,7 @@ namespace Ion.Sdk.Idi
 {
   using System;
   using Ion.Sdk.Ici.Data.AutoSequences;
-  using Ion.Tools.Common.Mapper;
+  using Ion.Sdk.Framework.Mapper;
 
   /// <summary>
   /// Converters a <see cref="AutoSequenceHeader"/> to an <see cref="IciAutoSequenceHeader"/>.
@@ -15,7 +15,7 @@ namespace Ion.Sdk.Idi
     /// <inheritdoc/>
     public override object Convert(object value, Type type, params object[] parameters)
     {
-      if (value is not Initializer.IObjectInitializer<IciAutoSequenceHeader> header)
+      if (value is not IObjectInitializer<IciAutoSequenceHeader> header)
         return null;
 
       return header.ToObject();

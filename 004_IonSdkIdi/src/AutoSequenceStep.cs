@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Framework;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {

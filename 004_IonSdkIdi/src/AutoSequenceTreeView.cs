@@ -1,9 +1,5 @@
-using Ion.Sdk.Idi.Model.Shared;
 using Ion.Sdk.Ici.Data.AutoSequences;
-using Ion.Sdk.Ici.Data.Shared;
 using Ion.Sdk.Framework;
-using Ion.Sdk.Idi.Model.Checks;
-using Ion.Sdk.Idi.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

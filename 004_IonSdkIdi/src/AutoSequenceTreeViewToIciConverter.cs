@@ -2,7 +2,7 @@ namespace Ion.Sdk.Idi
 {
   using System;
   using Ion.Sdk.Ici.Data.AutoSequences;
-  using Ion.Tools.Common.Mapper;
+  using Ion.Sdk.Framework.Mapper;
 
   /// <summary>
   /// Converters a <see cref="AutoSequenceTreeView"/> to an <see cref="IciAutoSequenceTreeView"/>.

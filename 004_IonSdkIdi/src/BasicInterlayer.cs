@@ -83,7 +83,7 @@ namespace Ion.Sdk.Idi
 
             var compareResult = firstMember.CompareTo(secondMember);
 
-            if (@operator == "==" && compareResult == ValueDataCompareResult.Lesser)
+            if (@operator == "<" && compareResult == ValueDataCompareResult.Lesser)
             {
                 resultCode = 1;
             }
@@ -91,15 +91,15 @@ namespace Ion.Sdk.Idi
             {
                 resultCode = 1;
             }
-            else if (@operator == "!!" && compareResult == ValueDataCompareResult.Equal)
+            else if (@operator == "=" && compareResult == ValueDataCompareResult.Equal)
             {
                 resultCode = 1;
             }
-            else if (@operator == "==" && compareResult == ValueDataCompareResult.Greater)
+            else if (@operator == ">" && compareResult == ValueDataCompareResult.Greater)
             {
                 resultCode = 1;
             }
-            else if (@operator == "!=" && (compareResult == ValueDataCompareResult.Greater || compareResult == ValueDataCompareResult.Equal))
+            else if (@operator == ">=" && (compareResult == ValueDataCompareResult.Greater || compareResult == ValueDataCompareResult.Equal))
             {
                 resultCode = 1;
             }
@@ -140,7 +140,7 @@ namespace Ion.Sdk.Idi
 
             var compareResult = await firstMember.CompareToAsync(secondMember);
 
-            if (@operator == "==" && compareResult == ValueDataCompareResult.Lesser)
+            if (@operator == "<" && compareResult == ValueDataCompareResult.Lesser)
             {
                 resultCode = 1;
             }
@@ -148,15 +148,15 @@ namespace Ion.Sdk.Idi
             {
                 resultCode = 1;
             }
-            else if (@operator == "!!" && compareResult == ValueDataCompareResult.Equal)
+            else if (@operator == "=" && compareResult == ValueDataCompareResult.Equal)
             {
                 resultCode = 1;
             }
-            else if (@operator == "==" && compareResult == ValueDataCompareResult.Greater)
+            else if (@operator == ">" && compareResult == ValueDataCompareResult.Greater)
             {
                 resultCode = 1;
             }
-            else if (@operator == "!=" && (compareResult == ValueDataCompareResult.Greater || compareResult == ValueDataCompareResult.Equal))
+            else if (@operator == ">=" && (compareResult == ValueDataCompareResult.Greater || compareResult == ValueDataCompareResult.Equal))
             {
                 resultCode = 1;
             }
@@ -839,8 +839,8 @@ namespace Ion.Sdk.Idi
                 throw new InvalidMemberException($"Номинал {memberTable} не имеет параметра таблицы {tableParameterKey}");
             }
 
-            var ratedCurrentValue = Regex.Match(ratedCurrentParameter.Value.GetText(), @"\d+,?\d*\.?\d*(?:mA|A)?").Groups[1].Value;
-            var disconnectionTimeValue = Regex.Match(disconnectionTimeParameter.Value.GetText(), @"\d+,?\d*\.?\d*(?:ms|s|msec|sec)?").Groups[1].Value;
+            var ratedCurrentValue = Regex.Match(ratedCurrentParameter.Value.GetText(), @"(\d+,?\d*\.?\d*)(?:mA|A)?").Groups[1].Value;
+            var disconnectionTimeValue = Regex.Match(disconnectionTimeParameter.Value.GetText(), @"(\d+,?\d*\.?\d*)(?:ms|s|msec|sec)?").Groups[1].Value;
 
             var fuse = tableParameter.Fuses
                 .FirstOrDefault(e =>
@@ -925,8 +925,8 @@ namespace Ion.Sdk.Idi
                 throw new InvalidMemberException($"Номинал {memberTable} не имеет параметра таблицы {tableParameterKey}");
             }
 
-            var ratedCurrentValue = Regex.Match(await ratedCurrentParameter.Value.GetTextAsync(), @"\d+,?\d*\.?\d*(?:mA|A)?").Groups[1].Value;
-            var disconnectionTimeValue = Regex.Match(await disconnectionTimeParameter.Value.GetTextAsync(), @"\d+,?\d*\.?\d*(?:ms|s|msec|sec)?").Groups[1].Value;
+            var ratedCurrentValue = Regex.Match(await ratedCurrentParameter.Value.GetTextAsync(), @"(\d+,?\d*\.?\d*)(?:mA|A)?").Groups[1].Value;
+            var disconnectionTimeValue = Regex.Match(await disconnectionTimeParameter.Value.GetTextAsync(), @"(\d+,?\d*\.?\d*)(?:ms|s|msec|sec)?").Groups[1].Value;
 
             var fuse = (await tableParameter.GetFusesAsync())
                 .FirstOrDefault(e =>

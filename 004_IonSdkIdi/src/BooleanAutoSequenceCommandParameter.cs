@@ -1,11 +1,10 @@
-using Ion.Sdk.IciExternalDataUtility;
 
 namespace Ion.Sdk.Idi
 {
     /// <summary>
     /// Represents an auto sequence command parameter of type <see cref="bool"/>.
     /// </summary>
-    public abstract class BooleanAutoSequenceCommandParameter : BooleanProperty,
+    public abstract class BooleanAutoSequenceCommandParameter : BooleanProperty, IParameter<bool>,
         IAutoSequenceCommandParameterData
     {
         #region Constructors
@@ -34,7 +33,7 @@ namespace Ion.Sdk.Idi
         /// <summary>
         /// The interface's Value reads and writes the same inherited Value.
         /// </summary>
-        bool Sdk.IciExternalDataUtility.IParameter<bool>.Value
+        bool IParameter<bool>.Value
         {
             get
             {

@@ -2,7 +2,8 @@ using Ion.Sdk.Ici.Data.Configurator;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Framework;
-using Ion.Tools.Common.Mapper;
+using Mapper = Ion.Sdk.Framework.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,7 +87,7 @@ namespace Ion.Sdk.Idi
             Mapper.Map<IdiContext>.From(source).To<Configurator>(this, context);
 
             lazy = new Lazy(
-                onceLoad: () =>
+                loadAllDelegate: () =>
                 {
                     var definitions = DdrExtensions.GetIndex(DataDisplayInfos.MeasurementParameterInfoList);
 
@@ -111,7 +112,7 @@ namespace Ion.Sdk.Idi
                             .Select(a => new Connection()
                                 .From(a, context)));
                 },
-                loadAsync: async () =>
+                loadAllAsyncDelegate: async () =>
                 {
                     var definitions = DdrExtensions
                         .GetIndex(await DataDisplayInfosAsync.GetAllMeasurementParameterInfos());

@@ -6,8 +6,7 @@ using System.Threading.Tasks;
 
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.CustomList;
-using Ion.Tools.Common.Mapper;
-using Ion.Tools.Models;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {

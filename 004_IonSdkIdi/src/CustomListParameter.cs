@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 
 using Ion.Sdk.Ddr;
-using Ion.Tools.Models;
 
 namespace Ion.Sdk.Idi
 {

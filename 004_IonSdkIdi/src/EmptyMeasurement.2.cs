@@ -291,10 +291,10 @@ namespace Ion.Sdk.Idi
 
         private void Initialize(bool configureAsNewMeasurement = true)
         {
+            this.FillMembers();
             this.parameterFuseConfigurator = new FuseConfigurator<IParameterInfo>(this.parameters, this.parameters.Where(p => p.Info.ValueDataType.Id == 9));
             this.limitFuseConfigurator = new FuseConfigurator<IMeasurementResultLimitInfo>(this.parameters, this.limits.Where(l => l.Info.ValueDataType.Id == 9));
 
-            this.FillMembers();
             this.ResetToDefault();
 
             if (configureAsNewMeasurement)

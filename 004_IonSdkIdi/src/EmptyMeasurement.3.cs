@@ -1,8 +1,7 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Framework;
 using Ion.Sdk.Ici.Data;
-using Ion.Sdk.Logging;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -108,29 +107,8 @@ namespace Ion.Sdk.Idi
         public static async Task<Measurement> FromAsync(Measurement source)
         {
             EmptyMeasurement destinationEmptyMeasurement = EmptyMeasurement.Create(source.BaseId, source.Region);
-            Value errorValueAttribute;
-            // Only these three attribute kinds carry an error value to copy; any other attribute,
-            // or a source without an error value, maps null onto the destination.
-            switch (source.ErrorValue?.Attribute)
-            {
-                case MeasurementValueAttribute valueAttribute:
-                    errorValueAttribute = valueAttribute.Value;
-                    break;
-                case AnnotationValueAttribute valueAttribute:
-                    errorValueAttribute = valueAttribute.Value;
-                    break;
-                case RegionValueAttribute valueAttribute:
-                    errorValueAttribute = valueAttribute.Value;
-                    break;
-                default:
-                    errorValueAttribute = (Value)null;
-                    break;
-            }
-
-            // Member values, the error value and the comment are copied inside the callback passed
-            // to MapAsync, so they are applied as part of the mapping rather than after it
-            // returns.
-            await destinationEmptyMeasurement.MapAsync(source, (Action)(() =>
+            // Member values and the comment are copied off the calling thread.
+            await Task.Run((Action)(() =>
             {
                 bool enabled = destinationEmptyMeasurement.memberValueChangedCommand.Enabled;
                 destinationEmptyMeasurement.memberValueChangedCommand.Enabled = false;
@@ -145,7 +123,6 @@ namespace Ion.Sdk.Idi
                     destinationEmptyMeasurement.memberValueChangedCommand.Enabled = enabled;
                 }
 
-                destinationEmptyMeasurement.Map(errorValueAttribute);
                 destinationEmptyMeasurement.Comment = source.Comment;
             }));
 
@@ -162,7 +139,7 @@ namespace Ion.Sdk.Idi
             foreach (MeasurementMember<T> measurementMember in sourceMembers)
             {
                 if (dictionary.ContainsKey(measurementMember.BaseId))
-                    Ion.Tools.Common.Mapper.Map<IdiContext>.From((object)new ValueContainer<Value>(measurementMember.Value)).To<MeasurementMember<T>>(dictionary[measurementMember.BaseId]);
+                    dictionary[measurementMember.BaseId].Value = measurementMember.Value;
             }
         }
 
@@ -175,9 +152,14 @@ namespace Ion.Sdk.Idi
             foreach (MeasurementMember<T> measurementMember in sourceMembers)
             {
                 if (dictionary.ContainsKey(measurementMember.BaseId))
-                    Ion.Tools.Common.Mapper.Map<IdiContext>.From((object)new ValueContainer<Value>(measurementMember.Value)).To<MeasurementMember<T>>(dictionary[measurementMember.BaseId]);
+                    dictionary[measurementMember.BaseId].Value = measurementMember.Value;
             }
         }
+
+        /// <summary>
+        /// Configures the members of a new measurement: fuses, formulas, child parameter visibility and status.
+        /// </summary>
+        private Task ConfigurateAsync() => RefreshWithChildVisibilityAsync();
 
         private async Task RefreshAsync()
         {

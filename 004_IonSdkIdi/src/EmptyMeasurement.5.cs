@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data;
-using Ion.Sdk.Idi.Data;
 using Serilog;
 
 namespace Ion.Sdk.Idi

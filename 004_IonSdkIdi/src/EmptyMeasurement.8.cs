@@ -1,4 +1,3 @@
-using ScriptedObject;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -12,37 +11,6 @@ namespace Ion.Sdk.Idi
     /// </summary>
     public partial class EmptyMeasurement : Measurement
     {
-        /// <summary>
-        /// ResetAsync
-        /// </summary>
-        public override async Task ResetAsync()
-        {
-            bool memberValueChangedCommandState = this.memberValueChangedCommand.Enabled;
-            try
-            {
-                this.memberValueChangedCommand.Enabled = false;
-                foreach (MeasurementResult result in this.results) await result.ResetToDefaultValueAsync();
-                foreach (MeasurementParameter parameter in this.parameters) await parameter.ResetToDefaultValueAsync();
-                foreach (MeasurementResultLimit limit in this.limits) await limit.ResetToDefaultValueAsync();
-
-                await this.ReCalculateStatusAsync();
-            }
-            finally
-            {
-                this.memberValueChangedCommand.Enabled = memberValueChangedCommandState;
-            }
-            await this.memberValueChangedCommand.ExecuteAsync(async () => { await this.config.TriggerScopeConfiguratorUpdateAsync(false); });
-        }
-
-		public async Task SetConfigurator(IEmptyConfigurator emptyConfigurator)
-		{
-			IObjectInitializer<Configurator> initializer = emptyConfigurator as IObjectInitializer<Configurator>;
-			if (initializer != null)
-				this.configurator = await initializer.ToObjectAsync();
-			else
-				this.configurator = null;
-		}
-
         public async Task ApplyFuseAsync(FuseBase fuse)
         {
             if (fuse != null)

@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Serilog;
-using Container = Ion.Sdk.Framework.Container;
 using IParameterInfoModified = Ion.Sdk.Ddr.IParameterInfo;
-using Util = Ion.Sdk.Framework.Util;
 
 using Ion.Sdk.Ddr;
 
@@ -57,7 +55,7 @@ namespace Ion.Sdk.Idi
             var subParameters = Info.SubParameterInfoList.Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList) && !a.IsObsolete);
             var measParameters = new List<MeasurementParameter>();
             InfoComparer<MeasurementParameter> parameterComparer = new InfoComparer<MeasurementParameter>();
-            var limitList = Info.ResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)).Union(Info.SubResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)), limitComparer).ToList().Where(a => !a.IsObsolete).GroupBy(a => new i<int>(a.Id)).Select(a => a.FirstOrDefault()).ToList();
+            var limitList = Info.ResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)).Union(Info.SubResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)), limitComparer).ToList().Where(a => !a.IsObsolete).GroupBy(a => a.Id).Select(a => a.FirstOrDefault()).ToList();
 
             Func<IParameterInfo, MeasurementParameter> CreateMeasurementParameterFunction(bool available)
             {
@@ -92,22 +90,20 @@ namespace Ion.Sdk.Idi
 
         async Task FillMembersAsync()
         {
-            await existingArrange;
-
             InfoComparer<IMeasurementResultLimitInfo> limitComparer = new InfoComparer<IMeasurementResultLimitInfo>();
             var resultList = Info.ResultInfoList.Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)).Union(Info.SubResultInfoList.Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)), new InfoComparer<IMeasurementResultInfo>());
             var chnParameters = Info.ParameterInfoList.Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList) && !a.IsObsolete);
             var subParameters = Info.SubParameterInfoList.Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList) && !a.IsObsolete);
             var measParameters = new List<MeasurementParameter>();
             InfoComparer<MeasurementParameter> parameterComparer = new InfoComparer<MeasurementParameter>();
-            var limitList = Info.ResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)).Union(Info.SubResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)), limitComparer).ToList().Where(a => !a.IsObsolete).GroupBy(a => new i<int>(a.Id)).Select(a => a.FirstOrDefault()).ToList();
+            var limitList = Info.ResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)).Union(Info.SubResultLimitWithComparerInfoList.Select(a => a.LimitInfo).Where(a => RegionExtensions.IsInRegion(Region, a.SimpleRegionInfoList)), limitComparer).ToList().Where(a => !a.IsObsolete).GroupBy(a => a.Id).Select(a => a.FirstOrDefault()).ToList();
 
             Func<IParameterInfo, Task<MeasurementParameter>> CreateMeasurementParameterFunction(bool available)
             {
                 bool isAvailable = available;
                 return async info =>
                 {
-                    MeasurementParameter parameter = await ModelApproval.CreateAsync<MeasurementParameter>(info, Region, this);
+                    MeasurementParameter parameter = await MeasurementParameter.CreateAsync(info, Region, this);
                     parameter.IsAvailable = isAvailable;
                     parameter.Attach(this);
                     return parameter;
@@ -115,13 +111,13 @@ namespace Ion.Sdk.Idi
             }
 
             Func<IMeasurementResultInfo, Task<MeasurementResult>> createMeasurementResultFunction = async a => {
-                MeasurementResult result = await ModelApproval.CreateAsync<MeasurementResult>(a, Region, this);
+                MeasurementResult result = await MeasurementResult.CreateAsync(a, Region, this);
                 result.Attach(this);
                 return result;
             };
 
             Func <IMeasurementResultLimitInfo, Task<MeasurementResultLimit>> createMeasurementResultLimitFunction = async a => {
-                MeasurementResultLimit result = await ModelApproval.CreateAsync<MeasurementResultLimit>(a, Region, this);
+                MeasurementResultLimit result = await MeasurementResultLimit.CreateAsync(a, Region, this);
                 result.Attach(this);
                 return result;
             };
@@ -135,7 +131,7 @@ namespace Ion.Sdk.Idi
 
         void SetChildParametersVisibility()
         {
-            foreach (PredefinedValue value in parameters.Where(a => !(a is IPredefinedValueSize)).Select(a => a.Value))
+            foreach (PredefinedValue value in parameters.Select(a => a.Value).OfType<PredefinedValue>())
             {
                 ParameterHelper.HandlePossibleChildParameterVisibility(value, null, parameters);
             }
@@ -143,12 +139,12 @@ namespace Ion.Sdk.Idi
 
         void IValueObserver.NotifyValueChanged(object source, ValueEventArgs e)
         {
-            memberValueChangedCommand.Execute(() => OnValueChanged(source, e));
+            memberValueChangedCommand.Execute(() => OnParameterValueChanged(source, e));
         }
 
         async Task IValueObserver.NotifyValueChangedAsync(object source, ValueEventArgs e)
         {
-            await memberValueChangedCommand.Execute(() => OnValueChangedAsync(source, e));
+            await memberValueChangedCommand.ExecuteAsync(() => Task.Run(() => OnParameterValueChanged(source, e)));
         }
 
         internal override bool IsModifiable => true;
@@ -157,28 +153,28 @@ namespace Ion.Sdk.Idi
         {
             parameters = a;
             OnPropertyChanged(nameof(parameters));
-            OnPropertyChanged(nameof(Specifications));
+            OnPropertyChanged(nameof(Parameters));
         }
 
         internal void SetLimits(List<MeasurementResultLimit> a)
         {
             limits = a;
             OnPropertyChanged(nameof(limits));
-            OnPropertyChanged(nameof(Specifications));
+            OnPropertyChanged(nameof(Limits));
         }
 
         internal void SetResults(List<MeasurementResult> a)
         {
             results = a;
             OnPropertyChanged(nameof(results));
-            OnPropertyChanged(nameof(Specifications));
+            OnPropertyChanged(nameof(Results));
         }
 
         internal void SetGraphs(List<MeasurementGraph> a)
         {
             graphs = a;
             OnPropertyChanged(nameof(graphs));
-            OnPropertyChanged(nameof(Specifications));
+            OnPropertyChanged(nameof(Graphs));
         }
     }
 }

@@ -147,4 +147,21 @@ namespace Ion.Sdk.Idi
 			IdiType = idiType;
 		}
 	}
+
+	/// <summary>
+	/// Exception thrown when a structure object is added to a parent that the catalogue does not allow for it
+	/// </summary>
+	public class UnsupportedStructureObjectParentException : Exception
+	{
+		public int StructureObjectId { get; }
+
+		/// <summary>
+		/// Create an exception
+		/// </summary>
+		/// <param name="structureObjectId">The id of the parent structure object</param>
+		public UnsupportedStructureObjectParentException(int structureObjectId) : base($"The structure object {structureObjectId} cannot be the parent of this structure object.")
+		{
+			StructureObjectId = structureObjectId;
+		}
+	}
 }

@@ -1,6 +1,5 @@
 using Ion.Sdk.Ici.Data.AutoSequences;
-using Ion.Tools.Common;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.Configurator;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {
@@ -53,7 +53,7 @@ namespace Ion.Sdk.Idi
             {
                 if (numberOfLeads == null)
                 {
-                    numberOfLeads = int.Parse(Parameters.Get(ParameterId.AP_BF_Single_Function_Leads)?.Value?.GetText() ?? string.Empty);
+                    numberOfLeads = int.Parse(Parameters.Get(ParameterId.AP_BF_Single_Function_Leads)?.Value?.GetText() ?? "0");
                 }
                 return numberOfLeads.Value;
             }
@@ -101,7 +101,7 @@ namespace Ion.Sdk.Idi
             };
             Func<Task> lazyInitializerAsync = async () =>
             {
-                Dictionary<int, ParameterInfo> index = (await DataDisplayInfosAsync.GetAllMeasurementParameterInfos()).GetIndex();
+                Dictionary<int, ParameterInfo> index = (await DataDisplayInfosAsync.GetAllMeasurementParameterInfos()).OfType<ParameterInfo>().GetIndex();
                 parameters.Clear();
                 foreach (Ion.Sdk.Ici.Data.Measurements.IciParameter item in source.Parameters)
                 {
@@ -132,7 +132,7 @@ namespace Ion.Sdk.Idi
         public Function()
         {
             parameters = new List<MeasurementParameter>();
-            lazy = new Framework.Lazy(lazyInitializer: () => { }, lazyInitializerAsync: () => Task.CompletedTask);
+            lazy = new Framework.Lazy(loadAllDelegate: () => { }, loadAllAsyncDelegate: () => Task.CompletedTask);
         }
     }
 }

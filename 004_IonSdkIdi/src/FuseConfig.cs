@@ -29,9 +29,9 @@ namespace Ion.Sdk.Idi
                     // Multiple values are separated by '|'
                     string tableValuePattern = @"
                         ^ # start
-                            ([A-Za-z]{1,}) # value type
+                            (?<ValueType>[A-Za-z]{1,}) # value type
                         = # values separator
-                            (.{1,}) # values
+                            (?<Values>.{1,}) # values
                         $ # end
                     ";
                     #endregion
@@ -61,9 +61,9 @@ namespace Ion.Sdk.Idi
                     // Values are expected in the format "<type>=<value>||<value>&&<value>", eg. "GMPId=689||325||231&&323"
                     string multiplicatorValuePattern = @"
                         ^ # start
-                            ([A-Za-z]{1,}) # value type
+                            (?<ValueType>[A-Za-z]{1,}) # value type
                         = # values separator
-                            (.{1,}) # values
+                            (?<Values>.{1,}) # values
                         $ # end
                     ";
                     #endregion
@@ -101,9 +101,9 @@ namespace Ion.Sdk.Idi
                     // Values are expected in the format "<type>=<value>", eg. "TableId=596"
                     string condValuePattern = @"
                         ^ # start
-                            ([A-Za-z]{1,}) # value type
+                            (?<ValueType>[A-Za-z]{1,}) # value type
                         = # values separator
-                            (.{1,}) # values
+                            (?<Values>.{1,}) # values
                         $ # end
                     ";
                     #endregion
@@ -130,9 +130,9 @@ namespace Ion.Sdk.Idi
                     // Values are expected in the format "<type>=(<value><&><value>)", eg. "Value=299&533"
                     string customValuePattern = @"
                         ^ # start
-                            ([A-Za-z]{1,}) # value type
+                            (?<ValueType>[A-Za-z]{1,}) # value type
                         = # values separator
-                            (.{1,}) # values
+                            (?<Values>.{1,}) # values
                         $ # end
                     ";
                     #endregion
@@ -200,7 +200,7 @@ namespace Ion.Sdk.Idi
         {
             if (string.IsNullOrEmpty(section))
                 throw new ArgumentException(Ddr.Resources.Idi.ExceptionNoSection);
-            string pattern = @"^\s*\[([A-Za-z]{1,})\]\s*(.*)\s*$";
+            string pattern = @"^\s*\[(?<conf_typeName>[A-Za-z]{1,})\]\s*(?<conf_requiredValue>.*)\s*$";
             Match result = Regex.Match(section, pattern, RegexOptions.IgnorePatternWhitespace);
             if (result.Success == false)
                 return null;

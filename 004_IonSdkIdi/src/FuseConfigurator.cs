@@ -88,7 +88,7 @@ namespace Ion.Sdk.Idi
 				return null;
 			}
 
-			if (parameterValueInfo.ChildId != null && parameterValueInfo.ChildTypeId == ParameterChildType.Parameter)
+			if (parameterValueInfo.ChildId != null && parameterValueInfo.ChildTypeId == ParameterChildType.MeasurementParameter)
 			{
 				return this.localParameterValueContainers.FirstOrDefault(x => x.BaseId == parameterValueInfo.ChildId);
 			}

@@ -1,4 +1,3 @@
-using Ion.Sdk.Idi.Sequences;
 using Ion.Sdk.Ubasic.Commands;
 
 namespace Ion.Sdk.Idi

@@ -1,9 +1,8 @@
 namespace Ion.Sdk.Idi
 {
   using System;
-  using Initializer;
   using Ion.Sdk.Ici.Data.Configurator;
-  using Ion.Tools.Common.Mapper;
+  using Ion.Sdk.Framework.Mapper;
 
   /// <summary>
   /// Converters a <see cref="IciConfigurator"/> to an <see cref="Configurator"/>.

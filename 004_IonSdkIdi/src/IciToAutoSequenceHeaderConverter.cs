@@ -1,9 +1,8 @@
 namespace Ion.Sdk.Idi
 {
   using System;
-  using Initializer;
   using Ion.Sdk.Ici.Data.AutoSequences;
-  using Ion.Tools.Common.Mapper;
+  using Ion.Sdk.Framework.Mapper;
 
   /// <summary>
   /// Converters a <see cref="IciAutoSequenceHeader"/> to an <see cref="AutoSequenceHeader"/>.

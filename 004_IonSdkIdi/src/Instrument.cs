@@ -1,5 +1,5 @@
 using System;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {

@@ -2,7 +2,7 @@ namespace Ion.Sdk.Idi
 {
    using System.Threading.Tasks;
    using Ion.Sdk.Ici.Data.Log;
-   using Ion.Tools.Common.Mapper;
+   using Ion.Sdk.Framework.Mapper;
 
    /// <summary>
    /// Represents an ID-object which is created with Session Management APIs-responses.

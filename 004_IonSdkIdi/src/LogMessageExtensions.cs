@@ -14,7 +14,7 @@ namespace Ion.Sdk.Idi
       /// <returns><c>true</c> if the log message is a CANVAS pages error; otherwise, <c>false</c>.</returns>
       public static bool IsPagesError(this ILogMessage logMessage)
       {
-         return String.Compare(logMessage.Type, "CANVAS PAGES ERROR", StringComparison.OrdinalIgnoreCase) == 0;
+         return String.Compare(logMessage.Type, LogMessageType.PAGES_ERROR, StringComparison.OrdinalIgnoreCase) == 0;
       }
    }
 }

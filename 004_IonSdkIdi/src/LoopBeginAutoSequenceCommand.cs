@@ -1,4 +1,3 @@
-using Ion.Tools.Common;
 using System.Collections.Generic;
 
 namespace Ion.Sdk.Idi

@@ -1,4 +1,3 @@
-using Ion.Tools.Common;
 using System;
 using System.Collections.Generic;
 

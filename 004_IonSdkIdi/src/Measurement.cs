@@ -4,9 +4,8 @@ using Ion.Sdk.Framework;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Measurements;
-using Ion.Sdk.Logging;
 using Ion.Sdk.Shared;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -89,7 +88,7 @@ namespace Ion.Sdk.Idi
         public bool HasLimits                                                           { get { return this.lazy.IsValueLoaded ? this.limits.Count > 0 : this.lazy.GetFlag<bool>("HasLimits"); } }
 
         /// <summary>Gets configurator, null if unavailable.</summary>
-        public Configurator Configurator                                                { get { return this.lazy.Get(configurator); } }
+        public Configurator Configurator                                                { get { this.lazy.LoadAll(); return configurator; } }
         public bool HasConfigurator                                                     { get { return this.lazy.IsValueLoaded ? this.configurator != null : this.lazy.GetFlag<bool>("HasConfigurator"); } }
 
         /// <summary>Gets a list of graphics, never null.</summary>
@@ -776,7 +775,7 @@ namespace Ion.Sdk.Idi
                     var emptyMeasurement = (EmptyMeasurement) result;
                     emptyMeasurement.instruments.Clear();
                     emptyMeasurement.status = GeneralStatus.NotRun;
-                    emptyMeasurement.Guid = SdkGuid.Create("D4AD35B4-49B9-41F6-9265-CB26620DBF4F"); // Sets an artificial Guid as measurement is EMPTY (no parameter for this Guid in IciMeasurement object)
+                    emptyMeasurement.Guid = SdkGuid.Create("78BD95B0-926F-41A9-8A9B-6F9EFB11B435"); // Sets an artificial Guid as measurement is EMPTY (no parameter for this Guid in IciMeasurement object)
                 }
             }
             else

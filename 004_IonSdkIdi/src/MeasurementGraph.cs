@@ -1,6 +1,6 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Framework;
-using Ion.Tools.Common;
+using Mapper = Ion.Sdk.Framework.Mapper;
 using Serilog;
 using System;
 using System.Collections.Generic;

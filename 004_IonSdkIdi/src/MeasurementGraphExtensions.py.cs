@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Ion.Sdk.Ddr;
-using Ion.Tools.Models;
 
 namespace Ion.Sdk.Idi
 {

@@ -1,7 +1,7 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Framework;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

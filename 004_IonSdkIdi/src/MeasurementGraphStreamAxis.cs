@@ -1,6 +1,6 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.Measurements;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using System.Threading.Tasks;
 
 namespace Ion.Sdk.Idi

@@ -48,6 +48,15 @@ namespace Ion.Sdk.Idi
 		/// Creates a new empty instance of GraphPoint.
 		/// </summary>
 		internal MeasurementGraphStreamPoint() : this(new List<Value>()) { }
+
+		/// <summary>
+		/// Creates an instance with the given component values.
+		/// </summary>
+		internal MeasurementGraphStreamPoint(List<Value> components)
+		{
+			this.components = components;
+			lazy = new Lazy(() => { }, () => Task.CompletedTask);
+		}
 		
 		#region IObjectInitializer Implementation
 		
@@ -57,11 +66,12 @@ namespace Ion.Sdk.Idi
 		/// <returns>Serialized Ici data object.</returns>
 		ici.IciMeasurementGraphStreamPoint IObjectInitializer<ici.IciMeasurementGraphStreamPoint>.ToObject()
 		{
-			return new ici.IciMeasurementGraphStreamPoint()
+			var target = new ici.IciMeasurementGraphStreamPoint()
 			{
 				Name = Name,
-				Components = { Components.Select(a => a?.GetText()) }
 			};
+			target.Components.AddRange(Components.Select(a => a?.GetText()));
+			return target;
 		}
 		
 		/// <summary>

@@ -1,6 +1,5 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Framework;
-using Ion.Sdk.Logging;
 using Ion.Sdk.Ubasic;
 using System;
 using System.Collections.Concurrent;
@@ -14,7 +13,7 @@ namespace Ion.Sdk.Idi
     /// <typeparam name="TInfo">
     /// The type of the data display information.
     /// </typeparam>
-    public abstract class MeasurementMember<TInfo>: ValueContainer<TInfo>, IMeasurementMember
+    public abstract class MeasurementMember<TInfo>: ValueContainer<TInfo>, IMeasurementMember, IIdentifiableObject, IScriptedObjectProvider
         where TInfo: class, Ion.Sdk.Ddr.IValueInfo, IIdentifiableObject, IParameterValueInfoList
     {
         /* Private instances. */
@@ -43,7 +42,7 @@ namespace Ion.Sdk.Idi
         /// <value>
         /// The parameter.
         /// </value>
-        protected Measurement Measurement { get; }
+        public Measurement Measurement { get; }
 
         /// <summary>
         /// Gets the parameter value information enumeration. The implementation filters the list

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ion.Sdk.Ddr;
-using Ion.Sdk.Idi.ScriptedObject;
 using Ion.Sdk.Ubasic;
-using Ion.Sdk.Logging;
 using System.Threading.Tasks;
 
 namespace Ion.Sdk.Idi
@@ -368,8 +366,24 @@ namespace Ion.Sdk.Idi
 
 			protected override string CreateIdentifier()
 			{
-				return string.Format(dzo("setParameterAvailable({0}, {1});", 60715), Parameter.BaseId);
+				return string.Format("P{0}", Parameter.BaseId);
 			}
 		}
+
+		public MeasurementParameter SetValue(string value)
+		{
+			Value = ValueFromText(value);
+			return this;
+		}
+
+		public async Task<MeasurementParameter> SetValueAsync(string value)
+		{
+			await SetValueAsync(ValueFromText(value));
+			return this;
+		}
+
+		internal void SetFromIci(Ion.Sdk.Ici.Data.Common.IciBaseParameterWithGenericValue.GenericValue value) => SetValue(value.Value);
+
+		internal Task SetFromIciAsync(Ion.Sdk.Ici.Data.Common.IciBaseParameterWithGenericValue.GenericValue value) => SetValueAsync(value.Value);
 	}
 }

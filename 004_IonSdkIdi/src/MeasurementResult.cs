@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Idi.ScriptedObject;
 using JetBrains.Annotations;
 
 namespace Ion.Sdk.Idi
@@ -35,7 +34,7 @@ namespace Ion.Sdk.Idi
 			internal set
 			{
 				status = value;
-				this.OnPropertyChanged("TODO");
+				this.OnPropertyChanged(nameof(Status));
 			}
 		}
 
@@ -117,7 +116,7 @@ namespace Ion.Sdk.Idi
 
 					if (resultLimitsWithComparerInfo.Comparer == ">")
 					{
-						if (!(comparer == ValueDataCompareResult.Less || comparer == ValueDataCompareResult.Equal))
+						if (!(comparer == ValueDataCompareResult.Lesser || comparer == ValueDataCompareResult.Equal))
 						{
 							continue;
 						}
@@ -187,7 +186,7 @@ namespace Ion.Sdk.Idi
 					}
 					if (resultLimitsWithComparerInfo.Comparer == ">")
 					{
-						if (!(comparer == ValueDataCompareResult.Less || comparer == ValueDataCompareResult.Equal))
+						if (!(comparer == ValueDataCompareResult.Lesser || comparer == ValueDataCompareResult.Equal))
 						{
 							continue;
 						}
@@ -295,16 +294,16 @@ namespace Ion.Sdk.Idi
 			return new ScriptedObject(this);
 		}
 
-		internal override async void OnValueChanged(ValueChangedEventArgs args)
+		internal override void OnValueChanged(ValueChangedEventArgs args)
 		{
+			ReCalculateStatus();
 			base.OnValueChanged(args);
-			await ReCalculateStatusAsync();
 		}
 
 		internal override async Task OnValueChangedAsync(ValueChangedEventArgs args)
 		{
-			await base.OnValueChangedAsync(args);
 			await ReCalculateStatusAsync();
+			await base.OnValueChangedAsync(args);
 		}
 
 		internal IEnumerable<MeasurementResultLimit> GetLinkedLimits()
@@ -359,7 +358,7 @@ namespace Ion.Sdk.Idi
 
 			protected override string CreateIdentifier()
 			{
-				return string.Format(Value.Identifier, Result.BaseId);
+				return string.Format("R{0}", Result.BaseId);
 			}
 		}
 

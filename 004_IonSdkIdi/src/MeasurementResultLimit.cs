@@ -160,7 +160,7 @@ namespace Ion.Sdk.Idi
 
             internal override Measurement GetMeasurement() => Limit.Measurement;
 
-            protected override string CreateIdentifier() => $"YieldLimit{Limit.BaseId}";
+            protected override string CreateIdentifier() => $"L{Limit.BaseId}";
 
             public override void ResolveValue(IValueData valueData)
             {
@@ -177,5 +177,9 @@ namespace Ion.Sdk.Idi
                 }
             }
         }
+
+        public void Set(string value) => Value = ValueFromText(value);
+
+        public Task SetAsync(string value) => SetValueAsync(ValueFromText(value));
     }
 }

@@ -13,7 +13,7 @@ namespace Ion.Sdk.Idi
             if (typeof(T) == typeof(MeasurementParameter))
             {
                 var childTypeId = ParameterChildType.MeasurementParameter;
-                if (childTypeId == ParameterChildType.None)
+                if (childTypeId == ParameterChildType.Null)
                     throw new ArgumentException(nameof(childTypeId));
 
                 var predefinedValue = answer.Info;
@@ -24,8 +24,8 @@ namespace Ion.Sdk.Idi
 
             if (typeof(T) == typeof(StructureObjectParameter))
             {
-                var childTypeId = ParameterChildType.StructureObjectParameter;
-                if (childTypeId == ParameterChildType.None)
+                var childTypeId = ParameterChildType.DataBaseParameter;
+                if (childTypeId == ParameterChildType.Null)
                     throw new ArgumentException(nameof(childTypeId));
 
                 var predefinedValue = answer.Info;

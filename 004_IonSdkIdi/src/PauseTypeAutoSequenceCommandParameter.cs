@@ -12,7 +12,11 @@ namespace Ion.Sdk.Idi
 		{ 
 			ShowPicture,
 
-			ShowTextAndOrWarning
+			ShowTextAndOrWarning,
+
+			Passive,
+
+			WarningButtonArmed
 		}
 
 		private PauseType pauseType = PauseType.ShowTextAndOrWarning;

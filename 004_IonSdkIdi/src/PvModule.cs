@@ -4,8 +4,7 @@ using System.Threading.Tasks;
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Modules;
-using Ion.Tools.Common.Mapper;
-using Value = Ion.Tools.Common.Mapper.Value;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {
@@ -40,7 +39,7 @@ namespace Ion.Sdk.Idi
 
 		IciPvModule IObjectInitializer<IciPvModule>.ToObject()
 		{
-			var iciPvModule = this.To<IciPvModule>();
+			var iciPvModule = Map<IdiContext>.From(this).To<IciPvModule>();
 			
 			iciPvModule.InRegion.RegionId = Region.RegionId;
 			iciPvModule.InRegion.ChildRegionId = Region.ChildRegionId;
@@ -75,7 +74,7 @@ namespace Ion.Sdk.Idi
 
 		object IObjectInitializer<IciPvModule>.From(IciPvModule source, params object[] args)
 		{
-			source.To<PvModule>(this);
+			Map<IdiContext>.From(source).To<PvModule>(this);
 
 			foreach (var value in source.Values)
 			{
@@ -89,7 +88,7 @@ namespace Ion.Sdk.Idi
 
 		async Task<object> IObjectInitializer<IciPvModule>.FromAsync(IciPvModule source, params object[] args)
 		{
-			source.To<PvModule>(this);
+			Map<IdiContext>.From(source).To<PvModule>(this);
 
 			foreach (var value in source.Values)
 			{

@@ -66,7 +66,7 @@ namespace Ion.Sdk.Idi
 
     public static class RegionExtensions
     {
-        public static bool IsInRegion(this Region region, IEnumerable<RegionInfo> regionInfoList)
+        public static bool IsInRegion(this Region region, IEnumerable<Ddr.RegionInfo> regionInfoList)
         {
             return RegionHelper.IsInRegion(region.RegionId, region.ChildRegionId, regionInfoList);
         }

@@ -19,6 +19,19 @@ namespace Ion.Sdk.Idi
             public DateTime? DateFrom { get; private set; }
             public DateTime? DateTo { get; private set; }
 
+            public Filter()
+                {
+                }
+
+            /// <summary>
+            /// A filter of the tests dated within the window; a null end leaves that side open.
+            /// </summary>
+            public Filter(DateTime? dateFrom, DateTime? dateTo)
+                {
+                DateFrom = dateFrom;
+                DateTo = dateTo;
+                }
+
 
 
             string[] IMetadatumObject.Keys { get; } = new string[3] { $"{SettingBaseKey}{nameof(Disabled)}", $"{SettingBaseKey}{nameof(DateFrom)}", $"{SettingBaseKey}{nameof(DateTo)}" };

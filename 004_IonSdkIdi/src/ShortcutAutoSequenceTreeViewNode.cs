@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.AutoSequences;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {

@@ -1,5 +1,4 @@
 using Ion.Sdk.Ici.Data.AutoSequences;
-using Ion.Tools.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,12 +40,12 @@ namespace Ion.Sdk.Idi
 
         protected internal virtual object ToIciObject()
         {
-            var iciAutoSequenceCommand = Ion.Tools.Common.Mapper.Map<IdiContext>.From(this).To<IciStandardAutoSequenceCommand>();
+            var iciAutoSequenceCommand = Ion.Sdk.Framework.Mapper.Map<IdiContext>.From(this).To<IciStandardAutoSequenceCommand>();
 
             iciAutoSequenceCommand.Type = CommandType;
 
             iciAutoSequenceCommand.Parameters.AddRange(
-                parameters.Select(a => Ion.Tools.Common.Mapper.Map<IdiContext>.From(a).To<IciAutoSequenceCommandParameter>(new IciAutoSequenceCommandParameter { Value = a.IsValueSet ? a.Text : null } )));
+                parameters.Select(a => Ion.Sdk.Framework.Mapper.Map<IdiContext>.From(a).To<IciAutoSequenceCommandParameter>(new IciAutoSequenceCommandParameter { Value = a.IsValueSet ? a.Text : null } )));
 
             return iciAutoSequenceCommand;
         }

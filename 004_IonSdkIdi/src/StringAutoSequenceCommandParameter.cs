@@ -2,7 +2,7 @@ namespace Ion.Sdk.Idi
 {
     public abstract class StringAutoSequenceCommandParameter : AutoSequenceCommandParameter, IParameter<string>
     {
-        public string Value { get => Text; set => Text = value; }
+        public string Value { get => Text; set => ((ITextProperty)this).Text = value; }
         protected override string GetDefaultText()
         {
             return defaultText;

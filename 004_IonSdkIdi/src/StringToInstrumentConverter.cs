@@ -2,7 +2,7 @@ namespace Ion.Sdk.Idi
 {
   using System;
   using System.Linq;
-  using Ion.Tools.Common.Mapper;
+  using Ion.Sdk.Framework.Mapper;
 
   /// <summary>
   /// Converters a <see cref="string"/> to an <see cref="Instrument"/>.

@@ -1,7 +1,7 @@
 namespace Ion.Sdk.Idi
 {
   using System;
-  using Ion.Tools.Common.Mapper;
+  using Ion.Sdk.Framework.Mapper;
   using System.Linq;
 
   /// <summary>

@@ -1,14 +1,13 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.StructureObjects;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Projects;
-using Ion.Sdk.Ici.Data.Extensions;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Shared;
 using Ion.Sdk.Framework;
-using Ion.Tools.Common;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 using Microsoft.Extensions.Caching.Memory;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ddr.Models.CommonModels;
-using Ion.Sdk.Ddr.Models.Projections;
-using Ion.Sdk.Logging.Abstractions;
 using Microsoft.Extensions.Caching.Memory;
 using Serilog;
 using System;
@@ -98,6 +96,26 @@ namespace Ion.Sdk.Idi
             StructureObject = structureObject;
         }
 
+        protected override void Initialize()
+        {
+            base.Initialize();
+
+            if (Info.ValueDataType.Id == 47)
+            {
+                var structureParameterInfoList = DataDisplayInfos.ParameterInfoList.ToList();
+                foreach (var predefinedValue in PredefinedValues.OfType<PredefinedValue>())
+                {
+                    var info = structureParameterInfoList.FirstOrDefault(a =>
+                        !a.IsObsolete && predefinedValue.Info.ChildId == a.Id && Region.IsInRegion(a.SimpleRegionInfoList));
+                    if (info == null) continue;
+
+                    var containedParameterObject = Create(info, Region, StructureObject);
+                    containedParameterObject.IsAvailable = true;
+                    containedParameters.Add(containedParameterObject);
+                }
+            }
+        }
+
         protected override async Task InitializeAsync()
         {
             await base.InitializeAsync();
@@ -167,5 +185,9 @@ namespace Ion.Sdk.Idi
             await obj.InitializeAsync();
             return obj;
         }
+
+        public void Set(string value) => Value = ValueFromText(value);
+
+        public Task SetAsync(string value) => SetValueAsync(ValueFromText(value));
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 
 namespace Ion.Sdk.Idi
 {
@@ -20,5 +21,12 @@ namespace Ion.Sdk.Idi
         /// Passes null to the base and keeps the unrecognised identifier in BaseId instead.
         /// </summary>
         internal UnknownMeasurement(ID mid, Region r) : base(null, r) => BaseId = mid;
+
+        /// <summary>
+        /// An unknown measurement keeps the values it was read with.
+        /// </summary>
+        public override void ResetToDefault() => throw new UnmodifiableException();
+
+        public override Task ResetToDefaultAsync() => throw new UnmodifiableException();
     }
 }

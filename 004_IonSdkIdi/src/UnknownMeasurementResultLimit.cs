@@ -26,7 +26,7 @@ namespace Ion.Sdk.Idi {
     /// only place the number is kept.
     /// </summary>
     private UnknownMeasurementResultLimit(Int32 limitId, Region region, Measurement measurement)
-      : base(baseIdentifier: null, region, measurement) {
+      : base(info: null, region, measurement) {
       this.BaseId = limitId;
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using Ion.Sdk.Ddr;
-using Ion.Tools.Common;
 
 namespace Ion.Sdk.Idi
 {
@@ -106,7 +105,7 @@ namespace Ion.Sdk.Idi
 					var compareResult = NumberWithUnitValueData.From(value.GetKey()).CompareTo(this.reference);
 					switch (compareResult)
 					{
-						case ValueDataCompareResult.Less:
+						case ValueDataCompareResult.Lesser:
 						case ValueDataCompareResult.Equal:
 							result = true;
 							break;
@@ -128,7 +127,7 @@ namespace Ion.Sdk.Idi
 					var compareResult = await valueWithUnitValueData.CompareToAsync(this.reference);
 					switch (compareResult)
 					{
-						case ValueDataCompareResult.Less:
+						case ValueDataCompareResult.Lesser:
 						case ValueDataCompareResult.Equal:
 							result = true;
 							break;

@@ -6,7 +6,7 @@ using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Shared;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {

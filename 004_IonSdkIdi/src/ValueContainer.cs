@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Ion.Tools.Common.Mapper;
+using Ion.Sdk.Framework.Mapper;
 
 namespace Ion.Sdk.Idi
 {
@@ -282,6 +282,23 @@ namespace Ion.Sdk.Idi
                 return (IEnumerable<Value.Constraint>)this.constraints;
             }
         }
+
+        /// <summary>
+        /// The value a text names: the predefined value with that key (or text), otherwise a custom value.
+        /// </summary>
+        internal Value ValueFromText(string text)
+        {
+            if (text == null)
+                return null;
+            return this.predefinedValuesList.FirstOrDefault(a => a.GetKey() == text)
+                ?? this.predefinedValuesList.FirstOrDefault(a => a.GetText(null) == text)
+                ?? new CustomValue(text);
+        }
+
+        internal bool IsValueType(ValueDataType valueDataType) => this.Info?.ValueDataType?.Id == (int)valueDataType;
+
+        internal async Task<bool> IsValueTypeAsync(ValueDataType valueDataType) =>
+            this.Info != null && (await this.Info.GetValueDataTypeAsync())?.Id == (int)valueDataType;
 
         public event PropertyChangedEventHandler PropertyChanged;
 

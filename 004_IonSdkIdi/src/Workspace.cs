@@ -7,12 +7,8 @@ using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Log;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ici.Data.StructureObjects;
-using Ion.Sdk.Idi.Event;
-using Ion.Tools.Common;
-using Ion.Tools.Common.Mapper;
-using Ion.Tools.Common.Markup;
-using Ion.Tools.Models.Tasking;
-using Ion.Sdk.Logging;
+using Ion.Sdk.Framework;
+using Ion.Sdk.Framework.Mapper;
 
 
 namespace Ion.Sdk.Idi
@@ -201,7 +197,7 @@ namespace Ion.Sdk.Idi
             users.AddRange( source.Users.Select( user => Map<IdiContext>.From( user ).To<User>() ) );
 
             foreach( var item in source.StructureObjects )
-                StructureObjects.Add( (EmptyStructureObject) item.Create( () => EmptyStructureObject.Create( item.StructureObjectId, Region ), ArrayExtensions.Add<object>( context, this ) ) );
+                StructureObjects.Add( StructureObject.From( item, ArrayExtensions.Add<object>( context, this ).AddSingle( Region ) ) );
 
             Metadata.AddRange( source.Metadata.Select( pair => new MetaDatum { Key = pair.Key, Value = pair.Value } ) );
             Log.AddRange( source.Log.Select( message => new LogMessage().From( message ) ).ToArray() );
@@ -219,7 +215,7 @@ namespace Ion.Sdk.Idi
             Instruments.AddRange( source.Instruments.Select( a => Map<IdiContext>.From( a ).To<Instrument>() ) );
             users.AddRange( source.Users.Select( a => Map<IdiContext>.From( a ).To<User>() ) );
 
-            var eo = await Task.WhenAll( source.StructureObjects.Select( async item => (EmptyStructureObject) await item.CreateAsync( async () => await EmptyStructureObject.CreateAsync( item.StructureObjectId, Region ), ArrayExtensions.Add<object>( context, this ) ) ) );
+            var eo = await Task.WhenAll( source.StructureObjects.Select( item => StructureObject.FromAsync( item, ArrayExtensions.Add<object>( context, this ).AddSingle( Region ) ) ) );
             StructureObjects.AddRange( eo );
 
             Metadata.AddRange( source.Metadata.Select( a => new MetaDatum { Key = a.Key, Value = a.Value } ) );

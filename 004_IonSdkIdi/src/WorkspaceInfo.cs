@@ -6,9 +6,9 @@ namespace Ion.Sdk.Idi
   using Ion.Sdk.Ici.Data.Projects;
 
   /// <summary>
-  /// Provides a wrapper around the <see cref="IciProjectInfo"/> class to support <see cref="Initializer.IObjectInitializer{T}"/>.
+  /// Provides a wrapper around the <see cref="IciProjectInfo"/> class to support <see cref="IObjectInitializer{T}"/>.
   /// </summary>
-  public class WorkspaceInfo: Initializer.IObjectInitializer<IciProjectInfo>
+  public class WorkspaceInfo: IObjectInitializer<IciProjectInfo>
   {
     // the project info to wrap.
     private ProjectInfo projectInfo;
@@ -36,19 +36,19 @@ namespace Ion.Sdk.Idi
       this.projectInfo = info;
     }
 
-    IciProjectInfo Initializer.IObjectInitializer<IciProjectInfo>.ToObject()
+    IciProjectInfo IObjectInitializer<IciProjectInfo>.ToObject()
     {
       // build a project info from our specified info.
       return IciProjectInfo.CreateFrom(this.projectInfo.FullPath);
     }
 
-    Task<IciProjectInfo> Initializer.IObjectInitializer<IciProjectInfo>.ToObjectAsync()
+    Task<IciProjectInfo> IObjectInitializer<IciProjectInfo>.ToObjectAsync()
     {
       // build a project info from our specified info.
       return Task.FromResult(IciProjectInfo.CreateFrom(this.projectInfo.FullPath));
     }
 
-    object Initializer.IObjectInitializer<IciProjectInfo>.From(IciProjectInfo info, params object[] parameters)
+    object IObjectInitializer<IciProjectInfo>.From(IciProjectInfo info, params object[] parameters)
     {
       // ensure we have a valid info object.
       if (ReferenceEquals(info, null))
@@ -58,9 +58,9 @@ namespace Ion.Sdk.Idi
       return this;
     }
 
-    Task<object> Initializer.IObjectInitializer<IciProjectInfo>.FromAsync(IciProjectInfo info, params object[] parameters)
+    Task<object> IObjectInitializer<IciProjectInfo>.FromAsync(IciProjectInfo info, params object[] parameters)
     {
-      return Task.FromResult(((Initializer.IObjectInitializer<IciProjectInfo>)this).From(info, parameters));
+      return Task.FromResult(((IObjectInitializer<IciProjectInfo>)this).From(info, parameters));
     }
   }
 }

@@ -284,7 +284,7 @@ namespace Ion.Sdk.Ici
                     var resString = cmd.Serialize();
                     var package = IppPackageHelper.CreateStandardPackage(resString);
 
-                    if (connection.SendPackage(package) != IppMessage.DataPackageSuccessfullySent)
+                    if (connection.SendPackage(package) != IppConnection.SendResult.Ok)
                         return await Task.FromResult(false);
 
                     string response = String.Empty;
@@ -301,7 +301,7 @@ namespace Ion.Sdk.Ici
                             throw new Exception("Communication timeout.");
                         }
 
-                        if (connection.ReceivePackage(out received) != IppMessage.DataPackageSuccessfullyReceived)
+                        if (connection.ReceivePackage(out received) != IppConnection.ReceiveResult.Ok)
                         {
                             return await Task.FromResult(false);
                         }
@@ -360,7 +360,7 @@ namespace Ion.Sdk.Ici
 
                 var package = IppPackageHelper.CreateStandardPackage(data);
 
-                if (connection.SendPackage(package) != IppMessage.DataPackageSuccessfullySent)
+                if (connection.SendPackage(package) != IppConnection.SendResult.Ok)
                 {
                     throw new InstrumentChannelCommunicationException();
                 }
@@ -377,7 +377,7 @@ namespace Ion.Sdk.Ici
                         throw new Exception("Communication timeout.");
                     }
 
-                    if (connection.ReceivePackage(out received) != IppMessage.DataPackageSuccessfullyReceived)
+                    if (connection.ReceivePackage(out received) != IppConnection.ReceiveResult.Ok)
                     {
                         throw new InstrumentChannelCommunicationException();
                     }
@@ -417,7 +417,7 @@ namespace Ion.Sdk.Ici
 
                 var package = IppPackageHelper.CreateStandardPackage(data);
 
-                if (connection.SendPackage(package) != IppMessage.DataPackageSuccessfullySent)
+                if (connection.SendPackage(package) != IppConnection.SendResult.Ok)
                 {
                     throw new InstrumentChannelCommunicationException();
                 }
@@ -434,7 +434,7 @@ namespace Ion.Sdk.Ici
                         throw new Exception("Communication timeout.");
                     }
 
-                    if (connection.ReceivePackage(out received) != IppMessage.DataPackageSuccessfullyReceived)
+                    if (connection.ReceivePackage(out received) != IppConnection.ReceiveResult.Ok)
                     {
                         throw new InstrumentChannelCommunicationException();
                     }
@@ -466,7 +466,7 @@ namespace Ion.Sdk.Ici
                 var resString = cmd.Serialize();
                 var package = IppPackageHelper.CreateStandardPackage(resString);
 
-                if (connection.SendPackage(package) != IppMessage.DataPackageSuccessfullySent)
+                if (connection.SendPackage(package) != IppConnection.SendResult.Ok)
                 {
                     throw new InstrumentChannelCommunicationException();
                 }
@@ -485,7 +485,7 @@ namespace Ion.Sdk.Ici
                         throw new Exception("Communication timeout.");
                     }
 
-                    if (connection.ReceivePackage(out received) != IppMessage.DataPackageSuccessfullyReceived)
+                    if (connection.ReceivePackage(out received) != IppConnection.ReceiveResult.Ok)
                     {
                         throw new InstrumentChannelCommunicationException();
                     }
@@ -516,7 +516,7 @@ namespace Ion.Sdk.Ici
                 var response = command.Serialize();
                 var package = IppPackageHelper.CreateStandardPackage(command.Serialize());
 
-                if (connection.SendPackage(package) != IppMessage.DataPackageSuccessfullySent)
+                if (connection.SendPackage(package) != IppConnection.SendResult.Ok)
                     throw new InstrumentChannelCommunicationException();
             }
             #endregion

@@ -260,7 +260,7 @@ namespace Ion.Sdk.Ici
                 {
                     case var payload when !(payload.Item4 is null):
                         var idiResult = await Ion.Sdk.Idi.MeasurementResult.CreateAsync(payload.Item4.ResultId, test.Region, test.Measurement);
-                        Ion.Tools.Common.Mapper.Map<Ion.Sdk.Idi.IdiContext>.From(payload.Item4).To(idiResult);
+                        Ion.Sdk.Framework.Mapper.Map<Ion.Sdk.Idi.IdiContext>.From(payload.Item4).To(idiResult);
                         Channel.BlackBox.Publish(new Channel.BlackBox.Message.IntermediateResult(payload.Item1, payload.Item2, idiResult, test.Measurement.BaseId,
                             this, worker));
                         break;
@@ -322,9 +322,11 @@ namespace Ion.Sdk.Ici
                     worker.ActionsChanged -= Worker_ActionsChanged;
                     worker.MeasuringStatusChanged -= Worker_MeasuringStatusChanged;
                     worker.Finished -= OnSingleTestFinished;
-                    if (sendIntermediateResults && worker is SingleTestChannel singleTestChannel)
+                    if (worker is SingleTestChannel singleTestChannel)
                     {
+                        singleTestChannel.TouchTestReceived -= OnTouchTestResult;
                         singleTestChannel.MeasurementResultReceived -= OnMeasurementResult;
+                        singleTestChannel.GraphStreamResultReceived -= OnGraphStream;
                     }
                     if (ReferenceEquals(worker, singleTestWorker))
                     {
@@ -378,7 +380,7 @@ namespace Ion.Sdk.Ici
                 {
                     case var payload when !(payload.Item4 is null):
                         var instance = await Ion.Sdk.Idi.MeasurementResult.CreateAsync(payload.Item4.ResultId, region, null);
-                        Ion.Tools.Common.Mapper.Map<Ion.Sdk.Idi.IdiContext>.From(payload.Item4).To(instance);
+                        Ion.Sdk.Framework.Mapper.Map<Ion.Sdk.Idi.IdiContext>.From(payload.Item4).To(instance);
                         Channel.BlackBox.Publish(new Channel.BlackBox.Message.IntermediateResult(payload.Item1, payload.Item2, instance, payload.Item3, this, worker));
                         break;
                 }
@@ -469,10 +471,9 @@ namespace Ion.Sdk.Ici
                     worker.Paused -= OnPause;
                     worker.StepEndDecided -= OnStepEndDecision;
                     worker.Finished -= OnAutoSequenceFinished;
-                    if (sendIntermediateResults && worker is SingleTestChannel singleTestChannel)
-                    {
-                        singleTestChannel.MeasurementResultReceived -= OnMeasurementResult;
-                    }
+                    worker.IconChanged -= Worker_IconChanged;
+                    worker.ActionsChanged -= Worker_ActionsChanged;
+                    worker.MeasuringStatusChanged -= Worker_MeasuringStatusChanged;
                     if (ReferenceEquals(worker, autosequenceWorker))
                     {
                         if (worker is BlackBoxAutoSequenceWorker finishedWorker)

@@ -36,7 +36,7 @@ namespace Ion.Sdk.Ici
 
 		public static BlackBoxResponse Resolve(BlackBoxCommand command)
 		{
-			switch (command.Name)
+			switch (command.Name?.ToUpperInvariant())
 			{
 				case HELP:
 					return Help.Resolve(command);
@@ -69,7 +69,7 @@ namespace Ion.Sdk.Ici
 		/// </summary>
 		public static async Task<BlackBoxResponse> ResolveAsync(BlackBoxCommand command)
 		{
-			switch (command.Name)
+			switch (command.Name?.ToUpperInvariant())
 			{
 				case HELP:
 					return Help.Resolve(command);
@@ -429,14 +429,14 @@ namespace Ion.Sdk.Ici
 				{
 				}
 
-				protected void Parse(Action parseAction)
+				protected void Parse(System.Action parseAction)
 				{
 					try
 					{
 						parseAction();
 
 						var stepAndCountParameter = base.Command.Parameters
-							.Skip(1).FirstOrDefault(p => p.Primary == "COUNT");
+							.Skip(1).FirstOrDefault(p => p.Primary == "AT_STEP");
 
 						string value = stepAndCountParameter?.Alternate;
 						if (string.IsNullOrEmpty(value))
@@ -445,7 +445,7 @@ namespace Ion.Sdk.Ici
 							SequenceStepIndex = result;
 
 						var stepAndCountParameter2 = base.Command.Parameters
-							.Skip(1).FirstOrDefault(p => p.Primary == "AT_STEP");
+							.Skip(1).FirstOrDefault(p => p.Primary == "COUNT");
 						string value2 = stepAndCountParameter2?.Alternate;
 						if (string.IsNullOrEmpty(value2))
 							value2 = "";
@@ -465,7 +465,7 @@ namespace Ion.Sdk.Ici
 						await parseFunc();
 
 						var stepAndCountParameter = base.Command.Parameters
-							.Skip(1).FirstOrDefault(p => p.Primary == "COUNT");
+							.Skip(1).FirstOrDefault(p => p.Primary == "AT_STEP");
 
 						string value = stepAndCountParameter?.Alternate;
 						if (string.IsNullOrEmpty(value))
@@ -474,7 +474,7 @@ namespace Ion.Sdk.Ici
 							SequenceStepIndex = result;
 
 						var stepAndCountParameter2 = base.Command.Parameters
-							.Skip(1).FirstOrDefault(p => p.Primary == "AT_STEP");
+							.Skip(1).FirstOrDefault(p => p.Primary == "COUNT");
 						string value2 = stepAndCountParameter2?.Alternate;
 						if (string.IsNullOrEmpty(value2))
 							value2 = "";
@@ -543,7 +543,7 @@ namespace Ion.Sdk.Ici
 					Parse(() =>
 					{
 						var statusParameter = GetParameter();
-						var statusBBParam = command.Parameters.FirstOrDefault(item => item.Primary == LIMIT.ToUpper());
+						var statusBBParam = command.Parameters.FirstOrDefault(item => item.Primary == STATUS);
 						GeneralStatus status = BlackBox.BlackBoxService.ParseGeneralStatus(statusBBParam?.Detail);
 
 						Payload = new IciMeasurementResult(int.Parse(statusParameter.Alternate), statusParameter.Detail, status);
@@ -808,7 +808,7 @@ namespace Ion.Sdk.Ici
 					});
 				}
 
-				public static Status From(BlackBoxCommand command) => new Status(command);
+				public static SingleTest.Status From(BlackBoxCommand command) => new SingleTest.Status(command);
 			}
 
 			/// <summary>
@@ -1033,14 +1033,14 @@ namespace Ion.Sdk.Ici
 				{
 				}
 
-				protected void Parse(Action parseAction)
+				protected void Parse(System.Action parseAction)
 				{
 					try
 					{
 						parseAction();
 
 						var stepAndCountParameter = base.Command.Parameters
-							.Skip(1).FirstOrDefault(p => p.Primary == COUNT);
+							.Skip(1).FirstOrDefault(p => p.Primary == AT_STEP);
 
 						string value = stepAndCountParameter?.Alternate;
 						if (string.IsNullOrEmpty(value))
@@ -1049,7 +1049,7 @@ namespace Ion.Sdk.Ici
 							SequenceStepIndex = result;
 
 						var stepAndCountParameter2 = base.Command.Parameters
-							.Skip(1).FirstOrDefault(p => p.Primary == AT_STEP);
+							.Skip(1).FirstOrDefault(p => p.Primary == COUNT);
 						string value2 = stepAndCountParameter2?.Alternate;
 						if (string.IsNullOrEmpty(value2))
 							value2 = "";
@@ -1131,7 +1131,7 @@ namespace Ion.Sdk.Ici
 			#endregion Visualization - NAME
 
 			#region Visualization - CHECK_BOX
-			internal sealed class CheckBox : InspectionResponse<(string Name, string Caption, string Status, string AdditionalInformation)>
+			internal sealed class CheckBox : InspectionResponse<(string Name, string Caption, string Status, string AdditionalInformation, string Id, string ParentId, string StatusValues)>
 			{
 				public CheckBox(BlackBoxCommand command)
 					: base(command)
@@ -1142,6 +1142,9 @@ namespace Ion.Sdk.Ici
 						var caption = string.Empty;
 						var status = string.Empty;
 						var additionalInfo = string.Empty;
+						var id = string.Empty;
+						var parentId = string.Empty;
+						var statusValues = string.Empty;
 
 						foreach (var param in command.Parameters)
 						{
@@ -1151,10 +1154,13 @@ namespace Ion.Sdk.Ici
 								case CAPTION: caption = param.Detail; break;
 								case STATUS: status = param.Detail; break;
 								case "ADDITIONAL_INFORMATION": additionalInfo = param.Detail; break;
+								case ID: id = param.Detail; break;
+								case PARENT_ID: parentId = param.Detail; break;
+								case STATUS_VALUES: statusValues = param.Detail; break;
 							}
 						}
 
-						Payload = (name, caption, status, additionalInfo);
+						Payload = (name, caption, status, additionalInfo, id, parentId, statusValues);
 					});
 				}
 			}
@@ -1224,7 +1230,7 @@ namespace Ion.Sdk.Ici
 				{
 				}
 
-				protected void Parse(Action parseAction)
+				protected void Parse(System.Action parseAction)
 				{
 					try
 					{

@@ -262,7 +262,7 @@ namespace Ion.Sdk.Ici
         {
             while (IppConnection.ArePackagesAvailable)
             {
-                if (IppConnection.ReceivePackage(out IIppPackage package) == IppConnection.ReceiveResult.Success)
+                if (IppConnection.ReceivePackage(out IIppPackage package) == IppConnection.ReceiveResult.Ok)
                 {
                     Transmit?.Invoke(this, EventArgs.Empty);
                     string text = IppPackageHelper.ConvertByteListToText(package.GetContent()).Trim();

@@ -152,7 +152,7 @@ namespace Ion.Sdk.Ici
 				// convert the modules on the worker thread
 				var pvModules = new List<IciPvModule>();
 				foreach (var module in modules)
-					pvModules.Add(await Task.Run(() => new IciPvModule(module)));
+					pvModules.Add(await Task.Run(() => module.ToObjectAsync()));
 
 				// write the modules to the file
 				using (var fileStream = File.Create(fileNamePath))

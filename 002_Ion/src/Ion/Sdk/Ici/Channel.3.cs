@@ -60,11 +60,11 @@ namespace Ion.Sdk.Ici
 				int sendTimeout = 10000, int receiveTimeout = 10000, int retries = 3,
 				string blackBoxPassword = "", string highVoltagePassword = "")
 			{
-				return await Task<IBlackBoxChannelTaskSource>.Factory.StartNew(() => Create(
-					InstrumentChannelTaskSource.Create(
+				return Create(
+					await Serial.OpenAsync(
 						portName, baudrate, isBluetoothConnection,
 						sendTimeout, receiveTimeout, retries),
-					blackBoxPassword, highVoltagePassword));
+					blackBoxPassword, highVoltagePassword);
 			}
 
 			/// <summary> 

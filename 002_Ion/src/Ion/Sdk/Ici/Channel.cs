@@ -1,6 +1,5 @@
 namespace Ion.Sdk.Ici
 {
-    using Ion.Sdk.Common.Tracing;
     using Ion.Sdk.Idi;
     using System;
     using System.Diagnostics;
@@ -193,7 +192,7 @@ namespace Ion.Sdk.Ici
                 // channel while it is still reading.
                 using (InstrumentChannelTaskSource instrumentChannel = Channel.Atmpx.Open(fileNamePath))
                 {
-                    return await instrumentChannel.DownloadAutoSequenceAsync();
+                    return await instrumentChannel.DownloadAutoSequenceGroupAsync();
                 }
             }
 
@@ -204,7 +203,10 @@ namespace Ion.Sdk.Ici
             /// <returns></returns>
             public static async Task WriteAsync(AutoSequenceGroup autoSequenceGroup, string fileNamePath, CancellationToken? cancellationToken = null)
             {
-                InstrumentChannelTaskSource instrumentChannel = Channel.Atmpx.Open(fileNamePath);
+                using (InstrumentChannelTaskSource instrumentChannel = Channel.Atmpx.Open(fileNamePath))
+                {
+                    await instrumentChannel.UploadAutoSequenceGroup(autoSequenceGroup, cancellationToken);
+                }
             }
         }
     }

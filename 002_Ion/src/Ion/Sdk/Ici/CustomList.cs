@@ -24,7 +24,7 @@ namespace Ion.Sdk.Ici {
             public static Task<Ion.Sdk.Idi.CustomList> ReadAsync(string fileNamePath) {
                 return Task.Factory.StartNew(() => {
                     var buffer = System.IO.File.ReadAllBytes(fileNamePath);
-                    return CustomList.ParseCustomList(buffer);
+                    return new Ion.Sdk.Idi.CustomList().From(CustomList.ParseCustomList(buffer));
                 });
             }
 
@@ -36,7 +36,7 @@ namespace Ion.Sdk.Ici {
                 if (!System.IO.File.Exists(fileNamePath)) { throw new System.IO.FileNotFoundException($"File not found at path ${fileNamePath}", fileNamePath); }
                 return Task.Run(() => {
                     var json = System.Text.Encoding.UTF8.GetString(System.IO.File.ReadAllBytes(fileNamePath));
-                    return Newtonsoft.Json.JsonConvert.DeserializeObject<Ion.Sdk.Idi.CustomList>(json);
+                    return new Ion.Sdk.Idi.CustomList().From(Newtonsoft.Json.JsonConvert.DeserializeObject<IciCustomList>(json));
                 });
             }
 
@@ -46,9 +46,8 @@ namespace Ion.Sdk.Ici {
             /// <param name="customList">The custom list.</param>
             /// <param name="fileNamePath">The file name and path of the instrument.</param>
             public static async Task WriteAsync(Ion.Sdk.Idi.CustomList customList, string fileNamePath) {
-                using (var fileStream = new System.IO.FileStream(fileNamePath, FileMode.OpenOrCreate)) {
-                    var buffer = customList.ToBuffer();
-                    await fileStream.WriteAsync(buffer, 0, buffer.Length);
+                using (var fileStream = new System.IO.FileStream(fileNamePath, FileMode.Create)) {
+                    await WriteToStreamAsync(await customList.ToObjectAsync(), fileStream);
                 }
             }
             #endregion

@@ -6,7 +6,6 @@ namespace Ion.Sdk.Ici
     using System.Net.Http;
     using System.Threading.Tasks;
     using Ion.Sdk.Logging;
-    using Ion.Validation;
     using Serilog;
 
     /// <summary>
@@ -251,7 +250,7 @@ namespace Ion.Sdk.Ici
             }
 
             var manifestDownloadLocation = 
-                updateServerLocationUrl + RegKeyUpdate + "/" + instrumentCode + ManifestFilename;
+                updateServerLocationUrl + RegKeyUpdate + "/" + instrumentCode + "/" + ManifestFilename;
 
             log.Debug("Getting firmware update manifest from {baseUrl}", updateServerLocationUrl);
             var getStringResponse = await Client.GetAsync(manifestDownloadLocation);

@@ -16,8 +16,8 @@ namespace Ion.Sdk.Ici
 
             foreach (var license in licenses.Where(it => it.StartsWith("ARS-", System.StringComparison.Ordinal)))
             {
-                var lProfileCode = license.Substring(1, 4);
-                var normalFeatureSets = license.Substring(5, 4);
+                var lProfileCode = license.Substring(4, 4);
+                var normalFeatureSets = license.Substring(8, 4);
 
                 if (featureSets.Length != 0
                     && featureSets.All(it => string.Compare(it, normalFeatureSets, System.StringComparison.Ordinal) != 0))

@@ -19,7 +19,7 @@ namespace Ion.Sdk.Ici {
             /// Initializes a new instance of <see cref="IInspectionDefinitionsTaskSource"/> that uses the specified file name and path.
             /// </summary>
             /// <param name="fileNamePath">The file name and path of the instrument.</param>
-            public static IInspectionDefinitionsTaskSource Open(string fileNamePath) => new InspectionDefinitionsSource(fileNamePath);
+            public static IInspectionDefinitionsTaskSource Open(string fileNamePath) => new InspectionSource(fileNamePath);
 
             /// <summary>
             /// Asynchronously reads a collection of inspection definitions from an instrument.

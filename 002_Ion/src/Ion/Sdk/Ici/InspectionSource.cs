@@ -7,6 +7,7 @@ using Ion.Sdk.Ddr;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ici.Communication.Padfx;
 using Ion.Sdk.Ici.Data.Tests;
+using XNames = global::XmlHelpers.FormatTags;
 
 namespace Ion.Sdk.Ici
 {
@@ -61,7 +62,7 @@ namespace Ion.Sdk.Ici
             var document = new XDocument(new XElement(XNames.Explorer, hostInformation, customInspections));
             await Task.Run(() =>
             {
-                XmlHelpers.UpdateChecksumAttribute(document, "Checksum");
+                XmlHelpers.UpdateChecksumAttribute(document, XNames.Explorer);
                 using (var stream = new System.IO.FileStream(inspectionsFilePath, System.IO.FileMode.Create))
                 {
                     XmlHelpers.SaveDocument(document, stream);

@@ -30,8 +30,8 @@ namespace Ion.Sdk.Ici
         protected abstract IInstrumentChannelWorker<bool> _UploadProject(IciProject project);
         protected abstract IInstrumentChannelWorker<bool> _UploadProject(Workspace project);
         protected abstract IInstrumentChannelWorker<bool> _UploadLicense(string licenseKey);
-        protected abstract ITestRunWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration);
-        protected abstract IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration);
+        protected abstract IBlackBoxResultWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration);
+        protected abstract IBlackBoxStepWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration);
         protected abstract IInstrumentChannelWorker<int> _GetMaxPvModules();
         protected abstract IInstrumentChannelWorker<IEnumerable<IciPvModule>> _DownloadPvModules();
         protected abstract IInstrumentChannelWorker<bool> _UploadPvModules(IEnumerable<IciPvModule> pvModules);
@@ -54,14 +54,17 @@ namespace Ion.Sdk.Ici
             if (disposed) throw new ObjectDisposedException(ResourceTextDecoder.DecodeText("", 63665));
         }
 
-        private readonly object locker = new object();
+        private readonly System.Threading.SemaphoreSlim locker = new System.Threading.SemaphoreSlim(1, 1);
         protected bool disposed = false;
 
         protected internal InstrumentChannel()
         {
         }
 
-        internal object Locker => locker;
+        internal System.Threading.SemaphoreSlim Locker => locker;
+
+        /// <summary>True in the async flow that holds <see cref="Locker"/>, so a worker run inside another's DoWork does not wait for it.</summary>
+        internal System.Threading.AsyncLocal<bool> LockHeld { get; } = new System.Threading.AsyncLocal<bool>();
 
         internal IInstrumentChannelWorker<bool> DeleteProject(IciProjectInfo info)
         {
@@ -151,17 +154,17 @@ namespace Ion.Sdk.Ici
             return worker;
         }
 
-        internal ITestRunWorker<IciSingleTest> StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
+        internal IBlackBoxResultWorker<IciSingleTest> StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
         {
-            ITestRunWorker<IciSingleTest> worker;
+            IBlackBoxResultWorker<IciSingleTest> worker;
             ThrowIfDisposed();
             worker = _StartSingleTest(test, configuration);
             return worker;
         }
 
-        internal IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
+        internal IBlackBoxStepWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
         {
-            IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> worker;
+            IBlackBoxStepWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> worker;
             ThrowIfDisposed();
             worker = _StartAutoSequence(name, configuration);
             return worker;
@@ -214,7 +217,7 @@ namespace Ion.Sdk.Ici
 
         public IInstrumentChannelWorker<IEnumerable<WorkspaceInfo>> GetWorkspaceList() =>
             new WorkerProxyList<WorkspaceInfo, IciProjectInfo>(GetProjectList(), info =>
-                Task.FromResult(new WorkspaceInfo()));
+                new WorkspaceInfo().FromAsync(info));
 
         public async Task<IInstrumentChannelWorker<bool>> DeleteWorkspace(WorkspaceInfo workspace)
         {
@@ -250,7 +253,7 @@ namespace Ion.Sdk.Ici
 
         public IInstrumentChannelWorker<IEnumerable<AutoSequenceGroupInfo>> GetAutoSequenceGroupList() =>
             new WorkerProxyList<AutoSequenceGroupInfo, IciAutoSequenceGroupInfo>(GetAutotestGroupList(), info =>
-                Task.FromResult(new AutoSequenceGroupInfo()));
+                new AutoSequenceGroupInfo().FromAsync(info));
 
         public IInstrumentChannelWorker<bool> IsLicensed()
         {
@@ -319,10 +322,15 @@ namespace Ion.Sdk.Ici
 
         public void Close()
         {
-            lock (locker)
+            locker.Wait();
+            try
             {
                 Dispose(true);
                 GC.SuppressFinalize(this);
+            }
+            finally
+            {
+                locker.Release();
             }
         }
 

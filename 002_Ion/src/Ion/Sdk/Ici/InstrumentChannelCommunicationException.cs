@@ -13,7 +13,10 @@ namespace Ion.Sdk.Ici
         internal InstrumentChannelCommunicationException(Exception innerException)
             : base("Communication to an instrument channel failed.", innerException)
         { }
-        internal InstrumentChannelCommunicationException(string message, Exception innerException)
+        internal InstrumentChannelCommunicationException()
+            : this((Exception)null)
+        { }
+        internal InstrumentChannelCommunicationException(string message, Exception innerException = null)
             : base(message, innerException)
         { }
     }

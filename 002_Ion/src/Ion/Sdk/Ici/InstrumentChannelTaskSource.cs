@@ -205,7 +205,7 @@ namespace Ion.Sdk.Ici
             var source = new ChannelOperation<string>(_instrumentChannel.DownloadLogs(targetDir));
             if (_progressIndicator != null)
                 source.Use(_progressIndicator);
-            source.Worker.ExecuteAsync();
+            source.Worker.BeginExecute();
             return source.Completion.Task;
         }
         #endregion // InstrumentChannel methods

@@ -113,7 +113,7 @@ namespace Ion.Sdk.Ici
             {
                 ippLink?.Dispose();
                 ippConnection?.Dispose();
-                logger.Error(ex, "Failed to create IPP link for {PortName} at {Baudrate}");
+                logger.Error(ex, "Failed to create IPP link for {PortName} at {Baudrate}", portname, baudrate);
                 throw new CommunicationChannelCreationException(portname, baudrate, ex);
             }
         }
@@ -167,7 +167,7 @@ namespace Ion.Sdk.Ici
             catch (Exception ex)
             {
                 logger.Error(ex, "Failed to create IPP link to {Host} on port {Port}", hostNameOrAddress, portNumber);
-                throw new CommunicationChannelCreationException(hostNameOrAddress, portNumber.ToString(), ex);
+                throw new CommunicationChannelCreationException(hostNameOrAddress, portNumber, ex);
             }
         }
 

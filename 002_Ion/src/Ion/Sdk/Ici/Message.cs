@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Ion.Sdk.Ici.BlackBox.Model;
-using Ion.Sdk.Ici.Interop.BlackBox;
-using Ion.Sdk.Idi.BlackBox;
-using Ion.Sdk.Shared.Ddr;
 
 namespace Ion.Sdk.Ici
 {

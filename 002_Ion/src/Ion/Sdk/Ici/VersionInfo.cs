@@ -12,7 +12,7 @@ namespace Ion.Sdk.Ici
         /// <summary>
         /// Regular expression pattern
         /// </summary>
-        static readonly Regex versionPattern = new Regex(@"^(\d+)(?:\.(\d+))?(?:\.(\d+))?$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        static readonly Regex versionPattern = new Regex(@"^((\d+)(?:\.(\d+))?(?:\.(\d+))?)(?:\.\d+)?$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Gets major version

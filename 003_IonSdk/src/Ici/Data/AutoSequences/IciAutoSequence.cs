@@ -22,6 +22,7 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
         public override GeneralStatus Status { get; set; } = GeneralStatus.AlwaysPrimary;
 
         public string Comment { get; set; }
+        public string Date { get; set; }
 
         private IciAutoSequenceHeader header;
         public IciAutoSequenceHeader Header { get => header; internal set => header = value; }

@@ -8,8 +8,8 @@ namespace Ion.Sdk.Ici.Data.AutoSequences {
     class IciAutoSequenceGroupInfo : IciDataObject<IciAutoSequenceGroupInfo> {
         private readonly string fullPath;
 
-        public string Name => Path.GetFileName(fullPath);
-        internal string Directory => Path.GetDirectoryName(fullPath);
+        public string Name => fullPath?.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+        internal string Directory => fullPath?.Substring(0, System.Math.Max(0, fullPath.LastIndexOfAny(new[] { '\\', '/' })));
         internal string FullPath => fullPath;
 
         /// <summary>

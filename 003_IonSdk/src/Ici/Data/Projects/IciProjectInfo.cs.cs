@@ -9,9 +9,9 @@ namespace Ion.Sdk.Ici.Data.Projects
         /// <summary>
         /// Includes the extension. A path ending in a directory separator gives an empty name.
         /// </summary>
-        public string Name => Path.GetFileName(fullPath);
+        public string Name => fullPath?.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 
-        internal string Directory => Path.GetDirectoryName(fullPath);
+        internal string Directory => fullPath?.Substring(0, System.Math.Max(0, fullPath.LastIndexOfAny(new[] { '\\', '/' })));
 
         internal string FullPath => fullPath;
 

@@ -7,7 +7,7 @@ namespace Ion.Sdk.Framework
     /// <summary>
     /// These are internal 
     /// </summary>
-    internal static class Extensions
+    internal static partial class Extensions
     {
         /// <summary>
         /// Builds a lookup by Id; when two items share an Id, the later one replaces the earlier

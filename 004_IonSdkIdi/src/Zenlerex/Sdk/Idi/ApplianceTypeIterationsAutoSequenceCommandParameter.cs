@@ -1,4 +1,4 @@
-namespace Zenlerex.Sdk.Idi
+namespace Ion.Sdk.Idi
 {
     /// <summary>
     /// Encapsulates the argument for the IDI Server command associated with appliance type iterations. 

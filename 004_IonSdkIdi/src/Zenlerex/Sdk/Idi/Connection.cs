@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
-using Zenlerex.Tools.Common.Mapper;
-using Zenlerex.Sdk.Framework;
-using Zenlerex.Sdk.Ddr;
-using Zenlerex.Sdk.Ici.Data.Configurator;
+using Ion.Sdk.Framework.Mapper;
+using Ion.Sdk.Framework;
+using Ion.Sdk.Ddr;
+using Ion.Sdk.Ici.Data.Configurator;
 
-namespace Zenlerex.Sdk.Idi
+namespace Ion.Sdk.Idi
 {
     public sealed class Connection : IObjectInitializer<IciConnection>
     {
@@ -30,7 +30,7 @@ namespace Zenlerex.Sdk.Idi
             }
         }
 
-        private Zenlerex.Sdk.Framework.Lazy lazy;
+        private Ion.Sdk.Framework.Lazy lazy;
 
         private readonly List<MeasurementParameter> parameters;
         private readonly List<Function> functions;
@@ -85,7 +85,7 @@ namespace Zenlerex.Sdk.Idi
         {
             var target = Map<IdiContext>.From(this).To<IciConnection>();
 
-            target.Parameters.AddRange(this.parameters.Where(a => a.Value != null).Select(a => Map<IdiContext>.From(a).To<Zenlerex.Sdk.Ici.Data.Measurements.IciParameter>()));
+            target.Parameters.AddRange(this.parameters.Where(a => a.Value != null).Select(a => Map<IdiContext>.From(a).To<Ion.Sdk.Ici.Data.Measurements.IciParameter>()));
             target.Functions.AddRange(this.functions.Select(a => ObjectInitializerExtensions.ToObject<IciFunction>(a)));
 
             return target;
@@ -95,7 +95,7 @@ namespace Zenlerex.Sdk.Idi
         {
             var target = Map<IdiContext>.From(this).To<IciConnection>();
 
-            target.Parameters.AddRange(this.parameters.Where(a => a.Value != null).Select(a => Map<IdiContext>.From(a).To<Zenlerex.Sdk.Ici.Data.Measurements.IciParameter>()));
+            target.Parameters.AddRange(this.parameters.Where(a => a.Value != null).Select(a => Map<IdiContext>.From(a).To<Ion.Sdk.Ici.Data.Measurements.IciParameter>()));
 
             foreach (var variable in this.functions)
             {
@@ -116,7 +116,7 @@ namespace Zenlerex.Sdk.Idi
 
             Map<IdiContext>.From(source).To(this);
 
-            this.lazy = new Zenlerex.Sdk.Framework.Lazy(() =>
+            this.lazy = new Ion.Sdk.Framework.Lazy(() =>
             {
                 var index = DataDisplayInfos.MeasurementParameterInfoList.GetIndex<ParameterInfo>();
 
@@ -124,7 +124,7 @@ namespace Zenlerex.Sdk.Idi
                 foreach (var variable in source.Parameters)
                 {
                     var info = index.TryGetValue(variable.ParameterId, out var item) ? item : null;
-                    var instance = info is null ? UnknownMeasurementParameter.Create(variable.ParameterId, region.Value) : ReadonlyMeasurementParameter.Create(info, region.Value);
+                    var instance = info is null ? (MeasurementParameter)UnknownMeasurementParameter.Create(variable.ParameterId, region.Value) : ReadonlyMeasurementParameter.Create(info, region.Value);
 
                     this.parameters.Add(Map<IdiContext>.From(variable).To<MeasurementParameter>(instance));
                 }
@@ -135,13 +135,13 @@ namespace Zenlerex.Sdk.Idi
             ,
             async () =>
             {
-                var index = (await DataDisplayInfosAsync.GetAllMeasurementParameterInfos()).GetIndex<ParameterInfo>();
+                var index = (await DataDisplayInfosAsync.GetAllMeasurementParameterInfos()).OfType<ParameterInfo>().GetIndex<ParameterInfo>();
 
                 this.parameters.Clear();
                 foreach (var variable in source.Parameters)
                 {
                     var info = index.TryGetValue(variable.ParameterId, out var item) ? item : null;
-                    var instance = info is null ? await UnknownMeasurementParameter.CreateAsync(variable.ParameterId, region.Value) : await ReadonlyMeasurementParameter.CreateAsync(info, region.Value);
+                    var instance = info is null ? (MeasurementParameter)await UnknownMeasurementParameter.CreateAsync(variable.ParameterId, region.Value) : await ReadonlyMeasurementParameter.CreateAsync(info, region.Value);
 
                     this.parameters.Add(Map<IdiContext>.From(variable).To<MeasurementParameter>(instance));
                 }
@@ -160,7 +160,7 @@ namespace Zenlerex.Sdk.Idi
 
         public Connection()
         {
-            this.lazy = new Zenlerex.Sdk.Framework.Lazy(() =>
+            this.lazy = new Ion.Sdk.Framework.Lazy(() =>
             {
             },
             () => Task.CompletedTask);

@@ -1,4 +1,4 @@
-namespace Zenlerex.Sdk.Idi
+namespace Ion.Sdk.Idi
 {
     public class FailOperationAfterEndOfTestAutoSequenceCommandParameter : OperationAfterEndOfTestAutoSequenceCommandParameter
     {

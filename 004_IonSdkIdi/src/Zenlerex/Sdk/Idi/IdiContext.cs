@@ -1,11 +1,8 @@
-using Zenlerex.Sdk.Ddr;
-using Zenlerex.Sdk.Idi.Converters;
-using Zenlerex.Sdk.Idi.Converters.AutoSequences;
-using Zenlerex.Sdk.Idi.Converters.Configurator;
-using Zenlerex.Tools.Common.Mapper;
+using Ion.Sdk.Ddr;
+using Ion.Sdk.Framework.Mapper;
 using System;
 
-namespace Zenlerex.Sdk.Idi
+namespace Ion.Sdk.Idi
 {
     internal sealed class IdiContext : Context
     {

@@ -33,7 +33,7 @@ namespace Ion.Sdk.Ici.Communication
                 if(currentPosition == totalLength)
                     return true;
 
-                readLength = inputStream.Read(buffer, 0, buffer.Length);
+                readLength = inputStream.Read(buffer, 0, (int)Math.Min(buffer.Length, totalLength - currentPosition));
                 currentPosition += readLength;
                 // If the input ends before inputLength bytes have been read, an IOException is
                 // thrown. Extra bytes after inputLength are never read.

@@ -71,25 +71,31 @@ namespace Ion.Sdk.Ici.Communication
 
         /// <summary>
         /// A null channel means DoWork runs without any channel lock. Otherwise, workers sharing
-        /// the same channel take the same Locker, so their DoWork calls do not start together.
+        /// the same channel take the same Locker until their DoWork task ends, so their work does not overlap.
         /// </summary>
-        Task<T> LockChannelIfNecesseryAndDoWork()
+        async Task<T> LockChannelIfNecesseryAndDoWork()
         {
-            if (instrumentChannel != null)
+            if (instrumentChannel != null && !instrumentChannel.LockHeld.Value)
             {
-                lock (instrumentChannel.Locker)
+                await instrumentChannel.Locker.WaitAsync();
+                instrumentChannel.LockHeld.Value = true;
+                try
                 {
-                    return DoWork();
+                    return await DoWork();
+                }
+                finally
+                {
+                    instrumentChannel.Locker.Release();
                 }
             }
             else
             {
-                return DoWork();
+                return await DoWork();
             }
         }
 
         /// <inheritdoc />
-        public Task<T> ExecuteAsync()
+        public async Task<T> ExecuteAsync()
         {
             // A call made while a run is in progress throws here and leaves that run's state
             // untouched.
@@ -106,11 +112,11 @@ namespace Ion.Sdk.Ici.Communication
 
             try
             {
-                return LockChannelIfNecesseryAndDoWork();
+                return await LockChannelIfNecesseryAndDoWork();
             }
             finally
             {
-                // Runs even when DoWork throws synchronously, so the worker can be started again.
+                // Runs once the work has ended, even when DoWork throws, so the worker can be started again.
                 SetIsInProgress(false);
             }
         }

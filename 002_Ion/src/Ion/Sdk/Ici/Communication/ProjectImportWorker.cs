@@ -97,7 +97,7 @@ namespace Ion.Sdk.Ici.Communication
 					bool flag2 = string.IsNullOrEmpty(file2);
 					if (!flag2)
 					{
-						CommandResult<bool> result = InstrumentCommands2.UploadStructure(ippConnection, file2 + ".dup.txt", languageEncoding, new Func<bool>(this.ShouldCancel));
+						CommandResult<bool> result = InstrumentCommands2.UploadStructure(ippConnection, file2, languageEncoding, new Func<bool>(this.ShouldCancel));
 						this.ReportProgress(100 * fileNumber / totalFileCount);
 						bool wasCanceled = result.WasCanceled;
 						if (wasCanceled)

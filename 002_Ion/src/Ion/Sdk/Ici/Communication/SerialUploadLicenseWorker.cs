@@ -18,16 +18,16 @@ namespace Ion.Sdk.Ici.Communication
         private bool UploadLicense()
         {
             var upload = serialInstrumentChannel.__UploadLicense(licenseKey);
-            var uploadResult = upload.Execute();
+            var uploadResult = upload.ExecuteAsync().GetAwaiter().GetResult();
             ReportProgress(50);
             var getInstInfo = serialInstrumentChannel.__GetInstrumentInfo();
-            var instInfo = getInstInfo.Execute();
+            var instInfo = getInstInfo.ExecuteAsync().GetAwaiter().GetResult();
             serialInstrumentChannel.InstrumentInfo = instInfo;
             ReportProgress(100);
             return uploadResult;
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return UploadLicense();
         }

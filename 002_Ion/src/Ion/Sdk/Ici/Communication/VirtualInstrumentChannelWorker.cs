@@ -14,7 +14,7 @@ namespace Ion.Sdk.Ici.Communication
             this.value = value;
         }
 
-        protected override TValue DoWork()
+        protected override async System.Threading.Tasks.Task<TValue> DoWork()
         {
             return value;
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Modules;
 using Ion.Sdk.Ici.Data.Tests;
-using Ion.Sdk.Ici.Channel.BlackBox;
+using static Ion.Sdk.Ici.Channel.BlackBox;
 
 namespace Ion.Sdk.Ici.Communication.Atmpx
 {
@@ -84,12 +84,12 @@ namespace Ion.Sdk.Ici.Communication.Atmpx
             throw new NotSupportedException();
         }
 
-        protected override ITestRunWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, ISingleTestConfiguration configuration)
+        protected override IBlackBoxResultWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, ISingleTestConfiguration configuration)
         {
             throw new NotSupportedException();
         }
     
-        protected override IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, IAutoSequenceConfiguration configuration)
+        protected override IBlackBoxStepWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, IAutoSequenceConfiguration configuration)
         {
             throw new NotSupportedException();
         }

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
+using Grammar = global::XmlHelpers.FormatTags;
+using Constants = global::XmlHelpers.FormatTags;
 
 namespace Ion.Sdk.Ici.Communication.Atmpx
 {
@@ -244,7 +246,7 @@ namespace Ion.Sdk.Ici.Communication.Atmpx
 
             var mainResourceDocument = XmlHelpers.CreateDocument(GenerateAutotestTemplate(autosequenceGroup));
 
-            XmlHelpers.UpdateChecksumAttribute(mainResourceDocument, Grammar.CONTENT);
+            XmlHelpers.UpdateChecksumAttribute(mainResourceDocument, Grammar.AUTOSEQUENCEGROUP_ELEMENT);
 
             using (var mainResourceStream = new MemoryStream())
             {
@@ -266,7 +268,7 @@ namespace Ion.Sdk.Ici.Communication.Atmpx
 
             var mainResourceDocument = XmlHelpers.CreateDocument(await GenerateAutotestTemplateAsync(autosequenceGroup));
 
-            XmlHelpers.UpdateChecksumAttribute(mainResourceDocument, Grammar.CONTENT);
+            XmlHelpers.UpdateChecksumAttribute(mainResourceDocument, Grammar.AUTOSEQUENCEGROUP_ELEMENT);
 
             using (var mainResourceStream = new MemoryStream())
             {

@@ -6,15 +6,8 @@ using System.IO;
 using System.Threading.Tasks;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ici.Communication;
-using Ion.Sdk.Ici.Communication.Manager.Requester;
-using Ion.Sdk.Ici.Communication.Manager.Responder;
 using System.IO.Compression;
-using Ion.Sdk.Ici.Communication.Manager;
-using Ion.Sdk.Ici.Exceptions;
-using Ion.Sdk.Idi.AutoSequences.Objects;
-using Ion.Sdk.Ici.Data.AutoSequences.Objects;
 using Projects = Ion.Sdk.Ici.Data.Projects;
-using Transformations = Ion.Sdk.Idi.Transformations;
 
 namespace Ion.Sdk.Ici.Communication.Atmpx
 {

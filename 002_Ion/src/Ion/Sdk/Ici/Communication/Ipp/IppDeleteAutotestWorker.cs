@@ -45,7 +45,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             });
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return DeleteProject(autotestInfo);
         }

@@ -6,7 +6,6 @@ using Ion.Sdk.Ici.Communication.Atmpx;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ipp;
-using Ion.Sdk.Ipp.Protocol.Core;
 using Ion.Sdk.Logging;
 using System.IO;
 
@@ -50,7 +49,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return IppTools.UseIppCommunication(ippConnection, (ippConnection) =>
             {
                 IppTools.CheckLicense(ippConnection, ShouldCancel, HandlePossibleCancelRequest);
-                EnterCommunicationModeIfPossible(ippConnection);
+                OpenDownloadUploadMenu(ippConnection);
 
                 string to = Path.Combine(IppUtility.Paths.EXPORT_PROJECT_PATH, autosequenceGroupInfo.Name);
 
@@ -126,7 +125,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             });
         }
 
-        protected override IciAutoSequenceGroup DoWork()
+        protected override async System.Threading.Tasks.Task<IciAutoSequenceGroup> DoWork()
         {
             return DownloadAutotestGroup();
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using Ion.Sdk.Ici.Communication.Atmpx;
 using Ion.Sdk.Ici.Data.CustomList;
 using Ion.Sdk.Ipp;
-using Ion.Sdk.Ipp.Protocol.Core;
 
 namespace Ion.Sdk.Ici.Communication.Ipp
 {
@@ -21,7 +20,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         /// <summary>
         /// Returns an empty list when the instrument's custom list file has size zero.
         /// </summary>
-        protected override IciCustomList DoWork()
+        protected override async System.Threading.Tasks.Task<IciCustomList> DoWork()
         {
             return IppTools.UseIppCommunication(ippConnection, (ippConnection) =>
             {
@@ -31,7 +30,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 if (protocolVersion?.CompareTo(VersionInfo.Parse("1.7")) < 0) throw new OperationNotSupported("Required Ipp Protocol version 1.7 or greater.");
 
                 IppTools.CheckLicense(ippConnection, ShouldCancel, HandlePossibleCancelRequest);
-                EnterCommunicationModeIfPossible(ippConnection);
+                OpenDownloadUploadMenu(ippConnection);
 
                 IppCommandResult<IppFileInfo> result1 = IppTools.GetDataFromFileFile(ippConnection, ShouldCancel);
 
@@ -49,7 +48,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                         if (result2.WasError) throw new InstrumentChannelCommunicationException($"ERROR {result2.ErrorNumber}");
                         if (result2.WasCanceled) HandlePossibleCancelRequest();
 
-                        customList = Channel.CustomList.Read(ms.ToArray());
+                        customList = Channel.CustomList.ParseCustomList(ms.ToArray());
                     }
                 }
                 return customList;

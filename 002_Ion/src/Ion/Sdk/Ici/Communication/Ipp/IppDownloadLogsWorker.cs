@@ -31,7 +31,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         /// <summary>
         /// Returns the zip path, or an empty string when no log files were downloaded.
         /// </summary>
-        protected override string DoWork()
+        protected override async System.Threading.Tasks.Task<string> DoWork()
         {
             return IppTools.UseIppCommunication(ippConnection, (ippConnection) =>
             {
@@ -40,7 +40,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 if(string.IsNullOrEmpty(targetDir)) targetDir = GetTempDir();
 
                 IppTools.CheckLicense(ippConnection, ShouldCancel, HandlePossibleCancelRequest);
-                EnterCommunicationModeIfPossible(ippConnection);
+                OpenDownloadUploadMenu(ippConnection);
 
                 // The filter keeps only the two named log files from the config directory.
                 IppCommandResult<bool> result = IppTools.DownloadDirectory(ippConnection, ConfigDir, targetDir, ShouldCancel, ReportProgress, file => logFiles.Contains(Path.GetFileName(file)));

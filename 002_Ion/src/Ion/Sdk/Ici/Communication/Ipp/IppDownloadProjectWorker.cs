@@ -31,12 +31,12 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             this.projectInfo = projectInfo;
         }
 
-        protected override IciProject DoWork()
+        protected override async System.Threading.Tasks.Task<IciProject> DoWork()
         {
             return IppTools.UseIppCommunication(ippConnection, ippConnection =>
             {
                 IppTools.CheckLicense(ippConnection, ShouldCancel, HandlePossibleCancelRequest);
-                EnterCommunicationModeIfPossible(ippConnection);
+                OpenDownloadUploadMenu(ippConnection);
 
                 return DownloadProject(ippConnection);
             });

@@ -19,7 +19,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             this.ippConnection = ippConnection;
         }
 
-        protected override IEnumerable<IciPvModule> DoWork()
+        protected override async System.Threading.Tasks.Task<IEnumerable<IciPvModule>> DoWork()
         {
             return IppTools.UseIppCommunication(ippConnection, ippConnection =>
             {
@@ -30,7 +30,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                 IppTools.CheckLicense(ippConnection, ShouldCancel, HandlePossibleCancelRequest);
 
-                EnterCommunicationModeIfPossible(ippConnection);
+                OpenDownloadUploadMenu(ippConnection);
 
                 // check if file with modules exist on the instrument
                 var modulesFile = IppTools.GetPvModulesFile(ippConnection, ShouldCancel);

@@ -2,13 +2,6 @@ using System.IO;
 
 namespace Ion.Sdk.Ici.Communication.Ipp
 {
-    internal enum IppFileType : int
-    {
-        GeneralFile = 0,
-        Directory,
-        SymbolicLink,
-    }
-
     [System.Diagnostics.DebuggerDisplay("{FullPath}")]
     internal class IppFileInfo
     {
@@ -19,7 +12,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
         public string Name => this.name;
         public string Path => this.path;
-        public string FullPath => System.IO.Path.Combine(this.path, this.name);
+        public string FullPath => IppUtility.Paths.Combine(this.path, this.name);
         public long Size => size;
         public IppFileType FileType => this.type;
 

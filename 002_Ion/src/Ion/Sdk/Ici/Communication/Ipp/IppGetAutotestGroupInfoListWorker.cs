@@ -55,7 +55,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             });
         }
 
-        protected override IEnumerable<IciAutoSequenceGroupInfo> DoWork()
+        protected override async System.Threading.Tasks.Task<IEnumerable<IciAutoSequenceGroupInfo>> DoWork()
         {
             return GetAutotestGroupList();
         }

@@ -16,7 +16,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             this.ippConnection = ippConnection;
         }
 
-        protected override int DoWork()
+        protected override async System.Threading.Tasks.Task<int> DoWork()
         {
             return IppTools.UseIppCommunication(ippConnection, ippConnection =>
             {
@@ -27,7 +27,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     return 0; // return 0 for instruents that do not support PvModule
 
                 // Unlike the module download, this skips the licence check.
-                EnterCommunicationModeIfPossible(ippConnection);
+                OpenDownloadUploadMenu(ippConnection);
 
                 // check if file with modules exist on the instrument
                 var modulesFile = IppTools.GetPvModulesFile(ippConnection, ShouldCancel);

@@ -54,7 +54,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             });
         }
 
-        protected override IEnumerable<IciProjectInfo> DoWork()
+        protected override async System.Threading.Tasks.Task<IEnumerable<IciProjectInfo>> DoWork()
         {
             return GetProjectList();
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ici.Data.Modules;
 using Ion.Sdk.Idi;
-using Ion.Sdk.Idi.Data;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ici.Data.CustomList;
@@ -156,7 +155,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         #endregion
 
         #region --- _StartSingleTest ---
-        protected override ITestRunWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
+        protected override IBlackBoxResultWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
         {
             // The test and its configuration are passed together with the channel, and the worker
             // reports progress on the single test.
@@ -165,7 +164,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         #endregion
 
         #region --- _StartAutoSequence ---
-        protected override IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
+        protected override IBlackBoxStepWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
         {
             // The sequence to start is chosen by its name, and the run is configured by the
             // black-box auto-sequence configuration.

@@ -36,7 +36,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             });
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IsOnline();
         }

@@ -39,7 +39,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             });
         }
 
-        protected override bool DoWork() => SelectAutotestGroup(autotestGroupName);
+        protected override async System.Threading.Tasks.Task<bool> DoWork() => SelectAutotestGroup(autotestGroupName);
 
         public IppSelectAutotestGroupWorker(IppConnection ippConnection, string autotestGroupName, InstrumentChannel instrumentChannel) : base(instrumentChannel)
         {

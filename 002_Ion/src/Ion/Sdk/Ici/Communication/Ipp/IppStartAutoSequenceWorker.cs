@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Ion.Sdk.Ddr;
-using Ion.Sdk.Ici.Communication.Ipp.Channel.BlackBox;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ipp;

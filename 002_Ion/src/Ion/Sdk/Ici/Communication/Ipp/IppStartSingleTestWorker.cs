@@ -1,6 +1,5 @@
 using System;
 
-using Ion.Sdk.Ici.Communication.Ipp.Channel.BlackBox;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ipp;

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading.Tasks;
-using Ion.Sdk.Common.Extensions;
 using Ion.Sdk.Ici.Properties;
 using Ion.Sdk.Ipp;
 using static Ion.Sdk.Ici.Channel;
@@ -68,7 +67,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         {
             var root = Path.GetFullPath(rootFolder);
             var rootWithSeparator = root.EndsWith(Path.DirectorySeparatorChar.ToString()) ? root : root + Path.DirectorySeparatorChar;
-            var fullPath = Path.GetFullPath(Path.Combine(root, relativePath));
+            var fullPath = Path.GetFullPath(Path.Combine(root, relativePath.Replace('\\', Path.DirectorySeparatorChar)));
 
             if (!fullPath.StartsWith(rootWithSeparator, StringComparison.OrdinalIgnoreCase) && !string.Equals(fullPath, root, StringComparison.OrdinalIgnoreCase))
                 throw new InstrumentChannelCommunicationException();
@@ -150,7 +149,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return result;
         }
 
-        public static async Task<T> UseIppCommunication<T>(IppConnection ippConnection, Func<IppConnection, Task<T>> useMethod)
+        public static async Task<T> UseIppCommunication<T>(this IppConnection ippConnection, Func<IppConnection, Task<T>> useMethod)
         {
             try
             {
@@ -181,6 +180,9 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 throw new InstrumentChannelCommunicationException(e);
             }
         }
+
+        public static T UseIppCommunication<T>(this IppConnection ippConnection, Func<IppConnection, T> useMethod)
+            => UseIppCommunication(ippConnection, connection => Task.FromResult(useMethod(connection))).GetAwaiter().GetResult();
 
         public static T EstablishAndUseIppCommunication<T>(IIppLink ippLink, ChannelAddress connectionSettings, Func<IppConnection, T> useMethod, bool disableDebugMessages = true)
         {
@@ -220,7 +222,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             }
         }
 
-        public static IppCommandResult<IEnumerable<TaggedValue>> SendCommand(IppConnection ippConnection, IppCommand command, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod, int? timeout = null)
+        public static IppCommandResult<IEnumerable<TaggedValue>> SendCommand(IppConnection ippConnection, IppCommand command, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null, int? timeout = null)
         {
             try
             {
@@ -232,9 +234,9 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                 var requestString = command.Serialize();
                 Debugger?.Info($"   > IPP: {requestString}");
-                var requestPackage = IppPackageHelper.CreateStandardPackage(requestString, DataIppPackage.Encoding.Utf8, StandardIppPackage.ControlCode.RequestAndWaitNoTimeout, StandardIppPackage.ControlCode.RequestAndWaitNoTimeout);
+                var requestPackage = IppPackageHelper.CreateStandardPackage(requestString, DataIppPackage.Encoding.Utf8);
 
-                if (ippConnection.SendPackage(requestPackage) != IppError.NoError)
+                if (ippConnection.SendPackage(requestPackage) != IppConnection.SendResult.Ok)
                     throw new InstrumentChannelCommunicationException(null);
 
                 if (command.ResultType == IppCommandResultType.None)
@@ -255,7 +257,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                     var receiveResult = timeout.HasValue ? ippConnection.ReceivePackage(out responsePackage, timeout.Value) : ippConnection.ReceivePackage(out responsePackage);
 
-                    if (receiveResult != IppConnection.ReceiveResult.Success)
+                    if (receiveResult != IppConnection.ReceiveResult.Ok)
                         throw new InstrumentChannelCommunicationException(null);
 
                     if (responsePackage.GetType() != requestPackage.GetType())
@@ -408,7 +410,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return new IppCommandResult<long>(false, false, 0, length);
         }
 
-        public static IppCommandResult<IEnumerable<IppFileInfo>> GetFileList(IppConnection ippConnection, string folderPath, bool scanRecursively, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod, Func<string, bool> filter = null)
+        public static IppCommandResult<IEnumerable<IppFileInfo>> GetFileList(IppConnection ippConnection, string folderPath, bool scanRecursively, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null, Func<string, bool> filter = null)
         {
             List<IppFileInfo> fileInfos = new List<IppFileInfo>();
 
@@ -428,7 +430,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                 if (responseTagValue.Tag == "F")
                 {
-                    var returnedFilePath = Path.Combine(folderPath, responseTagValue.Value);
+                    var returnedFilePath = IppUtility.Paths.Combine(folderPath, responseTagValue.Value);
 
                     if ((filter is null) || (filter(returnedFilePath)))
                     {
@@ -444,7 +446,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 {
                     fileInfos.Add(new IppFileInfo(responseTagValue.Value, folderPath, IppFileType.Directory, 0));
 
-                    var dirPath = Path.Combine(folderPath, responseTagValue.Value);
+                    var dirPath = IppUtility.Paths.Combine(folderPath, responseTagValue.Value);
 
                     if (scanRecursively)
                     {
@@ -563,7 +565,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     }
                 }
 
-                reportProgressMethod?.Invoke((int)(100.0 * totalReceivedData / fileInfo.Size));
+                reportProgressMethod?.Invoke(fileInfo.Size == 0 ? 100 : (int)(100.0 * totalReceivedData / fileInfo.Size));
 
                 if (totalReceivedData == fileInfo.Size)
                 {
@@ -573,7 +575,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     break; // done;
                 }
 
-                var command = IppUtility.Commands.CreateFileReadCommand(fileId, blockSize);
+                var command = IppUtility.Commands.CreateFileReadCommand(fileId, (int)Math.Min(blockSize, fileInfo.Size - totalReceivedData));
                 var commandResult = SendCommand(ippConnection, command, shouldCancelMethod, reportProgressMethod);
 
                 if ((commandResult.WasCanceled) || (commandResult.WasError))
@@ -656,7 +658,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     }
                 }
 
-                reportProgressMethod?.Invoke((int)(100.0 * totalSizeRead / totalSize));
+                reportProgressMethod?.Invoke(totalSize == 0 ? 100 : (int)(100.0 * totalSizeRead / totalSize));
 
                 if (totalSizeRead == totalSize)
                 {
@@ -668,7 +670,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                 try
                 {
-                    sizeRead = inputStream.Read(buffer, 0, buffer.Length);
+                    sizeRead = inputStream.Read(buffer, 0, (int)Math.Min(buffer.Length, totalSize - totalSizeRead));
                 }
                 catch(Exception e)
                 {
@@ -716,7 +718,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return new IppCommandResult<bool>(wasCanceled, wasError, errorNumber, true);
         }
 
-        public static IppCommandResult<bool> DeleteDirectoryAll(IppConnection ippConnection, string folderPath, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod)
+        public static IppCommandResult<bool> DeleteDirectoryAll(IppConnection ippConnection, string folderPath, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null)
         {
             var command = IppUtility.Commands.CreateDeleteDirectoryAllCommand(folderPath);
             var result = SendCommand(ippConnection, command, shouldCancelMethod, reportProgressMethod);
@@ -727,7 +729,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return new IppCommandResult<bool>(false, false, 0, true);
         }
 
-        public static IppCommandResult<bool> DeleteDirectory(IppConnection ippConnection, string folderPath, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod)
+        public static IppCommandResult<bool> DeleteDirectory(IppConnection ippConnection, string folderPath, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null)
         {
             var command = IppUtility.Commands.CreateDeleteDirectoryCommand(folderPath);
             var result = SendCommand(ippConnection, command, shouldCancelMethod, reportProgressMethod);
@@ -738,7 +740,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return new IppCommandResult<bool>(false, false, 0, true);
         }
 
-        public static IppCommandResult<bool> DeleteFile(IppConnection ippConnection, string fileNamePath, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod)
+        public static IppCommandResult<bool> DeleteFile(IppConnection ippConnection, string fileNamePath, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null)
         {
             var command = IppUtility.Commands.CreateDeleteFileCommand(fileNamePath);
             var result = SendCommand(ippConnection, command, shouldCancelMethod, reportProgressMethod);
@@ -831,7 +833,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
             foreach (var dir in Directory.EnumerateDirectories(uploadSourceDirPath, "*", System.IO.SearchOption.AllDirectories))
             {
-                var dirNoDrive = dir.Replace(uploadSourceDirPath, "").TrimStart('\\');
+                var dirNoDrive = dir.Replace(uploadSourceDirPath, "").TrimStart('\\', Path.DirectorySeparatorChar);
 
                 var result = CreateDirectory(ippConnection, directoryPath, dirNoDrive, shouldCancelMethod, null);
 
@@ -852,7 +854,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             {
                 using (var input = new FileStream(file, FileMode.Open, FileAccess.Read))
                 {
-                    var fileToUpload = Path.Combine(directoryPath, file.Replace(uploadSourceDirPath, string.Empty).TrimStart('\\'));
+                    var fileToUpload = IppUtility.Paths.Combine(directoryPath, file.Replace(uploadSourceDirPath, string.Empty).TrimStart('\\', Path.DirectorySeparatorChar));
 
                     var fileSize = Math.Max(file.Length, 1);
 
@@ -874,7 +876,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return new IppCommandResult<bool>(false, false, 0, true);
         }
 
-        public static IppCommandResult<bool> CreateDirectory(IppConnection ippConnection, string basePath, string folderName, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod)
+        public static IppCommandResult<bool> CreateDirectory(IppConnection ippConnection, string basePath, string folderName, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null)
         {
             var command = IppUtility.Commands.CreateCreateDirectoryCommand(basePath, folderName);
             var result = SendCommand(ippConnection, command, shouldCancelMethod, reportProgressMethod);
@@ -969,7 +971,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return new IppCommandResult<string>(false, false, 0, returnValue);
         }
 
-        public static IppCommandResult<bool> SelectAutotestGroup(IppConnection ippConnection, string autotestGroupName, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod)
+        public static IppCommandResult<bool> SelectAutotestGroup(IppConnection ippConnection, string autotestGroupName, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null)
         {
             var command = IppUtility.Commands.CreateAutotestGroupSelectCommand(autotestGroupName);
             var result = SendCommand(ippConnection, command, shouldCancelMethod, reportProgressMethod);
@@ -1014,7 +1016,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             return new IppCommandResult<bool>(false, false, 0, true);
         }
 
-        public static IppCommandResult<bool> IsLicensed(IppConnection ippConnection, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod)
+        public static IppCommandResult<bool> IsLicensed(IppConnection ippConnection, Func<bool> shouldCancelMethod, Action<int> reportProgressMethod = null)
         {
             var command = IppUtility.Commands.CreateGetInfoCommand();
             var result = SendCommand(ippConnection, command, shouldCancelMethod, null);
@@ -1060,7 +1062,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         {
             var result = GetInstrumentInfo(connection, shouldCancelMethod, progress => { }).Value;
 
-            var properties = result.GetAllProperties();
+            var properties = ((IInstrumentInfo)result).GetAllProperties();
 
             var property = properties.Where(property => property.Key == InstrumentInfo.KnownIds.GetName(InstrumentInfo.KnownIds.IppProtocolVersion)).Select(property => property.Value).FirstOrDefault();
 

@@ -54,7 +54,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     IppTools.CheckLicense(ippConnection, this.ShouldCancel, this.HandlePossibleCancelRequest);
                     // The licence is checked before anything else, so an unlicensed instrument
                     // fails before any file on it is touched.
-                    this.EnterCommunicationModeIfPossible(ippConnection);
+                    this.OpenDownloadUploadMenu(ippConnection);
                     // Get InstrumentInfo data
                     var instrumentInfoResult = IppTools.GetInstrumentInfo(ippConnection, this.ShouldCancel, null);
                     if (instrumentInfoResult.WasCanceled)
@@ -185,7 +185,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 });
         }
 
-        protected override string DoWork()
+        protected override async System.Threading.Tasks.Task<string> DoWork()
         {
             // Built lazily from the AutoSequenceGroup when the worker was created with that
             // constructor.

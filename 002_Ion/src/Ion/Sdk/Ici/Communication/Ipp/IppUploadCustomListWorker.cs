@@ -34,7 +34,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         }
 
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IppTools.UseIppCommunication(
                 this.ippConnection,
@@ -46,7 +46,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     if (protocolVersion?.CompareTo(VersionInfo.Parse("1.7")) < 0)
                         throw new OperationNotSupported("Required Ipp Protocol version 1.7 or greater.");
                     IppTools.CheckLicense(ippConnection, this.ShouldCancel, this.HandlePossibleCancelRequest);
-                    this.EnterCommunicationModeIfPossible(ippConnection);
+                    this.OpenDownloadUploadMenu(ippConnection);
 
                     // Get file header which has file path and file size.
                     var fileInfoResult = IppTools.GetDataFromFileFile(ippConnection, this.ShouldCancel);
@@ -68,7 +68,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     // Upload new file.
                     using (var stream = new MemoryStream())
                     {
-                        Channel.CustomList.Write(this.customList, stream);
+                        Channel.CustomList.WriteToStreamAsync(this.customList, stream).GetAwaiter().GetResult();
                         // Rewind after writing, otherwise the upload would start at the end of the
                         // stream and send nothing.
                         stream.Position = 0;

@@ -1,6 +1,5 @@
 using System;
 using Ion.Sdk.Ipp;
-using Ion.Sdk.Ipp.Binary;
 
 namespace Ion.Sdk.Ici.Communication.Ipp
 {
@@ -25,7 +24,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         }
 
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IppTools.UseIppCommunication(
                 this.ippConnection,

@@ -50,14 +50,14 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         }
 
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IppTools.UseIppCommunication(
             this.ippConnection,
             ippConnection =>
             {
                 IppTools.CheckLicense(ippConnection, this.ShouldCancel, this.HandlePossibleCancelRequest);
-                this.EnterCommunicationModeIfPossible(ippConnection);
+                this.OpenDownloadUploadMenu(ippConnection);
                 // Check if instrument supports autotests.
                 var profileCode = this.instrumentInfo.GetProperty(InstrumentInfo.KnownIds.ProfileCode)?.Value
                     ?? throw new NullReferenceException("Missing profile code.");
@@ -185,7 +185,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     this.HandlePossibleCancelRequest();
 
                 // Get only editable files that will be uploaded.
-                List<IciProjectResource> editableResources = project.Decompile().ToList();
+                List<IciProjectResource> editableResources = PadfxProjectBridge.DecompileProject(project).ToList();
                 this.totalSize = editableResources.Sum(r => r.Length);
 
                 this.currentSize = 0;
@@ -291,7 +291,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     var outBinFormatVersion = Math.Min(instrumentBinFormatVersion, sdkBinFormatVersion);
 
                     // Convert
-                    XmlConvert.XmlToBin(xmlDir, binDir, instrumentFirmwareBuildVersion, instrumentFirmwareFullVersion, outBinFormatVersion);
+                    XmlConvert.XmlToBin(xmlDir, binDir, instrumentFirmwareBuildVersion, instrumentFirmwareFullVersion, outBinFormatVersion, true);
 
                     // name of new project in instrument's storage
                     var nameResult = GetUniqueProjectName(project);
@@ -333,7 +333,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 try
                 {
                     Directory.CreateDirectory(targetDir);
-                    foreach (var resource in project.Decompile())
+                    foreach (var resource in PadfxProjectBridge.DecompileProject(project))
                     {
                         var directory = targetDir;
                         // Resources without a relative path are written straight into the root

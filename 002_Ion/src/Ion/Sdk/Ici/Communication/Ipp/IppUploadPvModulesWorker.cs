@@ -6,7 +6,7 @@ using Ion.Sdk.Ici.Data.Modules;
 using Ion.Sdk.Ipp;
 using static Ion.Sdk.Ici.Communication.Ipp.IppTools;
 
-using Channel = Ion.Sdk.Ici.Communication.Indf.Channel;
+using Channel = Ion.Sdk.Ici.Channel;
 
 namespace Ion.Sdk.Ici.Communication.Ipp 
 {
@@ -23,11 +23,11 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             this.pvModules = pvModules.ToList();
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
-            return UseIppCommunication(ippConnection, (ippConnection) => 
+            return IppTools.UseIppCommunication(ippConnection, (ippConnection) => 
             {
-                var ippProtocolVersion = GetProtocolVersion(ippConnection, ShouldCancel);
+                var ippProtocolVersion = IppTools.GetProtocolVersion(ippConnection, ShouldCancel);
                 // A null version skips this check; only a known version older than 1.10 is
                 // rejected.
                 if (ippProtocolVersion?.CompareTo(VersionInfo.Parse("1.10")) < 0) 
@@ -37,7 +37,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                 CheckLicense(ippConnection, ShouldCancel, HandlePossibleCancelRequest);
 
-                EnterCommunicationModeIfPossible(ippConnection);
+                OpenDownloadUploadMenu(ippConnection);
 
                 // Reading the file info first gives the target path and the module limit before
                 // anything is deleted or written.
@@ -61,7 +61,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                 using var ms = new MemoryStream();
                 // serialize to stream
-                Channel.PvModule.Write(pvModules.Take(pvModulesToTake), ms);
+                Channel.PvModule.WriteAsync(pvModules.Take(pvModulesToTake), ms).GetAwaiter().GetResult();
                 // The stream is rewound after writing so the upload reads from the start rather
                 // than from the end.
                 ms.Position = 0;

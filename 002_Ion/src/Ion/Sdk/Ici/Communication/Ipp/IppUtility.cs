@@ -148,7 +148,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp {
       public static IppCommand CreateCreateDirectoryCommand(string basePath, string folderName) {
         return new IppCommand(
           "MOS;MD",
-          "FULLPATH=" + Path.Combine(basePath, folderName),
+          "FULLPATH=" + Paths.Combine(basePath, folderName),
           IppCommandResultType.Done,
           IppCommandErrorType.Standard,
           null);
@@ -329,10 +329,12 @@ namespace Ion.Sdk.Ici.Communication.Ipp {
     }
     public static class Paths {
       public const string MOS_PATH = @".\__MOS__";
-      public static readonly string PROJECTS_PATH = Path.Combine(MOS_PATH, "proj");
-      public static readonly string TEMP_PATH = Path.Combine(MOS_PATH, "temp");
-      public static readonly string EXPORT_PROJECT_PATH = Path.Combine(TEMP_PATH, "xmlout");
-      public static readonly string IMPORT_PROJECT_PATH = Path.Combine(TEMP_PATH, "xmlin");
+      public static readonly string PROJECTS_PATH = Combine(MOS_PATH, "proj");
+      public static readonly string TEMP_PATH = Combine(MOS_PATH, "temp");
+      public static readonly string EXPORT_PROJECT_PATH = Combine(TEMP_PATH, "xmlout");
+      public static readonly string IMPORT_PROJECT_PATH = Combine(TEMP_PATH, "xmlin");
+      /// <summary>Joins instrument path parts with the instrument's '\', whatever the host's separator.</summary>
+      public static string Combine(params string[] parts) => Path.Combine(parts).Replace('/', '\\').Replace(@"\\", @"\");
     }
     public static class Defaults {
       public const int BLUETOOTH_LAG = 1250;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Ion.Sdk.Padfx;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Logging;
 using System.IO;

@@ -4,7 +4,6 @@ using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ici.Data.CustomList;
 using Ion.Sdk.Ici.Data.Modules;
-using Ion.Sdk.Ici.Data.Parameters;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ici.Data.Tests;
 
@@ -89,6 +88,11 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             throw new NotSupportedException();
         }
 
+        protected override IInstrumentChannelWorker<string> _UploadAutosequenceGroup(AutoSequenceGroup autoSequenceGroup)
+        {
+            throw new NotSupportedException();
+        }
+
         protected override IInstrumentChannelWorker<bool> _SelectAutotestGroup(string autotestGroupName)
         {
             throw new NotSupportedException();
@@ -104,12 +108,12 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             return new LicenseCheckWorker(filePath, this);
         }
 
-        protected override ITestRunWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
+        protected override IBlackBoxResultWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
         {
             throw new NotSupportedException();
         }
 
-        protected override IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>,IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
+        protected override IBlackBoxStepWorker<BlackBoxAutoSequenceResult<IciSingleTest>,IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
         {
             throw new NotSupportedException();
         }

@@ -1,5 +1,4 @@
 using Ion.Sdk.Logging;
-using Ion.Sdk.Padfx;
 
 namespace Ion.Sdk.Ici.Communication.Padfx
 {

@@ -2,7 +2,6 @@ using System;
 using System.Security.Cryptography;
 
 using Ion.Sdk.Logging;
-using Ion.Sdk.Padfx;
 
 namespace Ion.Sdk.Ici.Communication.Padfx
 {

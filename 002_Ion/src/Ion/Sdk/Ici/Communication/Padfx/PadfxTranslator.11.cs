@@ -2,14 +2,16 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ici.Data.Tests;
+using Xml = global::XmlHelpers.FormatTags;
 
 namespace Ion.Sdk.Ici.Communication.Padfx
 {
-    internal static class PadfxTranslator
+    internal static partial class PadfxTranslator
     {
         public static XElement GenerateAutotestStep(IciAutoSequenceStep step)
         {

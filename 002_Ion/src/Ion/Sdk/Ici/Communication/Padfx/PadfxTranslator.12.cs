@@ -5,10 +5,10 @@ namespace Ion.Sdk.Ici.Communication.Padfx
     using System.Linq;
     using System.Threading.Tasks;
     using System.Xml.Linq;
-    using Ion.Sdk.Ici.Core;
     using Ion.Sdk.Ici.Data.Log;
     using Ion.Sdk.Ici.Data.Projects;
     using Ion.Sdk.Ici.Data.StructureObjects;
+    using PadfxSchema = global::XmlHelpers.FormatTags;
 
     internal static partial class PadfxTranslator
     {

@@ -12,6 +12,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 	using Ion.Sdk.Ici.Data;
 	using Ion.Sdk.Ici.Data.Projects;
 	using Ion.Sdk.Ici.Data.StructureObjects;
+	using Configuration = global::XmlHelpers.FormatTags;
 
 	internal static partial class PadfxTranslator
 	{
@@ -241,7 +242,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 			project.LastSavedDate = DateTime.Now.ToString("o");
 
 			var xDocument = XmlHelpers.CreateDocument(GenerateDatabase(project));
-			XmlHelpers.UpdateChecksumAttribute(xDocument, "id");
+			XmlHelpers.UpdateChecksumAttribute(xDocument, "padfx");
 
 			using (var stream = new MemoryStream())
 			{
@@ -265,7 +266,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 			project.LastSavedDate = DateTime.Now.ToString("o");
 
 			var xDocument = XmlHelpers.CreateDocument(GenerateDatabase(project));
-			XmlHelpers.UpdateChecksumAttribute(xDocument, "id");
+			XmlHelpers.UpdateChecksumAttribute(xDocument, "padfx");
 
 			using (var stream = new MemoryStream())
 			{

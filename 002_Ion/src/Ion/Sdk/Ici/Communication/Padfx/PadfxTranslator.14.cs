@@ -15,7 +15,6 @@ using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ipp;
 using Ion.Sdk.Ipp.Definitions;
 using Ion.Sdk.Shared;
-using Ion.Sdk.Shared.Communication;
 using Ion.Tools.Interop.Compressor;
 using Serilog;
 

@@ -8,6 +8,7 @@ using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Tests;
+using PadfxConstants = global::XmlHelpers.FormatTags;
 
 // ReSharper disable once CheckNamespace
 namespace Ion.Sdk.Ici.Communication.Padfx
@@ -22,7 +23,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
         public static IciBaseParameter ExtractMeasurementParameter(XElement xElement)
         {
             IciBaseParameter parameter;
-            var containsGenericValue = xElement.Element("Value") != null;
+            var containsGenericValue = xElement.Element("GenericValue") != null;
 
             if (containsGenericValue)
             {
@@ -56,7 +57,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             IciBaseParameterWithGenericValue.GenericValue value = parameterWithValue
                                                                   .Values
                                                                   .FirstOrDefault(
-                                                                      x => x.ValueId == bifacialityFactorId);
+                                                                      x => x.Id == bifacialityFactorId);
 
             if (value == null
                 || !double.TryParse(
@@ -82,7 +83,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             IciMeasurement measurement = new();
 
-            XmlHelpers.ReadTextValue(value => measurement.Guid = value, xElement.Attribute(""));
+            XmlHelpers.ReadTextValue(value => measurement.Guid = value, xElement.Attribute(PadfxConstants.MeasurementGuid));
             XmlHelpers.ReadTextValue(value => measurement.BaseGuid = value, xElement.Element("Guid"));
             XmlHelpers.ReadTextValue(
                 value =>
@@ -93,7 +94,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             XmlHelpers.ReadTextValue(value => measurement.InstrumentGuids.Add(value), xElement.Element("InstrID"));
             XmlHelpers.GetChildElements(
                 xElement,
-                "",
+                PadfxConstants.MeasurementInstrumentGuids,
                 "InstrID",
                 elements => measurement.InstrumentGuids.AddRange(
                     elements.Select(element => element.Value)));
@@ -108,28 +109,28 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             XmlHelpers.GetChildElements(
                 xElement,
-                "",
+                PadfxConstants.MeasurementParameters,
                 "Param",
                 elements => measurement.Parameters.AddRange(
                     elements.Select(ExtractMeasurementParameter)));
 
             XmlHelpers.GetChildElements(
                 xElement,
-                "",
+                PadfxConstants.MeasurementResults,
                 "Result",
                 elements => measurement.Results.AddRange(
                     elements.Select(ExtractStandardMeasurementResult)));
 
             XmlHelpers.GetChildElements(
                 xElement,
-                "",
+                PadfxConstants.MeasurementGraphs,
                 "Graph",
                 elements => measurement.Graphs.AddRange(
                     elements.Select(ExtractMeasurementGraph)));
 
             XmlHelpers.GetChildElements(
                 xElement,
-                "",
+                PadfxConstants.MeasurementLimits,
                 "Limit",
                 elements => measurement.Limits.AddRange(
                     elements.Select(ExtractMeasurementLimit)));
@@ -191,7 +192,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             XmlHelpers.GetChildElements(
                 xElement,
-                "",
+                PadfxConstants.AutoTest.Command.Parameters,
                 "Param",
                 elements => command.Parameters.AddRange(
                     elements.Select(ExtractAutotestCommandParameter)
@@ -212,8 +213,8 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             XmlHelpers.FilterChildElements(
                 xElement,
-                "",
-                new[] { "Measurement", "", "" },
+                PadfxConstants.AutoTest.Command.Tests,
+                new[] { PadfxConstants.SingleTest, PadfxConstants.PredefinedInspection, PadfxConstants.CustomInspection },
                 elements => command.Tests.AddRange(
                     elements.Select(ExtractTestExcludingAutoSequence)
                             .Where(value => value != null)));

@@ -6,8 +6,6 @@ namespace Ion.Sdk.Ici.Communication.Padfx
   using Ion.Sdk.Ici.Data.AutoSequences;
   using Ion.Sdk.Ici.Data.Configurator;
   using Ion.Sdk.Ici.Data.Measurements;
-  using Ion.Tools.Common.Extensions;
-  using Ion.Tools.Common.Helpers;
 
   internal static partial class PadfxTranslator
   {
@@ -104,8 +102,8 @@ namespace Ion.Sdk.Ici.Communication.Padfx
     {
       var configurator = new IciConfigurator();
 
-      XmlHelpers.GetChildElements( xElement, "parameters", "parameter", (elements) => configurator.Parameters.AddRange( elements.Select( ExtractParameter ) ) );
-      XmlHelpers.GetChildElements( xElement, "connections", "connection", (elements) => configurator.Connections.AddRange( elements.Select( ExtractConnection ) ) );
+      XmlHelpers.GetChildElements( xElement, "Parameters", "Parameter", (elements) => configurator.Parameters.AddRange( elements.Select( ExtractParameter ) ) );
+      XmlHelpers.GetChildElements( xElement, "Connections", "Connection", (elements) => configurator.Connections.AddRange( elements.Select( ExtractConnection ) ) );
 
       return configurator;
     }
@@ -119,8 +117,8 @@ namespace Ion.Sdk.Ici.Communication.Padfx
     {
       var connection = new IciConnection();
 
-      XmlHelpers.GetChildElements( xelement, "parameters", "parameter", (elements) => connection.Parameters.AddRange( elements.Select( ExtractParameter ) ) );
-      XmlHelpers.GetChildElements( xelement, "functions", "function", (elements) => connection.Functions.AddRange( elements.Select( ExtractFunction ) ) );
+      XmlHelpers.GetChildElements( xelement, "Parameters", "Parameter", (elements) => connection.Parameters.AddRange( elements.Select( ExtractParameter ) ) );
+      XmlHelpers.GetChildElements( xelement, "Functions", "Function", (elements) => connection.Functions.AddRange( elements.Select( ExtractFunction ) ) );
 
       return connection;
     }
@@ -134,7 +132,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
     {
       var function = new IciFunction();
 
-      XmlHelpers.GetChildElements( xelement, "parameters", "parameter", (elements) => function.Parameters.AddRange( elements.Select( ExtractParameter ) ) );
+      XmlHelpers.GetChildElements( xelement, "Parameters", "Parameter", (elements) => function.Parameters.AddRange( elements.Select( ExtractParameter ) ) );
 
       return function;
     }

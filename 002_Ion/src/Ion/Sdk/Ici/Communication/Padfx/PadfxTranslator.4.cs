@@ -4,19 +4,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Ion.Sdk.Ici.Data;
-using Ion.Sdk.Ici.Devices;
-using Ion.Sdk.Idi.Containers.Data;
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Configurator;
 using Ion.Sdk.Ici.Data.Measurements;
-using Ion.Sdk.Ici.Data.Results;
-using Ion.Sdk.Ici.Data.Structure;
 using Ion.Sdk.Ici.Data.Tests;
-using Ion.Sdk.Ici.Data.Usage;
 using Ion.Sdk.Logging;
-using Ion.Tools.Common.Extensions;
 
 namespace Ion.Sdk.Ici.Communication.Padfx;
 
@@ -56,9 +50,9 @@ internal static partial class PadfxTranslator
             xElement.Element(ResourceTextDecoder.DecodeText("", 62113)));
         XmlHelpers.ReadTextValue(value => autosequence.InstrumentGuid = value,
             xElement.Element(ResourceTextDecoder.DecodeText("", 61535)));
-        XmlHelpers.ReadTextValue(value => autosequence.Description = value,
+        XmlHelpers.ReadTextValue(value => autosequence.Comment = value,
             xElement.Element(ResourceTextDecoder.DecodeText("", 63218)));
-        XmlHelpers.ReadTextValue(value => autosequence.Status = value,
+        XmlHelpers.ReadTextValue(value => autosequence.Status = (GeneralStatus)Convert.ToInt32(value),
             xElement.Element(ResourceTextDecoder.DecodeText("", 58718)));
         XmlHelpers.ReadTextValue(value => autosequence.Date = value,
             xElement.Element(ResourceTextDecoder.DecodeText("", 60248)));
@@ -77,13 +71,13 @@ internal static partial class PadfxTranslator
 
         XmlHelpers.GetChildElements(xElement, ResourceTextDecoder.DecodeText("", 60248), ResourceTextDecoder.DecodeText("", 60754),
                 existingManualSteps =>
-                    autosequence.ManualSteps.AddRange(
-                        existingManualSteps.Select(ExtractAutotestManualStep)));
+                    autosequence.Steps.AddRange(
+                        existingManualSteps.Select(step => ExtractAutotestStep(step))));
 
         XmlHelpers.GetChildElements(xElement, ResourceTextDecoder.DecodeText("", 61901), ResourceTextDecoder.DecodeText("", 57596),
             existingAutoSteps =>
-                autosequence.AutoSteps.AddRange(
-                    existingAutoSteps.Select(ExtractAutotestAutoStep)));
+                autosequence.Steps.AddRange(
+                    existingAutoSteps.Select(step => ExtractAutotestStep(step))));
 
         foreach (var measurement in autosequence.AllMeasurements.Where(ct => ConfiguratorUtils.Measurement_RequiresConfigurator(ct.MeasurementId)))
         {

@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using System.Threading.Tasks;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ddr;
+using PadfxContainer = global::XmlHelpers.FormatTags;
+using StructureObjectParameterWithGeneralValue = global::XmlHelpers.FormatTags;
+using StructureObjectParameterWithGenericValueValuesWrappedValue = global::XmlHelpers.FormatTags;
 
 
 namespace Ion.Sdk.Ici.Communication.Padfx
@@ -70,7 +74,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             XmlHelpers.ReadTextValue(value => inspection.Status = (GeneralStatus) Convert.ToInt32(value),
                 xElement.Element(nameof(IciTest.Status)));
             XmlHelpers.ReadTextValue(value => inspection.Name = value,
-                xElement.Element(nameof(IciInspection<IciCustomInspection>.Name)));
+                xElement.Element(nameof(IciCustomInspection.Name)));
 
             var children = new List<(IciCustomInspection, string)>();
             XmlHelpers.GetChildElements(

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Ion.Sdk.Ici.Communication.Flatbuffers;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Log;
@@ -67,7 +66,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
         public static IciProjectResource ExtractStructureResource(XElement element)
         {
             var match = ResourceRegex.Match(element.Value);
-            IciProjectResource resource = match.Success ? new IciProjectResource.Buffer(match.Groups[2].Value, match.Groups[1].Value) : new IciProjectResource.Buffer(element.Value, "");
+            IciProjectResource resource = match.Success ? new IciProjectResource.Buffer(match.Groups[2].Value, match.Groups[1].Value, Array.Empty<byte>()) : new IciProjectResource.Buffer(element.Value, "", Array.Empty<byte>());
             return resource;
         }
 
@@ -77,7 +76,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             XmlHelpers.ReadIntValue(new Action<Int32>(value => parameter.ParameterId = value), xElement.Attribute("ParameterId"));
 
-            XmlHelpers.ReadTextValue(new Action<String>(value => parameter.Value = value), xElement.Element("ParameterValue"));
+            XmlHelpers.ReadTextValue(new Action<String>(value => parameter.Value = value), xElement.Element("Value"));
 
             return parameter;
         }
@@ -95,7 +94,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             XmlHelpers.GetChildElements(xElement, "Parameters", "Parameter", new Action<IEnumerable<XElement>>(elements => structureObject.Parameters.AddRange(elements.Select(ExtractStructureObjectParameter))));
 
-            XmlHelpers.FilterChildElements(xElement, "Tests", new[] { "Capacity", "Iv", "El", "Isc" }, new Action<IEnumerable<XElement>>(elements => structureObject.Tests.AddRange(elements.Select(ExtractTest).Where(value => value != null))));
+            XmlHelpers.FilterChildElements(xElement, "Tests", new[] { "SingleTest", "PredefinedInspection", "CustomInspection", "AutoSequence" }, new Action<IEnumerable<XElement>>(elements => structureObject.Tests.AddRange(elements.Select(ExtractTest).Where(value => value != null))));
 
             XmlHelpers.GetChildElements(xElement, "Resources", "Resource", new Action<IEnumerable<XElement>>(elements => structureObject.Resources.AddRange(elements.Select(ExtractStructureResource).Where(resource => resource.Name != null))));
 
@@ -115,7 +114,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             XmlHelpers.GetChildElements(xElement, "Parameters", "Parameter", new Action<IEnumerable<XElement>>(elements => structureObject.Parameters.AddRange(elements.Select(ExtractStructureObjectParameter))));
 
-            XmlHelpers.FilterChildElements(xElement, "Tests", new[] { "Capacity", "Iv", "El", "Isc" }, new Action<IEnumerable<XElement>>(elements => structureObject.Tests.AddRange(elements.Select(ExtractTest).Where(value => value != null))));
+            XmlHelpers.FilterChildElements(xElement, "Tests", new[] { "SingleTest", "PredefinedInspection", "CustomInspection", "AutoSequence" }, new Action<IEnumerable<XElement>>(elements => structureObject.Tests.AddRange(elements.Select(ExtractTest).Where(value => value != null))));
 
             XmlHelpers.GetChildElements(xElement, "Resources", "Resource", new Action<IEnumerable<XElement>>(elements => structureObject.Resources.AddRange(elements.Select(ExtractStructureResource).Where(resource => resource.Name != null))));
 
@@ -129,8 +128,8 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             if (!isHeaderNull)
             {
-                XmlHelpers.ReadUintValue(new Action<UInt32>(value => project.RegionId = value), header.Element("RegionId"));
-                XmlHelpers.ReadUintValue(new Action<UInt32>(value => project.ChildRegionId = value), header.Element("ChildRegionId"));
+                XmlHelpers.ReadUintValue(new Action<UInt32>(value => project.InRegion.RegionId = value), header.Element("RegionId"));
+                XmlHelpers.ReadUintValue(new Action<UInt32>(value => project.InRegion.ChildRegionId = value), header.Element("ChildRegionId"));
 
                 XmlHelpers.ReadTextValue(new Action<String>(value => project.Creator = value), header.Element("Creator"));
                 XmlHelpers.ReadTextValue(new Action<String>(value => project.AssemblyVersion = value), header.Element("AssemblyVersion"));
@@ -148,7 +147,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
             if (metadataElement != null)
             {
-                project.Metadata.AddRange(metadataElement.Descendants("Property").Select(item => new KeyValuePair<String, String>(item.Value, item.Attribute("Type").Value)));
+                project.Metadata.AddRange(metadataElement.Descendants("Property").Select(item => new KeyValuePair<String, String>(item.Attribute("Name").Value, item.Value)));
             }
         }
 

@@ -7,13 +7,14 @@ using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ici.Data.StructureObjects;
+using Keyword = global::XmlHelpers.FormatTags;
 
 namespace Ion.Sdk.Ici.Communication.Padfx
 {
     /// <summary>
     /// Provides methods to map PADFx-Message Xml elements to ICI objects.
     /// </summary>
-    internal static class PadfxTranslator
+    internal static partial class PadfxTranslator
     {
         /// <summary>
         /// Fills users of the project.
@@ -35,7 +36,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
                 select new
                 {
                     Element = itemElement,
-                    User = new IciUser()
+                    User = new IciUser { Guid = (string)itemElement.Element(Keyword.Guid), Name = (string)itemElement.Element(Keyword.Name) }
                 }
                 into tuple
                 where !string.IsNullOrEmpty(tuple.User.Guid)
@@ -51,7 +52,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
         public static void FillData(XElement databaseElement, IciProject project)
         {
             List<Tuple<IciStructureObject, string>> tupleList = new List<Tuple<IciStructureObject, string>>();
-            XmlHelpers.GetChildElements(databaseElement, Keyword.ObjectTable, Keyword.ObjectItem, elements => tupleList.AddRange(elements.Select(element => new Tuple<IciStructureObject, string>(new IciStructureObject(), element.Value))));
+            XmlHelpers.GetChildElements(databaseElement, Keyword.ObjectTable, Keyword.ObjectItem, elements => tupleList.AddRange(elements.Select(ExtractStructureObject)));
 
             foreach (Tuple<IciStructureObject, string> tuple in tupleList)
             {
@@ -95,7 +96,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             {
                 foreach (XElement element in elements)
                 {
-                    project.Instruments.Add(new IciInstrument());
+                    project.Instruments.Add(ExtractInstrument(element));
                 }
             });
         }
@@ -115,7 +116,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
                string.IsNullOrEmpty(instrument.SoftwareVersion) ? null : new XElement(Keyword.SoftwareVersion, instrument.SoftwareVersion),
                string.IsNullOrEmpty(instrument.UserData) ? null : new XElement(Keyword.UserData, instrument.UserData),
                string.IsNullOrEmpty(instrument.SerialNumber) ? null : new XElement(Keyword.SerialNumber, instrument.SerialNumber),
-               new XElement(Keyword.CalibrationDate, instrument.CalibrationDate.ToString(DateTimeFormat.Default)),
+               new XElement(Keyword.CalibrationDate, instrument.CalibrationDate.ToString(Ion.Sdk.Utils.DateTimeFormat.LongDateTime)),
                string.IsNullOrEmpty(instrument.ProfileCode) ? null : new XElement(Keyword.ProfileCode, instrument.ProfileCode)
             );
         }

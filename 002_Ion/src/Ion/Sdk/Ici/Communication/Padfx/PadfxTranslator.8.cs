@@ -9,6 +9,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
     using Ion.Sdk.Ici.Data.Common;
     using Ion.Sdk.Ici.Data.Measurements;
     using Ion.Sdk.Ici.Data.Tests;
+    using PadfxConstants = global::XmlHelpers.FormatTags;
 
     internal static partial class PadfxTranslator
     {

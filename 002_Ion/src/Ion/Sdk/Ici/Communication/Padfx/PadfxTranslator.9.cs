@@ -7,6 +7,7 @@ using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ipp;
+using PadfxSchema = global::XmlHelpers.FormatTags;
 
 namespace Ion.Sdk.Ici.Communication.Padfx
 {
@@ -26,8 +27,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
                 new XElement(PadfxSchema.TestInspection.Self,
                     new XAttribute(PadfxSchema.TestInspection.ParentGuid, inspection.Parent?.Guid ?? ""),
                     new XAttribute(PadfxSchema.TestInspection.Guid, inspection.Guid ?? ""),
-                    new XElement(PadfxSchema.TestInspection.Name, inspection.Name),
-                    new XElement(PadfxSchema.TestInspection.Scope, inspection.Scope),
+                    new XElement(PadfxSchema.TestInspection.Name, inspection.InspectionId),
                     !string.IsNullOrEmpty(inspection.BaseGuid) ? new XElement(PadfxSchema.TestInspection.BaseGuid, inspection.BaseGuid) : null,
                     inspection.TestDateTime != null ? new XElement(PadfxSchema.TestInspection.TestDateTime, inspection.TestDateTime.Value.ToString(CultureInfo.InvariantCulture.DateTimeFormat)) : null,
                     new XElement(PadfxSchema.TestInspection.Status, (int)inspection.Status),
@@ -76,8 +76,8 @@ namespace Ion.Sdk.Ici.Communication.Padfx
         /// <returns>The generated xml</returns>
         public static XElement GenerateCustomInspectionChild(IciCustomInspection inspection)
         {
-            var measurementInfo = DataDisplayInfos.MeasurementInspectionDataTypeInfoList.FirstOrDefault(x => x.Type == inspection.DataType);
-            var predefinedValue = measurementInfo.PredefinedValueInfoList.FirstOrDefault(x => x.Id == inspection.ListIndex) ?? measurementInfo.PredefinedValueInfoList.FirstOrDefault(x => x.Id == PadfxSchema.TestCustomInspection.PredefinedValueInfoDefaultIndex);
+            var measurementInfo = DataDisplayInfos.MeasurementInspectionDataTypeInfoList.FirstOrDefault(x => x.Id == inspection.DataType);
+            var predefinedValue = measurementInfo.PredefinedValueInfoList.FirstOrDefault(x => x.EnumValue == (int)inspection.Status) ?? measurementInfo.PredefinedValueInfoList.FirstOrDefault(x => x.Id == PadfxSchema.TestCustomInspection.PredefinedValueInfoDefaultIndex);
 
             return new XElement(PadfxSchema.TestCustomInspection.Self,
             new XAttribute(PadfxSchema.TestCustomInspection.Guid, inspection.Guid),

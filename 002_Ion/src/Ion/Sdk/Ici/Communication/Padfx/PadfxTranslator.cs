@@ -1,11 +1,7 @@
 using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Common;
-using Ion.Sdk.Ici.Data.Configuration;
-using Ion.Sdk.Ici.Data.Configuration.TestParameter;
-using Ion.Sdk.Ici.Data.Device;
 using Ion.Sdk.Ici.Data.Measurements;
-using Ion.Sdk.Ici.Profiles;
 using Ion.Sdk.Shared;
 using System;
 using System.Collections.Generic;

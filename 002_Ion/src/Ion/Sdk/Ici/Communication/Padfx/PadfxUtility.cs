@@ -8,7 +8,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             /// Includes the leading dot, so it can be compared directly with Path.GetExtension
             /// output.
             /// </summary>
-            public const string PADFX_FILE_EXTENSION_TEXT = ".padfx";
+            public const string PADFX_FILE_EXTENSION_TEXT = ".ppp";
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Ion.Sdk.Ici.Communication.Standard
             List<IciProjectInfo> list;
 
             list = new List<IciProjectInfo>();
-            list.Add(IciProjectInfo.CreateFrom("A|/root/Attester|83c13bec34e44ba988a8a6f492b3ce4b|2020-12-10T15:48:44.1707618+01:00"));
+            list.Add(IciProjectInfo.CreateFrom(StandardUtility.Defaults.PROJECT_NAME));
 
             return list;
         }

@@ -49,12 +49,17 @@ namespace Ion.Sdk.Ici.Communication.Standard
             throw new NotSupportedException();
         }
 
-        protected override ITestRunWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
+        protected override IInstrumentChannelWorker<string> _UploadAutosequenceGroup(Idi.AutoSequenceGroup autosequenceGroup)
         {
             throw new NotSupportedException();
         }
 
-        protected override IAutoSequenceRunWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
+        protected override IBlackBoxResultWorker<IciSingleTest> _StartSingleTest(IciSingleTest test, Channel.BlackBox.ISingleTestConfiguration configuration)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override IBlackBoxStepWorker<BlackBoxAutoSequenceResult<IciSingleTest>, IciSingleTest> _StartAutoSequence(string name, Channel.BlackBox.IAutoSequenceConfiguration configuration)
         {
             throw new NotSupportedException();
         }
@@ -70,6 +75,11 @@ namespace Ion.Sdk.Ici.Communication.Standard
         internal override IInstrumentChannelWorker<InstrumentInfo> __GetInstrumentInfo()
         {
             return new StandardGetInstrumentInfoWorker(IppConnection, this);
+        }
+
+        internal virtual IInstrumentChannelWorker<Tuple<List<string>, List<string>>> DownloadToRawVintageData()
+        {
+            throw new NotSupportedException();
         }
 
         #endregion

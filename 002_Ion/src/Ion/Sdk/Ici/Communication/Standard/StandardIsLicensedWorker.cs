@@ -31,7 +31,7 @@ namespace Ion.Sdk.Ici.Communication.Standard
         /// <summary>
         /// Function containing the code to do the actual work
         /// </summary>
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IsLicensed();
         }

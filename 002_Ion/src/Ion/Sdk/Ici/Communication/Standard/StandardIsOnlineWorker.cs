@@ -21,7 +21,7 @@ namespace Ion.Sdk.Ici.Communication.Standard
                 // handling a cancel request, is reported as offline rather than propagated.
                 try
                 {
-                    StandardCommand cmd = StandardUtility.Commands.CreateIsPresentCommand();
+                    FilteredCommand cmd = StandardUtility.Commands.CreateIsPresentCommand();
                     CommandResult<IEnumerable<string>> commandResult = StandardTools.SendCommand(ippConnection, cmd, ShouldCancel);
                     // A canceled command still falls through to report progress and return true
                     // unless HandlePossibleCancelRequest throws.
@@ -51,7 +51,7 @@ namespace Ion.Sdk.Ici.Communication.Standard
         /// <summary>
         /// Function containing the code to do the actual work
         /// </summary>
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IsOnline();
         }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
 using System.Text;
-using Ion.Sdk.Ici.Communication.Buffer;
-using Ion.Sdk.Idi.Defs;
 using Ion.Sdk.Ipp;
 
 namespace Ion.Sdk.Ici.Communication.Standard
@@ -50,6 +48,7 @@ namespace Ion.Sdk.Ici.Communication.Standard
         public static class Replies
         {
             public static readonly IReadOnlyCollection<string> END_OF_COMMUNICATION_TEXTS = new string[] { ICS.STANDARD.COM.CTYPE3.RESULT.END, ICS.STANDARD.COM.CTYPE3.RESULT.END_OK, ICS.STANDARD.COM.CTYPE3.RESULT.END_ERROR, ICS.STANDARD.COM.CTYPE3.RESULT.END_BREAK, ICS.STANDARD.COM.CTYPE3.RESULT.END_STOP };
+            public const string END_OF_COMMUNICATION_REGEX = @"^END (\d+)$";
         }
 
         public static class Defaults

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using Ion.Sdk.Ici.Data.Projects;
-using Ion.Sdk.Ici.Interop.Api.Data;
 using Ion.Sdk.Logging;
 using Ion.Sdk.Shared;
 using Ion.Tools.Interop;

@@ -534,7 +534,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
             throw new Exception("TODO: OTHER REGIONS");
         }
 
-        private void RecursivelyRenameObjects(LanguageInfo langInfo, List<StructureObjectWithLinks> soWithLinks)
+        private void RecursivelyRenameObjects(Ion.Sdk.Ddr.LanguageInfo langInfo, List<StructureObjectWithLinks> soWithLinks)
         {
             foreach (var structureObjectWithLinks in soWithLinks)
             {
@@ -728,7 +728,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
 
                 var idlevel = "";
                 var guId = structureObjectWithLinks.GuId;
-                idlevel += string.Join("", guId.Select(c => ((int)c).ToString(Constants.InvariantCulture)).ToArray());
+                idlevel += string.Join("", guId.Select(c => ((int)c).ToString("X2")).ToArray());
 
                 msg += idlevel;
                 msg += Constants.DDO_LineSeparator;
@@ -1069,7 +1069,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
 
             foreach (var c in indexAndTypes.OrderBy(x => x.Level))
             {
-                ret += c.LevelIndex.ToString(Constants.DDO_ControlSeparator);
+                ret += c.LevelIndex.ToString("D3");
                 if (lvlCounter >= level)
                 {
                     break;

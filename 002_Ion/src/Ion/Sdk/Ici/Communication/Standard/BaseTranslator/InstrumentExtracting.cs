@@ -1,7 +1,7 @@
 #region Using Directives
 
 using Ion.Sdk.Ici.Data;
-using IciLib.Communication.Standard;
+using Ion.Sdk.Ici.Communication.Standard;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,7 +139,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
                         {
                             // A non-integer memory level count aborts the whole parse; the catch
                             // below wraps it in another TranslatorException.
-                            throw new TranslatorException(@"Error parsing InstrumentInfo - Stage 12. Found" + lochars);
+                            throw new TranslateException(@"Error parsing InstrumentInfo - Stage 12. Found" + lochars);
                         }
 
                         inst.NumberOfMemoryLevels = par;
@@ -195,7 +195,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
                             int tmpId = 0;
                             if (!int.TryParse(tmpkinda[0], out tmpId))
                             {
-                                throw new TranslatorException(
+                                throw new TranslateException(
                                     string.Format("Error parsing InstrumentInfo - Stage 17. Found{0}", tmpkinda));
                             }
                             inst.Licences.Add(new InstrumentLicences { Id = tmpId, Value = tmpkinda[1] });
@@ -227,7 +227,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
             {
                 // Every failure, including the plain Exception for prefix 20, reaches the caller
                 // as a TranslatorException with the original as its inner exception.
-                throw new TranslatorException("Parsing Instrument Data", ex);
+                throw new TranslateException("Parsing Instrument Data", ex);
             }
 
             return inst;

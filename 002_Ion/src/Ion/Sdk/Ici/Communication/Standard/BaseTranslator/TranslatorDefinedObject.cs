@@ -1,4 +1,4 @@
-using Ion.Sdk.Ici.Communication.Standard.BaseTranslator.OldTranslator;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 using System.Collections.Generic;
 
@@ -10,7 +10,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
 
         internal TranslateFunctionCallBack TranslateFunction { get; set; }
 
-        public PositionIndexes PossitionIndexes { get; set; }
+        public PossitionIndexesDefinitions PossitionIndexes { get; set; }
         public ToggleState TestType { get; set; }
 
         public readonly List<int> FunctionIds = new List<int>();
@@ -22,7 +22,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
         protected TranslatorDefinedObject(IEnumerable<int> functionIds, IEnumerable<int> subFunctionIds, int dataDisplayFunctId, string name)
         {
             SubFunctionIds.AddRange(subFunctionIds);
-            PossitionIndexes = new PositionIndexes();
+            PossitionIndexes = new PossitionIndexesDefinitions();
             DataDisplayFunctionId = dataDisplayFunctId;
             DataDisplayFunctionName = name;
             FunctionIds.AddRange(functionIds);

@@ -39,6 +39,16 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
 	{
         public int IndexOffset { get; set; }
         public int StatusIndex { get; set; } = 1;
+
+        // The same two indexes under the other names the translators use.
+        public int d { get => IndexOffset; set => IndexOffset = value; }
+        public int c { get => StatusIndex; set => StatusIndex = value; }
+        public int Start { get => IndexOffset; set => IndexOffset = value; }
+        public int position { get => IndexOffset; set => IndexOffset = value; }
+        public int Status { get => IndexOffset; set => IndexOffset = value; }
+        public int DataStart { get => StatusIndex; set => StatusIndex = value; }
+        public int MeasurementIndex { get => IndexOffset; set => IndexOffset = value; }
+        public int DefinedIndex { get => StatusIndex; set => StatusIndex = value; }
     }
 
 	class Mi3102AutotestDefinition

@@ -185,7 +185,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 			else
 			{
 				OldInstrumentFamilyId oldInstrumentFamilyId = InstrumentDecoderHelper.DecodeOldInstrumentFamilyFromProfileCode(iciInstrument.ProfileCode);
-				bool flag23 = oldInstrumentFamilyId >= OldInstrumentFamilyId.IonFlex3 && oldInstrumentFamilyId <= OldInstrumentFamilyId.IonFlex3 + 4;
+				bool flag23 = oldInstrumentFamilyId >= OldInstrumentFamilyId.EurotestXe && oldInstrumentFamilyId <= OldInstrumentFamilyId.EurotestXe + 4;
 				if (flag23)
 				{
 					iciInstrument.StructureGuId = text;

@@ -4,7 +4,6 @@ using System.Linq;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Projects;
-using Ion.Sdk.Ici.Communication.Standard.Extensions;
 using Ion.Sdk.Ipp;
 
 namespace Ion.Sdk.Ici.Communication.Standard.MI3102
@@ -92,7 +91,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
         /// <summary>
         ///     The actual worker job we do from background thread.
         /// </summary>
-        protected override Tuple<List<string>, List<string>> DoWork()
+        protected override async System.Threading.Tasks.Task<Tuple<List<string>, List<string>>> DoWork()
         {
             return DownloadAsJsonProject();
         }

@@ -5,7 +5,6 @@ using System.Text;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Projects;
-using Ion.Sdk.Ici.Communication.Standard.Extensions;
 using Ion.Sdk.Ici.Communication.Standard.MI3102.Translator;
 using Ion.Sdk.Ipp;
 
@@ -113,7 +112,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
         /// <summary>
         ///     The actual worker job we do from background thread.
         /// </summary>
-        protected override IciProject DoWork()
+        protected override async System.Threading.Tasks.Task<IciProject> DoWork()
         {
             return DownloadProject();
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Data.Projects;
-using Ion.Sdk.Ici.Communication.Standard.Extensions;
 using Ion.Sdk.Ici.Communication.Standard.MI3102.Translator;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ipp;
@@ -87,7 +86,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
         /// <summary>
         ///     The actual worker job we do from background thread.
         /// </summary>
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             // This is the workspace path, where the project is materialised on the worker thread.
             if (project == null) project = workspace.ToObject<IciProject>();

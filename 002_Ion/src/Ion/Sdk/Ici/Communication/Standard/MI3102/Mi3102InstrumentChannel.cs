@@ -35,7 +35,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
     /// <returns>Downloaded project.</returns>
     protected override IInstrumentChannelWorker<IciProject> _DownloadProject(IciProjectInfo info)
     {
-      return new DownloadProjectWorker(IppConnection, info, this);
+      return new MI3102DownloadProjectWorker(IppConnection, info, this);
     }
 
     /// <summary>

@@ -106,7 +106,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
             });
         }
 
-        protected override IciProject DoWork()
+        protected override async System.Threading.Tasks.Task<IciProject> DoWork()
         {
             return DownloadProject();
         }

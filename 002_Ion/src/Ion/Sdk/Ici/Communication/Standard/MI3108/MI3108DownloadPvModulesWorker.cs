@@ -69,7 +69,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
             });
         }
 
-        protected override IEnumerable<IciPvModule> DoWork()
+        protected override async System.Threading.Tasks.Task<IEnumerable<IciPvModule>> DoWork()
         {
             return DownloadPvModules();
         }

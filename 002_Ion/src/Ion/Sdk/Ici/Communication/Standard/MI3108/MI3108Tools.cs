@@ -135,7 +135,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
             // Pause between the announce command and the data line before the line is sent.
             Thread.Sleep(200);
 
-            command = new StandardCommand(line, null, null, true);
+            command = new FilteredCommand(line, null, null, true);
             commandResult = StandardTools.SendCommand(ippConnection, command, encoding, shouldCancelMethod);
 
             if (commandResult.WasCanceled)

@@ -75,7 +75,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
             });
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return UploadPvModules();
         }

@@ -7,17 +7,17 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
     {
         public class Commands
         {
-            public static StandardCommand CreateEnableFastModeCommand(bool enable)
+            public static FilteredCommand CreateEnableFastModeCommand(bool enable)
             {
-                return new StandardCommand(mpm: "MFM", textToAppend: enable ? "1" : "0");
+                return new FilteredCommand(command: "MFM", parameter: enable ? "1" : "0", isEnabled: false);
             }
 
-            public static StandardCommand CreateExitCommunicationsCommand()
+            public static FilteredCommand CreateExitCommunicationsCommand()
             {
-                return new StandardCommand(mpm: "MEX");
+                return new FilteredCommand(command: "MEX", isEnabled: false);
             }
 
-            public static StandardCommand CreateUploadStructureCommand(string line, Encoding encoding)
+            public static FilteredCommand CreateUploadStructureCommand(string line, Encoding encoding)
             {
                 // The CRC covers the "MAS;" prefix plus the line, so both must be encoded exactly
                 // as they will be sent.
@@ -25,29 +25,29 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                 // The CRC is written as four uppercase hex digits after ";!", and the command ends
                 // with a carriage return.
                 var textToAppend = $"{line};!{crc:X4}\r";
-                return new StandardCommand(mpm: "MAS", textToAppend: textToAppend, hasSpecialDataAwaiting: true);
+                return new FilteredCommand(command: "MAS", parameter: textToAppend, isEnabled: true);
             }
 
-            public static StandardCommand CreateGetNumberOfPVModulesCommand()
+            public static FilteredCommand CreateGetNumberOfPVModulesCommand()
             {
-                return new StandardCommand(mpm: "MNM", hasSpecialDataAwaiting: true);
+                return new FilteredCommand(command: "MNM", isEnabled: true);
             }
 
-            public static StandardCommand CreateGetPVModuleCommand(int number)
+            public static FilteredCommand CreateGetPVModuleCommand(int number)
             {
                 // The module number is sent as plain decimal text using the current culture's
                 // formatting.
-                return new StandardCommand(mpm: "MM1", textToAppend: number.ToString(), hasSpecialDataAwaiting: true);
+                return new FilteredCommand(command: "MM1", parameter: number.ToString(), isEnabled: true);
             }
 
-            public static StandardCommand CreateSendPVModuleCommand(int number)
+            public static FilteredCommand CreateSendPVModuleCommand(int number)
             {
-                return new StandardCommand(mpm: "MAM", textToAppend: number.ToString());
+                return new FilteredCommand(command: "MAM", parameter: number.ToString(), isEnabled: false);
             }
 
-            public static StandardCommand CreateClearPVModulesCommand()
+            public static FilteredCommand CreateClearPVModulesCommand()
             {
-                return new StandardCommand(mpm: "MCP", hasSpecialDataAwaiting: true);
+                return new FilteredCommand(command: "MCP", isEnabled: true);
             }
         }
 

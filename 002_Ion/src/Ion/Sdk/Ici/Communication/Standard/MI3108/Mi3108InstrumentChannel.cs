@@ -5,7 +5,6 @@ using Ion.Sdk.Ici.Data.Modules;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ipp;
-using Ion.Tools.Interop.Enums;
 using System;
 using System.Collections.Generic;
 

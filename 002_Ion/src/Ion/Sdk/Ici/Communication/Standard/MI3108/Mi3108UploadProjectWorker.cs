@@ -104,7 +104,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
             });
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             // When built from a workspace, the project is created from it only when work starts.
             if (project == null)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ion.Sdk.Ici.Communication.Ipp;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ipp;
 
 namespace Ion.Sdk.Ici.Communication.Standard.MI3295
@@ -118,7 +119,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295
 
         #region Worker Method Override
 
-        protected override Tuple<List<string>, List<string>> DoWork()
+        protected override async System.Threading.Tasks.Task<Tuple<List<string>, List<string>>> DoWork()
         {
             return DownloadAsJsonProject();
         }

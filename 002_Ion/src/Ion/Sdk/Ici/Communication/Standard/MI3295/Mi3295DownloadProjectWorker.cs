@@ -119,7 +119,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295
         
         #region Worker Method Override
 
-        protected override IciProject DoWork()
+        protected override async System.Threading.Tasks.Task<IciProject> DoWork()
         {
             return DownloadProject();
         }

@@ -111,7 +111,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295
 
         #region Worker Method Override
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             // When built from a workspace, the project is materialised only when the work actually
             // runs.

@@ -86,8 +86,8 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
                     // resources, the results text and the instrument info lines joined by "\r".
                     var rscs =
                         new List<IciProjectResource>(1)
-                        {new IciProjectResource("results","",System.Text.Encoding.UTF8.GetBytes(resultString)),
-                          new IciProjectResource("instrumentData","",System.Text.Encoding.UTF8.GetBytes(string.Join("\r",result.Value)))
+                        {new IciProjectResource.Buffer("results","",System.Text.Encoding.UTF8.GetBytes(resultString)),
+                          new IciProjectResource.Buffer("instrumentData","",System.Text.Encoding.UTF8.GetBytes(string.Join("\r",result.Value)))
                         };
 
                     var translator = new Mi3309MainProjectTranslator();
@@ -104,7 +104,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
 
 		#region protected methods
 
-		protected override IciProject DoWork()
+		protected override async System.Threading.Tasks.Task<IciProject> DoWork()
 		{
 			return DownloadProject();
 		}

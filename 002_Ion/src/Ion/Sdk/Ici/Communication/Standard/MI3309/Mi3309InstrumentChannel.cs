@@ -1,13 +1,11 @@
 namespace Ion.Sdk.Ici.Communication.Standard.MI3309
 {
     using Ion.Sdk.Ici.Communication.Standard.MI3309.Workers;
-    using Ion.Sdk.Ici.Communication.Standard.Workers;
     using Ion.Sdk.Ici.Data.AutoSequences;
     using Ion.Sdk.Ici.Data.CustomList;
     using Ion.Sdk.Ici.Data.InstrumentSpecific.Delta;
     using Ion.Sdk.Ici.Data.Modules;
     using Ion.Sdk.Ici.Data.Projects;
-    using Ion.Sdk.Ici.InstrumentTypeModel;
     using Ion.Sdk.Ipp;
     using System;
     using System.Collections.Generic;
@@ -38,6 +36,12 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
         protected override IInstrumentChannelWorker<bool> _UploadProject(IciProject project)
         {
             throw new System.NotSupportedException();
+        }
+
+        /// <inheritdoc />
+        protected override IInstrumentChannelWorker<bool> _UploadProject(Idi.Workspace workspace)
+        {
+            throw new NotSupportedException();
         }
 
         /// <inheritdoc />

@@ -84,8 +84,8 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
             for (int i = 0; i < lines.Count; i++)
             {
                 var command = i < lines.Count - 1
-                ? new FilteredCommand(lines[i], Encoding.UTF8, hasResponse: false)
-                : new FilteredCommand(lines[i], Encoding.UTF8, hasResponse: true);
+                ? new FilteredCommand(lines[i], Encoding.UTF8, isEnabled: false)
+                : new FilteredCommand(lines[i], Encoding.UTF8, isEnabled: true);
 
                 bool ok = SendCommand(command);
                 if (!ok)

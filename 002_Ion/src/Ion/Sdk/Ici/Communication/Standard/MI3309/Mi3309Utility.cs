@@ -10,14 +10,14 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
         public static class Commands
         {
             public static FilteredCommand CreateAutoTestClearAllCommand()
-                => new FilteredCommand(message: "",
-                                  hasResponse: true);
+                => new FilteredCommand(command: "",
+                                  isEnabled: true);
 
             public static FilteredCommand CreateReadAutoTestCommand
                 (Int32 position)
-                => new FilteredCommand(message: "",
-                                  commandText: position.ToString(),
-                                  endOfResponseCheck: lines =>
+                => new FilteredCommand(command: "",
+                                  parameter: position.ToString(),
+                                  filter: lines =>
                                                       {
                                                           var all = String.Join("", lines);
                                                           var endsWithEnd = all.StartsWith(CommandList.RDAUT);
@@ -25,7 +25,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
                                                           var ok = !endsWithEnd && !endsWithPrevious;
                                                           return ok;
                                                       },
-                                  hasResponse: true);
+                                  isEnabled: true);
         }
 
         public static class Defaults

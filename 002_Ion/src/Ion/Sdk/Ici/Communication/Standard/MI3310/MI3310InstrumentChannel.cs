@@ -1,12 +1,10 @@
 namespace Ion.Sdk.Ici.Communication.Standard.MI3310
 {
     using Google.FlatBuffers;
-    using Ion.Sdk.Ici.Communication.Standard.Workers;
     using Ion.Sdk.Ici.Data.AutoSequences;
     using Ion.Sdk.Ici.Data.CustomList;
     using Ion.Sdk.Ici.Data.Modules;
     using Ion.Sdk.Ici.Data.Projects;
-    using Ion.Sdk.Ici.InstrumentTypeModel;
     using Ion.Sdk.Ipp;
     using System;
     using System.Collections.Generic;
@@ -35,6 +33,12 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3310
 
         /// <inheritdoc />
         protected override IInstrumentChannelWorker<bool> _UploadProject(IciProject project)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <inheritdoc />
+        protected override IInstrumentChannelWorker<bool> _UploadProject(Idi.Workspace workspace)
         {
             throw new NotSupportedException();
         }

@@ -15,9 +15,9 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3310
         /// <param name="ippConnection">The <see cref="IppConnection"/> instance.</param>
         /// <param name="shouldCancelMethod">Optional method to check if the command execution should be cancelled.</param>
         /// <returns>The result-number.</returns>
-        public static Shared.CommandResult<int> GetStoredMeasurementResultCount(IppConnection ippConnection, Func<bool> shouldCancelMethod)
+        public static CommandResult<int> GetStoredMeasurementResultCount(IppConnection ippConnection, Func<bool> shouldCancelMethod)
         {
-            return GetStoredMeasurementResultCount(ippConnection, shouldCancelMethod);
+            return InstrumentCommands2.GetStoredResultCount(ippConnection, shouldCancelMethod);
         }
 
         /// <summary>
@@ -27,9 +27,9 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3310
         /// <param name="number">The result-number.</param>
         /// <param name="shouldCancelMethod">Optional method to check if the command execution should be cancelled.</param>
         /// <returns>The result-string.</returns>
-        public static Shared.CommandResult<IEnumerable<string>> ReadMeasurementResult(IppConnection ippConnection, int number, Func<bool> shouldCancelMethod)
+        public static CommandResult<IEnumerable<string>> ReadMeasurementResult(IppConnection ippConnection, int number, Func<bool> shouldCancelMethod)
         {
-            return ReadMeasurementResult(ippConnection, number, shouldCancelMethod);
+            return InstrumentCommands2.ReadMeasurementResults(ippConnection, number, System.Text.Encoding.UTF8, shouldCancelMethod);
         }
     }
 }

@@ -3,6 +3,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
     using System;
     using System.Collections.Generic;
     using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
+    using Ion.Sdk.Ici.Data;
     using Ion.Sdk.Ici.Data.Tests;
     using Ion.Sdk.Ddr;
 

@@ -17,6 +17,15 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
         private static readonly List<TranslatorDefinedObject> DefinedObjects = new List<TranslatorDefinedObject>();
 
         /// <summary>
+        /// Fills DefinedObjects with the measurement definitions of the Eurotest translator, which are built
+        /// of Mi3102TranslatorDefinedObject entries.
+        /// </summary>
+        private static void CreateTranslatorList()
+        {
+            DefinedObjects.AddRange(MeasurementTranslator2.DefinedObjects);
+        }
+
+        /// <summary>
         /// Built lazily on the first auto-test translation, then reused for every later call.
         /// </summary>
         private static readonly List<TranslatedTestGroup> AutoSequenceObjects =

@@ -5,8 +5,8 @@ using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Communication.Standard.CommonPocoObjects;
 using Ion.Sdk.Ici.Data.Common;
-using Ion.Sdk.Ici.Data.Infrastructure;
 using Ion.Sdk.Ici.Data.Measurements;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
 namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
@@ -460,7 +460,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
             switch (translatorFamilly)
             {
                 case TranslatingEntityType.MeasParameter:
-                    var unitInfo = DataDisplayInfos.MeasurementParameterInfoList.First(x => string.Equals(x.Code, entityId.ToString(), StringComparison.InvariantCultureIgnoreCase)).Unit;
+                    var unitInfo = DataDisplayInfos.MeasurementParameterInfoList.First(x => x.Id == entityId).Unit;
                     if (unitInfo.CodedValue != "")
                         valueToBeDisplayed += unitInfo.CodedValue;
                     valueToBeDisplayed =
@@ -468,7 +468,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
                     break;
                 case TranslatingEntityType.Limit:
                     var limitUnitInfo =
-                        DataDisplayInfos.MeasurementResultLimitInfoList.First(x => string.Equals(x.Code, entityId.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                        DataDisplayInfos.MeasurementResultLimitInfoList.First(x => x.Id == entityId)
                             .Unit;
                     if (limitUnitInfo.CodedValue != "")
                         valueToBeDisplayed += limitUnitInfo.CodedValue;
@@ -477,7 +477,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
                     break;
                 case TranslatingEntityType.Result:
                     var resultUnitInfo =
-                        DataDisplayInfos.MeasurementResultInfoList.First(x => string.Equals(x.Code, entityId.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                        DataDisplayInfos.MeasurementResultInfoList.First(x => x.Id == entityId)
                             .Unit;
                     if (resultUnitInfo.CodedValue != "")
                         valueToBeDisplayed += resultUnitInfo.CodedValue;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Ion.Sdk.Ici.Communication.Standard.CommonTranslator;
 using Ion.Sdk.Ddr;
 
 namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator

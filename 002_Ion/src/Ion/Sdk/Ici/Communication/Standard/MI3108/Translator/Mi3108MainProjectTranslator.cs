@@ -5,6 +5,7 @@ using Ion.Sdk.Ici.Communication.Standard.MI3102.Translator;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Modules;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ddr;
 

@@ -11,7 +11,7 @@ using Ion.Sdk.Ddr.Models.CommonModels;
 using Ion.Sdk.Ici.Communication.Standard.Factories;
 using Ion.Sdk.Ici.Communication.Standard.Helpers;
 using Ion.Sdk.Ipp;
-using IciLib.Communication.Standard;
+using Ion.Sdk.Ici.Communication.Standard;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
             if (project.Instruments.Count != 1)
             {
                 errors.Add(new TranslateError(TranslateErrors.UploadError, "Instruments structure must contain one instrument!"));
-                throw new TranslatorException("Errors while uploading the project!", errors);
+                throw new TranslateException("Errors while uploading the project!", errors);
             }
 
             var dataToUpload = ChechRulesAndGenerateUploadData(project, errors);
@@ -51,7 +51,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
 
 
             if (errors.Any())
-                throw new TranslatorException("Errors while uploading the project!", errors);
+                throw new TranslateException("Errors while uploading the project!", errors);
 
             return resources;
         }
@@ -248,7 +248,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
             var projectOut = TranslateDownloadedDataToProject(resources, errors);
 
             if (errors.Any())
-                throw new TranslatorException("Errors while downloading the project!", errors);
+                throw new TranslateException("Errors while downloading the project!", errors);
 
             return projectOut;
         }
@@ -300,7 +300,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
 
             if (selInstrumentVariant == null)
             {
-                throw new TranslatorException("Instrument Variant not found or not allowed!");
+                throw new TranslateException("Instrument Variant not found or not allowed!");
             }
 
             SimpleRegionInfo? selRegion = null;
@@ -369,7 +369,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
             // The tree is only built when every result and name line has parsed, so a single bad
             // checksum rejects the whole download.
             if (errors.Any())
-                throw new TranslatorException("Errors while downloading project!", errors);
+                throw new TranslateException("Errors while downloading project!", errors);
 
             ConnectParents(instrument, structureObjectsOut);
             ConnectParentsNames(instrument, structureObjectsOut, structureObjectNames);
@@ -515,7 +515,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
 
                 // The name and GuId are set only on the object at the deepest link; the names file
                 // carries the desktop GuId back, so the generated GuId is replaced by it.
-                curSl?.StructureObject.SetStructureObjectName(sn.Name);
+                curSl?.SetStructureObjectName(sn.Name);
                 if (curSl != null) 
                     curSl.StructureObject.Guid = sn.OriginalId;
             }

@@ -3,6 +3,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
     using System;
     using System.Collections.Generic;
     using BaseTranslator;
+    using Ion.Sdk.Ici.Data;
     using Data.Tests;
 
     // This class is used when the Instrument communicate with Translator MI3295. It's used to translate measurement and/or inspection
@@ -16,14 +17,14 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
             PossitionIndexes.IndexOffset = 2;
         }
 
-        public override IciTest TranslateFromString(string[] dataIn, int? protVer, int masterRegion, long childRegionMask, List<MeasurementTranslateError> errors, TestType testType)
+        public override IciTest TranslateFromString(string[] dataIn, int? protVer, int masterRegion, long childRegionMask, List<MeasurementTranslateError> errors, ToggleState testType)
         {
             IciTest samp = new IciSingleTest(new Data.Measurements.IciMeasurement() { MeasurementId = DataDisplayFunctionId });
 
             // An inspection replaces the single test, so the TranslateFunction casts to
             // IciSingleTest yield null for inspections and the measurement lambdas would then
             // throw.
-            if (testType == TestType.Inspection) samp = new IciPredefinedInspection();
+            if (testType == ToggleState.Enabled) samp = new IciPredefinedInspection();
 
             // Status
             var param = dataIn[PossitionIndexes.IndexOffset + PossitionIndexes.StatusIndex];

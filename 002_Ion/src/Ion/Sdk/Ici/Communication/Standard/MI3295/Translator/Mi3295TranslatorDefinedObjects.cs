@@ -4,6 +4,7 @@ using System.Linq;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Measurements;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
 
@@ -276,7 +277,7 @@ internal class Mi3295TranslatorDefinedObjects
         if (selTranslatorObject.Count != 1)
             throw new Exception("selTranslatorObject.Count != 1 in public static Measurement TranslateString(string[] dataIn, long instrumentRegionMask)");
 
-        return selTranslatorObject[0].TranslateFromString(dataIn, null, masterRegion, childRegionMask, errors, TestType.Measurement);
+        return selTranslatorObject[0].TranslateFromString(dataIn, null, masterRegion, childRegionMask, errors, ToggleState.Disabled);
     }
 
     #region other class methodes

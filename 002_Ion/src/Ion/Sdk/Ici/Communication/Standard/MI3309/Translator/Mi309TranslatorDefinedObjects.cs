@@ -6,6 +6,7 @@ using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Measurements;
+using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
 namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
@@ -523,13 +524,13 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
             var measId = int.Parse(dataIn[1]);
             var subMeasId = int.Parse(dataIn[2]);
 
-            var testType = TestType.Measurement;
+            var testType = ToggleState.Disabled;
 
             // Only ids 12 and 13 are built as inspections. Their translate functions cast the test
             // to IciPredefinedInspection, while all others cast to IciSingleTest, so this check
             // must list the same ids as those definitions.
             if (measId == 12 || measId == 13) //IDs for IciPredefinedInspection parent
-                testType = TestType.Inspection;
+                testType = ToggleState.Enabled;
 
             // A record is matched on both its function id and its sub-function id. Several
             // definitions share function 5 and 9 and differ only by sub-function, such as 0 versus

@@ -46,7 +46,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
         {
             IciProject projectFile;
             var resFilesArray = resources as IciProjectResource[] ?? resources.ToArray();
-            var dataInstLines = Encoding.UTF8.GetString(resFilesArray.Single(x => x.Name == "INST_LINES.mwh").Read()).Split('\r');
+            var dataInstLines = Encoding.UTF8.GetString(resFilesArray.Single(x => x.Name == Mi3309Utility.Defaults.StoredInstrumentData).Read()).Split('\r');
             
             // GET Appliance data
             var instrument = InstrumentFactory.ParseFromMwhValues(dataInstLines.ToList());
@@ -57,7 +57,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
             projectFile.Instruments.Add(instrument);
 
             var rawTestsDataWithHeaders = new List<string>();
-            var dataLinesResource = resFilesArray.SingleOrDefault(x => x.Name == "INST_DATA.msr");
+            var dataLinesResource = resFilesArray.SingleOrDefault(x => x.Name == Mi3309Utility.Defaults.StoredMeasurementResultsNameText);
             if (dataLinesResource != null)
             {
                 var dataLines = Encoding.UTF8.GetString(dataLinesResource.Read());
