@@ -393,7 +393,17 @@ namespace Ion.Sdk.Ici
             {
                 if (e.Exception == null && !e.WasCanceled)
                 {
-                    var result = GenerateResult(e.Result);
+                    TResult result;
+                    try
+                    {
+                        result = GenerateResult(e.Result);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A result that can't be converted fails the operation instead of the worker's thread.
+                        Finished?.Invoke(this, new WorkerFinishedEventArgs<TResult>(default, ex, false));
+                        return;
+                    }
                     Finished?.Invoke(this, new WorkerFinishedEventArgs<TResult>(result, e.Exception, e.WasCanceled));
                 }
                 else
@@ -448,7 +458,16 @@ namespace Ion.Sdk.Ici
 
             private async void Worker_Finished(object sender, IWorkerFinishedEventArgs<IEnumerable<TSource>> e)
             {
-                var results = e.Exception == null && !e.WasCanceled ? await GenerateResultsList(e.Result) : null;
+                List<TResult> results = null;
+                try
+                {
+                    results = e.Exception == null && !e.WasCanceled ? await GenerateResultsList(e.Result) : null;
+                }
+                catch (Exception ex)
+                {
+                    Finished?.Invoke(this, new WorkerFinishedEventArgs<IEnumerable<TResult>>(null, ex, false));
+                    return;
+                }
                 Finished?.Invoke(
                     this,
                     new WorkerFinishedEventArgs<IEnumerable<TResult>>(results, e.Exception, e.WasCanceled)
