@@ -1,0 +1,17 @@
+using Ion.Sdk.Ici;
+using Xunit;
+
+namespace Ion.Sdk.Tests.Instruments;
+
+public class InstrumentInfoTests
+{
+    [Fact]
+    public async Task OpensAnIppChannelAndReadsTheInfo()
+    {
+        using var standIn = new StandIn("""{"mode":"ipp","properties":{"20":"SIM-1","13":"7.18.1700","4":"2.1.7","21":"SIMCODE"}}""");
+        using var channel = await Channel.Ethernet.OpenAsync("127.0.0.1", standIn.Port, 3000, 3000, 2);
+        var info = await channel.GetInstrumentInfo();
+        Assert.Contains(info.GetAllRawProperties(), p => p.Key == 20 && p.Value == "SIM-1");
+        Assert.True(await channel.IsOnline());
+    }
+}
