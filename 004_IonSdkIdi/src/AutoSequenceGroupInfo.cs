@@ -16,6 +16,7 @@ namespace Ion.Sdk.Idi
     [DebuggerDisplay("AutoSequenceGroupInfo: {" + nameof(Name) + "}")]
     public class AutoSequenceGroupInfo : ICloneable, IObjectInitializer<IciAutoSequenceGroupInfo>
     {
+        [Map(Property = nameof(Name), Source = "FullPath")]
         private string fullPath;
 
         /// <summary>

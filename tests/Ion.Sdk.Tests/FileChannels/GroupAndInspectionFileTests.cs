@@ -30,7 +30,7 @@ namespace Ion.Sdk.Tests.FileChannels
 
             var group = await Channel.Atmpx.ReadAsync(path);
 
-            Assert.Equal(("group.atmpx", "group-1", "owner", "1.2"), (group.Name, group.Guid, group.Owner, group.DatabaseVersion));
+            Assert.Equal(("group", "group-1", "owner", "1.2"), (group.Name, group.Guid, group.Owner, group.DatabaseVersion));
             Assert.Equal((1u, 11u), (group.MasterRegionId, group.ChildRegionId));
             var outer = Assert.IsType<FolderAutoSequenceTreeViewNode>(Assert.Single(group.TreeView.Children));
             Assert.Equal("Outer", outer.Name);
