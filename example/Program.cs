@@ -15,6 +15,8 @@ internal static class Program
             return 2;
         }
 
+        // Projects go over as XML: the native converter that the binary transfer needs is not part of this project.
+        Channel.Settings.DataTransferMode = TransferMode.Xml;
         using (InstrumentChannelTaskSource channel = await Channel.Ethernet.OpenAsync(args[0], port))
         {
             var info = await channel.GetInstrumentInfo();
@@ -27,8 +29,15 @@ internal static class Program
             Console.WriteLine($"workspaces: {string.Join(", ", workspaces.Select(w => w.Name))}");
             if (workspaces.Count > 0)
             {
-                var workspace = await channel.DownloadWorkspace(workspaces[0]);
-                Console.WriteLine($"downloaded '{workspace.Name}' with {workspace.StructureObjects.Count} structure objects");
+                try
+                {
+                    var workspace = await channel.DownloadWorkspace(workspaces[0]);
+                    Console.WriteLine($"downloaded '{workspace.Name}' with {workspace.StructureObjects.Count} structure objects");
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine($"download failed: {e.InnerException?.Message ?? e.Message}");
+                }
             }
         }
 

@@ -26,9 +26,10 @@ namespace Ion.Sdk.Ddr
         Unused = 17,
         True = 18,
         False = 19,
-        Done = 20,
-        Err = 21,
-        Have_Not_Init = 22,
+        // EmptyMeasurement reads a result's status under these names; MeasurementResult sets it under the others.
+        Done = ResultValid,
+        Err = InLimitValid,
+        Have_Not_Init = Undefined,
         Not_Run = 23,
         NotRun = 24,
         WaitingForData = 25,

@@ -248,6 +248,9 @@ namespace Ion.Sdk.Idi
 
             Mapper.Map<IdiContext>.From(source).To(prop);
 
+            if (!string.IsNullOrEmpty(source.Value))
+                prop.Text = source.Value;
+
             if (string.IsNullOrEmpty(prop.TypeName)) {
                 throw new Exception("Mapped property has no TypeName! " + (source.TypeName ?? "<NULL>"));
             }
@@ -294,6 +297,8 @@ namespace Ion.Sdk.Idi
         #region methods
 
         protected override string GetDefaultText() => this.defaultValue.ToString();
+
+        protected override void OnTextSet(string text) => this.value = bool.TryParse(text, out var v) ? v : this.defaultValue;
 
         #endregion
 

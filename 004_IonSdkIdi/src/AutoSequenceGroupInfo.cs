@@ -29,7 +29,7 @@ namespace Ion.Sdk.Idi
             {
                 // Only the last path segment is returned, so "C:\parts\g1.asg" gives "g1.asg". A
                 // null path gives null.
-                return Path.GetFileName(fullPath);
+                return fullPath?.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             } // Name
         } // Name property
 

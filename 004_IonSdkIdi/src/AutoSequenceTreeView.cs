@@ -145,7 +145,7 @@ namespace Ion.Sdk.Idi
                         nodesByParent[sourceNode.ParentId] = new List<Ion.Sdk.Ici.Data.AutoSequences.IciAutoSequenceTreeViewNode>();
                     nodesByParent[sourceNode.ParentId].Add(sourceNode);
                 }
-                if (string.IsNullOrEmpty(sourceNode.ParentId) || sourceNode.ParentId == "")
+                if (string.IsNullOrEmpty(sourceNode.ParentId) || sourceNode.ParentId == "-1")
                     children.Add(AutoSequenceTreeViewNode.From(sourceNode, context));
             }
 

@@ -853,7 +853,7 @@ namespace Ion.Sdk.Idi
 
             if (fuse != null && fuse.LimitValue != null)
             {
-                resultLimitValueData = NumberWithUnitValueData.From($"{fuse.LimitValue}/{tableParameter.Info.Unit}");
+                resultLimitValueData = NumberWithUnitValueData.From($"{fuse.LimitValue} {tableParameter.Info.Unit}");
             }
 
             var memberResultType = this.GetMemberType(memberValue);
@@ -939,7 +939,7 @@ namespace Ion.Sdk.Idi
 
             if (fuse != null && fuse.LimitValue != null)
             {
-                resultLimitValueData = await NumberWithUnitValueData.FromAsync($"{fuse.LimitValue}/{tableParameter.Info.Unit}");
+                resultLimitValueData = await NumberWithUnitValueData.FromAsync($"{fuse.LimitValue} {tableParameter.Info.Unit}");
             }
 
             var memberResultType = this.GetMemberType(memberValue);

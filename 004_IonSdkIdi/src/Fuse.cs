@@ -60,7 +60,7 @@ namespace Ion.Sdk.Idi
 
             // Set fuse limit
 
-            var fuseLimit = measurement.Limits.Where(l => !l.Info.IsObsolete && l.FuseConfigs.Any(fc => fc.Type == FuseConfigType.Value && fc.ValueType == FuseConfigValueType.Id && fc.Values.FirstOrDefault() == fuseTypeParameter.BaseId)).FirstOrDefault();
+            var fuseLimit = measurement.Limits.Where(l => !l.Info.IsObsolete && l.FuseConfigs.Any(fc => fc.Type == FuseConfigType.Multiplicator && fc.ValueType == FuseConfigValueType.Id && fc.Values.FirstOrDefault() == fuseTypeParameter.BaseId)).FirstOrDefault();
 
             if(fuseLimit != null)
             {
@@ -112,7 +112,7 @@ namespace Ion.Sdk.Idi
 
             var fuseLimit = measurement.Limits.Where
                 (l => !l.Info.IsObsolete && l.FuseConfigs.Any
-                    (fc => fc.Type == FuseConfigType.Value && fc.ValueType == FuseConfigValueType.Id && fc.Values.FirstOrDefault() == fuseTypeParameter.BaseId))
+                    (fc => fc.Type == FuseConfigType.Multiplicator && fc.ValueType == FuseConfigValueType.Id && fc.Values.FirstOrDefault() == fuseTypeParameter.BaseId))
                         .FirstOrDefault();
 
             if(fuseLimit != null)

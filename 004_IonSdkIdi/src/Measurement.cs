@@ -34,6 +34,7 @@ namespace Ion.Sdk.Idi
         protected internal List<MeasurementGraph>           graphs;
         protected          Configurator                     configurator;  // null if not available
 
+        [Map(Property = nameof(Status))]
         protected Ddr.GeneralStatus status;
 
         protected readonly List<Instrument> instruments = new List<Instrument>();  // not null

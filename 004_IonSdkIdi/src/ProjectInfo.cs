@@ -10,13 +10,14 @@ namespace Ion.Sdk.Idi
         {
             get
             {
-                return Path.GetFileName(fullPath);
+                // The instrument's paths are '\'-separated, whatever the host's separator.
+                return fullPath?.Substring(fullPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             }
         }
 
         internal string Directory
         {
-            get { return Path.GetDirectoryName(fullPath); }
+            get { return fullPath?.Substring(0, System.Math.Max(0, fullPath.LastIndexOfAny(new[] { '\\', '/' }))); }
         }
 
         /// <summary>

@@ -53,10 +53,10 @@ namespace Ion.Sdk.Idi
             // custom value object.
             Value value = null;
             foreach (Value ddrValue in ValueContainer.PredefinedValues)
-                if (string.CompareOrdinal(ddrValue.GetText(null), valueData.ToText()) == 0)
+                if (string.CompareOrdinal(ddrValue.GetText(null), valueData?.ToText()) == 0)
                     value = ddrValue;
 
-            Value = value != null ? value : new CustomValue(valueData.ToText());
+            Value = value != null || valueData == null ? value : new CustomValue(valueData.ToText());
         }
 
         internal virtual IValueData GetValueData()

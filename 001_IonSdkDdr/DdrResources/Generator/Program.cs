@@ -28,21 +28,33 @@ internal static class Program
 
     private static M.MeasurementModels.MeasurementParameterInfo MeasurementParameter(int id, string name, int valueType, int unit, string caption, params int[] values) => new()
     {
-        Id = id, Name = name, KeyStringName = name, Caption = caption, ValueDataTypeId = valueType, UnitId = unit, UnitPrefixId = 0,
+        Id = id, Name = name, KeyStringName = name, Caption = caption, ValueDataTypeId = valueType, UnitId = unit, UnitPrefixId = -1,
         ValueInfoIds = values.ToList(), RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(),
         InstrumentSupportInfoList = Support(),
     };
 
     private static M.MeasurementModels.MeasurementResultInfo Result(int id, string name, int unit, int prefix, string caption) => new()
     {
-        Id = id, Name = name, KeyStringName = name, Caption = caption, ValueDataTypeId = 1, UnitId = unit, UnitPrefixId = prefix, DisplayUnitAndPrefix = true,
+        Id = id, Name = name, KeyStringName = name, Caption = caption, ValueDataTypeId = 6, UnitId = unit, UnitPrefixId = prefix, DisplayUnitAndPrefix = true,
         RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(), InstrumentSupportInfoList = Support(),
     };
 
-    private static M.MeasurementModels.MeasurementResultLimitInfo Limit(int id, string name, int unit, string caption) => new()
+    private static M.MeasurementModels.MeasurementResultLimitInfo Limit(int id, string name, int valueType, int unit, string caption, List<M.CommonModels.SimpleRegionInfo> regions) => new()
     {
-        Id = id, Name = name, KeyStringName = name, Caption = caption, ParameterValueTypeId = 1, UnitId = unit, UnitPrefixId = 0, AllowCustumValues = true,
-        VisibleInMeasurements = true, EditableInMeasurements = true, RegionInfoList = Europe(), InstrumentSupportInfoList = Support(), PcProperties = Pc(), InstrumentProperties = Instr(),
+        Id = id, Name = name, KeyStringName = name, Caption = caption, ParameterValueTypeId = valueType, UnitId = unit, UnitPrefixId = -1, AllowCustumValues = true,
+        VisibleInMeasurements = true, EditableInMeasurements = true, RegionInfoList = regions, InstrumentSupportInfoList = Support(), PcProperties = Pc(), InstrumentProperties = Instr(),
+    };
+
+    private static M.MeasurementModels.MeasurementParameterInfo WithFormula(M.MeasurementModels.MeasurementParameterInfo parameter, params int[] formulas)
+    {
+        parameter.FormulaInfoIds = formulas.ToList();
+        return parameter;
+    }
+
+    private static M.MeasurementModels.MeasurementParameterValueInfo Value(int id, int parameter, string name, ParameterChildType childType, int? child, bool isDefault = false) => new()
+    {
+        Id = id, Name = name, KeyStringName = name, Caption = name, ParentId = parameter, ChildTypeId = (int)childType, ChildId = child, IsDefaultValue = isDefault,
+        RegionInfos = Europe(), InstrumentSupportInfoList = Support(),
     };
 
     private static T Tran<T>(int langId, int id, string caption) where T : TranslationModel, new() => new() { LangId = langId, Id = id, Name = caption, Caption = caption };
@@ -70,21 +82,23 @@ internal static class Program
             Tran<Tr.LanguageInfo>(1, 0, "Englisch"), Tran<Tr.LanguageInfo>(1, 1, "Deutsch"));
 
         Write(new R.Common.UnitInfo(),
-            new M.CommonModels.UnitInfo { Id = 0, Name = "None", CodedValue = "", DisplayValue = "" },
+            new M.CommonModels.UnitInfo { Id = -1, Name = "None", CodedValue = "", DisplayValue = "" },
             new M.CommonModels.UnitInfo { Id = 1, Name = "Volt", CodedValue = "V", DisplayValue = "V" },
             new M.CommonModels.UnitInfo { Id = 2, Name = "Ampere", CodedValue = "A", DisplayValue = "A" },
             new M.CommonModels.UnitInfo { Id = 3, Name = "Ohm", CodedValue = "Ohm", DisplayValue = "Ω" },
             new M.CommonModels.UnitInfo { Id = 4, Name = "Second", CodedValue = "s", DisplayValue = "s" });
         Write(new R.Common.UnitPrefixInfo(),
-            new M.CommonModels.UnitPrefixInfo { Id = 0, Name = "None", Factor = 1, CodedValue = "" },
+            new M.CommonModels.UnitPrefixInfo { Id = -1, Name = "None", Factor = 1, CodedValue = "" },
             new M.CommonModels.UnitPrefixInfo { Id = 1, Name = "Milli", Factor = 0.001, CodedValue = "m" },
             new M.CommonModels.UnitPrefixInfo { Id = 2, Name = "Kilo", Factor = 1000, CodedValue = "k" });
-        // Value type 9 is the fuse type that 004 (FuseConfigurator, ValueContainer) looks for.
+        // Units and prefixes: -1 is the "no unit" id 004 (NumberWithUnitValueData) looks for.
+        // Value types: 6 is a number 004's formulas read (scripts see 5, 6 and 7 as numbers); 9 is the fuse type that 004 (FuseConfigurator, ValueContainer) looks for.
         Write(new R.Common.ParameterValueTypeInfo(),
-            new M.CommonModels.ParameterValueTypeInfo { Id = 1, Name = "Number" },
             new M.CommonModels.ParameterValueTypeInfo { Id = 2, Name = "Text" },
             new M.CommonModels.ParameterValueTypeInfo { Id = 3, Name = "List" },
-            new M.CommonModels.ParameterValueTypeInfo { Id = 9, Name = "Fuse" });
+            new M.CommonModels.ParameterValueTypeInfo { Id = 6, Name = "Number" },
+            new M.CommonModels.ParameterValueTypeInfo { Id = 9, Name = "Fuse" },
+            new M.CommonModels.ParameterValueTypeInfo { Id = 47, Name = "Key values" });
         Write(new R.Common.GraphValueTypeInfo(), new M.CommonModels.GraphValueTypeInfo { Id = 1, Name = "Line" });
         Write(new R.Common.AxesValueTypeInfo(), new M.CommonModels.AxesValueTypeInfo { Id = 1, Name = "Linear" });
         Write(new R.Common.GeneralStatusInfo(), new[] { GeneralStatus.Nothing, GeneralStatus.Pass, GeneralStatus.Fail, GeneralStatus.Cancel, GeneralStatus.Abort, GeneralStatus.Empty }.Select(s => new M.CommonModels.GeneralStatusInfo { Id = (int)s, Name = s.ToString(), GenStatus = (int)s }).ToArray());
@@ -110,41 +124,61 @@ internal static class Program
         // Structure objects: 11 (distribution board) is a child of 1 (building).
         Write(new R.StructureObjects.StructureParameterInfo(),
             new M.StructureObjectsModels.StructureParameterInfo { Id = 1, Name = "Name", KeyStringName = "Name", Caption = "Name", ValueDataTypeId = 2, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(true), InstrumentSupportInfoList = Support() },
-            new M.StructureObjectsModels.StructureParameterInfo { Id = 2, Name = "Earthing system", KeyStringName = "EarthingSystem", Caption = "Earthing system", ValueDataTypeId = 3, ValueInfoIds = new() { 1, 2 }, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(), InstrumentSupportInfoList = Support() });
+            new M.StructureObjectsModels.StructureParameterInfo { Id = 2, Name = "Earthing system", KeyStringName = "EarthingSystem", Caption = "Earthing system", ValueDataTypeId = 3, ValueInfoIds = new() { 1, 2 }, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(), InstrumentSupportInfoList = Support() },
+            new M.StructureObjectsModels.StructureParameterInfo { Id = 3, Name = "Date_StartEvaluation", KeyStringName = "Date_StartEvaluation", Caption = "Start of evaluation", ValueDataTypeId = 2, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(true), InstrumentSupportInfoList = Support() });
         Write(new R.StructureObjects.StructureParameterValueInfo(),
             new M.StructureObjectsModels.StructureParameterValueInfo { Id = 1, Name = "TN", KeyStringName = "TN", Caption = "TN", ParentId = 2, IsDefaultValue = true, RegionInfos = Europe() },
             new M.StructureObjectsModels.StructureParameterValueInfo { Id = 2, Name = "TT", KeyStringName = "TT", Caption = "TT", ParentId = 2, RegionInfos = Europe() });
         Write(new R.StructureObjects.StructureObjectInfo(),
             new M.StructureObjectsModels.StructureObjectInfo { Id = 1, Name = "Building", ParameterIds = new() { 1 }, ObjectNamingParameterInfoId = 1 },
             new M.StructureObjectsModels.StructureObjectInfo { Id = 11, Name = "Distribution board", ParentIds = new() { 1 }, ParameterIds = new() { 1, 2 }, ObjectNamingParameterInfoId = 1,
+                ParentInfoList = new() { new M.StructureObjectsModels.StructureObjectParentInfo { StructureObjectId = 1, RegionInfoList = Europe() } } },
+            // 35 is one of the objects 004's RiskAnalysis counts; its parameter 3 dates the evaluation.
+            new M.StructureObjectsModels.StructureObjectInfo { Id = 35, Name = "Installation", ParentIds = new() { 1 }, ParameterIds = new() { 1, 3 }, ObjectNamingParameterInfoId = 1,
                 ParentInfoList = new() { new M.StructureObjectsModels.StructureObjectParentInfo { StructureObjectId = 1, RegionInfoList = Europe() } } });
         Write(new R.Translation.BaseObjectStructureObjectsInfo(), Tran<Tr.ObjectStructureObjectsInfo>(1, 1, "Gebäude"), Tran<Tr.ObjectStructureObjectsInfo>(1, 11, "Verteiler"));
         Write(new R.Translation.ParameterParametersInfo(), Tran<Tr.ParameterParametersInfo>(1, 2, "Erdungssystem"));
         Write(new R.Translation.AttributeValueParametersInfo(), new Tr.AttributeValueParametersInfo { LangId = 1, BaseId = 2, Id = 2, Name = "TT-System", Caption = "TT-System" });
 
-        // Measurement 1: parameters 28/29 (fuse rating/current) and limit 13 are the ids 004 (Fuse, CustomFuse) uses.
-        // Formula 1 computes limit 13 from parameters 29 and 28 (uBASIC; P/R/L prefix + id names the member).
+        // Measurement 1: parameters 28/29 (fuse rating/current), 108 (fuse type) and limit 13 are the ids 004 (Fuse, CustomFuse) uses.
+        // Formula 1 computes limit 13 from parameters 29 and 28 (uBASIC; P/R/L prefix + id names the member); formula 2, run when
+        // parameter 108 changes, looks limit 13 up in the fuse table of the chosen type. Limit 13 applies in Germany only.
+        // Parameter 107's value "Fuse" has parameter 108 as its child; 108's values have the fuse types as theirs.
         Write(new R.Measurement.MeasurementParameterInfo(),
-            MeasurementParameter(28, "Fuse rating", 1, 2, "Fuse rating"),
-            MeasurementParameter(29, "Fuse current", 1, 2, "Fuse current"),
-            MeasurementParameter(30, "Nominal voltage", 3, 1, "Nominal voltage", 1, 2));
+            MeasurementParameter(28, "Fuse rating", 6, 2, "Fuse rating"),
+            MeasurementParameter(29, "Fuse current", 6, 2, "Fuse current"),
+            MeasurementParameter(30, "Nominal voltage", 3, 1, "Nominal voltage", 1, 2),
+            MeasurementParameter(107, "Protection", 3, -1, "Protection", 3, 4),
+            WithFormula(MeasurementParameter(108, "Fuse type", 3, -1, "Fuse type", 5, 6, 7), 2),
+            // 32 is the PV module (002's Cyrolix.C.S): a key-values parameter whose values hold parameters 28 and 29.
+            MeasurementParameter(32, "PV module", 47, -1, "PV module", 320, 321));
         Write(new R.Measurement.MeasurementParameterValueInfo(),
             new M.MeasurementModels.MeasurementParameterValueInfo { Id = 1, Name = "230 V", KeyStringName = "230", Caption = "230 V", ParentId = 30, IsDefaultValue = true, RegionInfos = Europe(), InstrumentSupportInfoList = Support() },
-            new M.MeasurementModels.MeasurementParameterValueInfo { Id = 2, Name = "400 V", KeyStringName = "400", Caption = "400 V", ParentId = 30, RegionInfos = Europe(), InstrumentSupportInfoList = Support() });
-        Write(new R.Measurement.MeasurementResultInfo(), Result(1, "Zs", 3, 0, "Loop impedance"), Result(2, "Ik", 2, 2, "Short-circuit current"), Result(3, "U", 1, 0, "Voltage"));
-        Write(new R.Measurement.MeasurementResultLimitInfo(), Limit(13, "Ik limit", 2, "Ik limit"), Limit(14, "U limit", 1, "U limit"));
-        Write(new R.Common.FormulaInfo(), new M.CommonModels.FormulaInfo { Id = 1, Name = "Ik limit from fuse", Script = "Divide(\"P29\", \"P28\", \"L13\")" });
+            new M.MeasurementModels.MeasurementParameterValueInfo { Id = 2, Name = "400 V", KeyStringName = "400", Caption = "400 V", ParentId = 30, RegionInfos = Europe(), InstrumentSupportInfoList = Support() },
+            Value(3, 107, "Fuse", ParameterChildType.MeasurementParameter, 108, true), Value(4, 107, "None", ParameterChildType.Null, null),
+            Value(5, 108, "gG", ParameterChildType.FuseType, 1, true), Value(6, 108, "B", ParameterChildType.FuseType, 2), Value(7, 108, "Other", ParameterChildType.Null, null),
+            Value(320, 32, "Rating", ParameterChildType.MeasurementParameter, 28), Value(321, 32, "Current", ParameterChildType.MeasurementParameter, 29));
+        Write(new R.Measurement.MeasurementResultInfo(), Result(1, "Zs", 3, -1, "Loop impedance"), Result(2, "Ik", 2, 2, "Short-circuit current"), Result(3, "U", 1, -1, "Voltage"));
+        // Limit 13 is a fuse limit (value type 9): its values are the fuse.config sections 004's FuseConfig reads, which take its
+        // predefined value from the fuse table of the type parameter 107 leads to, at parameters 29 (time) and 28 (rating).
+        Write(new R.Measurement.MeasurementResultLimitInfo(),
+            Limit(13, "Ik limit", 9, 2, "Ik limit", new() { new M.CommonModels.SimpleRegionInfo { Id = 1, ChildMask = 1 } }), Limit(14, "U limit", 6, 1, "U limit", Europe()));
+        Write(new R.Measurement.MeasurementResultLimitValueInfo(), new[] { "[Table] Id=107", "[Value] Value=29&28", "[Cond] TableId=108", "[Multiplicator] Id=108" }
+            .Select((section, i) => new M.MeasurementModels.MeasurementResultLimitValueInfo { Id = i + 1, Name = section, KeyStringName = section, Caption = section, ParentId = 13, RegionInfos = Europe(), InstrumentSupportInfoList = Support() }).ToArray());
+        Write(new R.Common.FormulaInfo(),
+            new M.CommonModels.FormulaInfo { Id = 1, Name = "Ik limit from fuse", Script = "Divide(\"P29\", \"P28\", \"L13\")" },
+            new M.CommonModels.FormulaInfo { Id = 2, Name = "Ik limit from fuse table", Script = "TableValue(\"P108\", \"P28\", \"P29\", \"L13\")" });
         Write(new R.Measurement.MeasurementInfo(),
             new M.MeasurementModels.MeasurementInfo
             {
-                Id = 1, Name = "Loop impedance", ParameterInfoIds = new() { 28, 29 }, ResultInfoIds = new() { 1, 2 }, FormulaInfoIds = new() { 1 }, GraphInfoIds = new() { 1 },
-                ResultLimitWithComparerInfoList = new() { new M.MeasurementModels.MeasurementResultLimitWithComparerInfo { LimitInfoId = 13, ResultInfoId = 2, Comparer = ">=" } },
+                Id = 1, Name = "Loop impedance", ParameterInfoIds = new() { 28, 29, 107, 108 }, ResultInfoIds = new() { 1, 2 }, FormulaInfoIds = new() { 1 }, GraphInfoIds = new() { 1 },
+                ResultLimitWithComparerInfoList = new() { new M.MeasurementModels.MeasurementResultLimitWithComparerInfo { LimitInfoId = 13, ResultInfoId = 2, Comparer = ">" } },
                 RegionInfoList = Europe(), AreaGroupsIds = new() { 1 }, InstrumentSupportInfoList = Support(),
             },
             new M.MeasurementModels.MeasurementInfo
             {
                 Id = 2, Name = "Voltage", ParameterInfoIds = new() { 30 }, ResultInfoIds = new() { 3 },
-                ResultLimitWithComparerInfoList = new() { new M.MeasurementModels.MeasurementResultLimitWithComparerInfo { LimitInfoId = 14, ResultInfoId = 3, Comparer = "<=" } },
+                ResultLimitWithComparerInfoList = new() { new M.MeasurementModels.MeasurementResultLimitWithComparerInfo { LimitInfoId = 14, ResultInfoId = 3, Comparer = "<" } },
                 RegionInfoList = Europe(), AreaGroupsIds = new() { 1 }, InstrumentSupportInfoList = Support(),
             });
         Write(new R.Translation.BaseObjectMeasurementsInfo(), Tran<Tr.ObjectMeasurementsInfo>(0, 1, "Loop impedance"), Tran<Tr.ObjectMeasurementsInfo>(1, 1, "Schleifenimpedanz"), Tran<Tr.ObjectMeasurementsInfo>(1, 2, "Spannung"));
@@ -157,8 +191,8 @@ internal static class Program
         Write(new R.Measurement.MeasurementGraphInfo(), new M.MeasurementModels.MeasurementGraphInfo { Id = 1, Name = "Loop graph", KeyStringName = "LoopGraph", Caption = "Loop graph", ValueDataTypeId = 1, StreamInfoIds = new() { 1 } });
         Write(new R.Measurement.MeasurementGraphStreamInfo(), new M.MeasurementModels.MeasurementGraphStreamInfo { Id = 1, Name = "Impedance stream", KeyStringName = "ImpedanceStream", Caption = "Impedance stream" });
         Write(new R.Measurement.MeasurementGraphStreamAxisInfo(),
-            new M.MeasurementModels.MeasurementGraphStreamAxisInfo { Id = 1, Name = "Current", StreamId = 1, ValueDataTypeId = 1, AssociatedObjectTypeId = (int)AssociatedObjectType.MeasurementParameter, AssociatedObjectId = 28 },
-            new M.MeasurementModels.MeasurementGraphStreamAxisInfo { Id = 2, Name = "Zs", StreamId = 1, ValueDataTypeId = 1, AssociatedObjectTypeId = (int)AssociatedObjectType.MeasurementResult, AssociatedObjectId = 1 });
+            new M.MeasurementModels.MeasurementGraphStreamAxisInfo { Id = 1, Name = "Current", StreamId = 1, ValueDataTypeId = 6, AssociatedObjectTypeId = (int)AssociatedObjectType.MeasurementParameter, AssociatedObjectId = 28 },
+            new M.MeasurementModels.MeasurementGraphStreamAxisInfo { Id = 2, Name = "Zs", StreamId = 1, ValueDataTypeId = 6, AssociatedObjectTypeId = (int)AssociatedObjectType.MeasurementResult, AssociatedObjectId = 1 });
 
         Write(new R.Measurement.MeasurementInspectionDataTypePredefinedValueInfo(),
             new M.MeasurementModels.MeasurementInspectionDataTypePredefinedValueInfo { Id = 1, Name = "Pass", EnumValue = (int)GeneralStatus.Pass },

@@ -86,8 +86,8 @@ namespace Ion.Sdk.Tests.BlackBox
         {
             Assert.Equal(GeneralStatus.Failed, Assert.IsType<BlackBoxResponse.AutoSequence.Status>(Resolve("AT;STATUS (Failed)")).Payload);
 
-            var pause = Assert.IsType<BlackBoxResponse.AutoSequence.Pause>(Resolve("AT;PAUSE;TYPE (Passive);DURATION (P5);TEXT (Plug in)"));
-            Assert.Equal(("Passive", "P5", "Plug in", ""), (pause.Type, pause.Duration, pause.Text, pause.Image));
+            var pause = Assert.IsType<BlackBoxResponse.AutoSequence.Pause>(Resolve("AT;PAUSE;TYPE (Passive);DURATION (PT5S);TEXT (Plug in)"));
+            Assert.Equal(("Passive", "PT5S", "Plug in", ""), (pause.Type, pause.Duration, pause.Text, pause.Image));
 
             var appliance = Assert.IsType<BlackBoxResponse.AutoSequence.ApplianceInfo>(Resolve("AT;APPLIANCE_INFO;TSN (T-1);VERSION (2.1);PLAID (7)")).Payload;
             Assert.Equal(("T-1", "2.1", 7), (appliance.Tsn, appliance.Version, appliance.Plaid));

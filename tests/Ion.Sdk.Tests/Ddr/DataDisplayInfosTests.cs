@@ -21,16 +21,16 @@ public class DataDisplayInfosTests
         Assert.Equal(new[] { "Nothing", "Pass", "Fail", "Cancel", "Abort", "Empty" }, Names(DataDisplayInfos.GeneralStatusesInfoList, x => x.Name));
         Assert.Equal(new[] { "Installation tester" }, Names(DataDisplayInfos.InstrumentInfoList, x => x.Name));
         Assert.Equal(new[] { 1, 2 }, DataDisplayInfos.InstrumentVariantInfoList.Select(x => x.Id));
-        Assert.Equal(new[] { "Number", "Text", "List", "Fuse" }, Names(DataDisplayInfos.ParameterValueTypeInfoList, x => x.Name));
+        Assert.Equal(new[] { "Text", "List", "Number", "Fuse", "Key values" }, Names(DataDisplayInfos.ParameterValueTypeInfoList, x => x.Name));
         Assert.Single(DataDisplayInfos.GraphValueTypeInfoList);
         Assert.Single(DataDisplayInfos.AxesValueTypeInfoList);
         Assert.Equal(new[] { "", "V", "A", "Ω", "s" }, Names(DataDisplayInfos.UnitInfoList, x => x.DisplayValue));
-        Assert.Equal(new[] { 0, 1, 2 }, DataDisplayInfos.UnitPrefixInfoList.Select(x => x.Id));
-        Assert.Equal(new[] { "Name", "Earthing system" }, Names(DataDisplayInfos.ParameterInfoList, x => x.Name));
-        Assert.Equal(new[] { 1, 11 }, DataDisplayInfos.StructureObjectInfoList.Select(x => x.Id));
+        Assert.Equal(new[] { -1, 1, 2 }, DataDisplayInfos.UnitPrefixInfoList.Select(x => x.Id));
+        Assert.Equal(new[] { "Name", "Earthing system", "Date_StartEvaluation" }, Names(DataDisplayInfos.ParameterInfoList, x => x.Name));
+        Assert.Equal(new[] { 1, 11, 35 }, DataDisplayInfos.StructureObjectInfoList.Select(x => x.Id));
         Assert.Empty(DataDisplayInfos.ProfileParameterInfoList);
         Assert.Empty(DataDisplayInfos.OptionalParameterInfoList);
-        Assert.Equal(new[] { 28, 29, 30 }, DataDisplayInfos.MeasurementParameterInfoList.Select(x => x.Id));
+        Assert.Equal(new[] { 28, 29, 30, 107, 108, 32 }, DataDisplayInfos.MeasurementParameterInfoList.Select(x => x.Id));
         Assert.Equal(new[] { "Zs", "Ik", "U" }, Names(DataDisplayInfos.MeasurementResultInfoList, x => x.Name));
         Assert.Equal(new[] { 13, 14 }, DataDisplayInfos.MeasurementResultLimitInfoList.Select(x => x.Id));
         Assert.Single(DataDisplayInfos.MeasurementGraphInfoList);
@@ -69,15 +69,15 @@ public class DataDisplayInfosTests
     public void MovesBetweenRelatedObjects()
     {
         IMeasurementInfo measurement = DataDisplayInfos.MeasurementInfoList.Single(m => m.Id == 1);
-        Assert.Equal(new[] { 28, 29 }, measurement.ParameterInfoList.Select(p => p.Id));
+        Assert.Equal(new[] { 28, 29, 107, 108 }, measurement.ParameterInfoList.Select(p => p.Id));
         Assert.Equal(new[] { "Zs", "Ik" }, measurement.ResultInfoList.Select(r => r.Name));
         var limit = measurement.ResultLimitWithComparerInfoList.Single();
-        Assert.Equal((13, 2, ">="), (limit.LimitInfo.Id, limit.ResultInfo.Id, limit.Comparer));
+        Assert.Equal((13, 2, ">"), (limit.LimitInfo.Id, limit.ResultInfo.Id, limit.Comparer));
         Assert.Equal("Divide(\"P29\", \"P28\", \"L13\")", measurement.FormulaInfoList.Single().Script);
         Assert.Equal(new[] { "Europe", "Germany", "Austria" }, measurement.RegionInfoList.Select(r => r.Name));
 
         var parameter = measurement.ParameterInfoList.First();
-        Assert.Equal(("Number", "A", 0), (parameter.ValueDataType.Name, parameter.Unit.DisplayValue, parameter.UnitPrefix.Id));
+        Assert.Equal(("Number", "A", -1), (parameter.ValueDataType.Name, parameter.Unit.DisplayValue, parameter.UnitPrefix.Id));
         Assert.Single(parameter.InstrumentSupportInfoList);
         var values = DataDisplayInfos.MeasurementParameterInfoList.Single(p => p.Id == 30).ValueInfoList;
         Assert.Equal(new[] { ("230", true), ("400", false) }, values.Select(v => (v.GetKeystring(English), v.IsDefaultValue)));
@@ -126,9 +126,9 @@ public class DataDisplayInfosTests
 
         Assert.Equal(new[] { "Europa", "Americas", "Deutschland", "Österreich", "USA" }, DataDisplayInfos.RegionInfoList.Select(r => r.GetText(German)));
         Assert.Equal("German", German.GetText(English));
-        Assert.Equal("Verteiler", DataDisplayInfos.StructureObjectInfoList.Last().GetText(German));
-        Assert.Equal("Erdungssystem", DataDisplayInfos.ParameterInfoList.Last().GetText(German));
-        Assert.Equal("TT-System", DataDisplayInfos.ParameterInfoList.Last().ValueInfoList.Last().GetText(German));
+        Assert.Equal("Verteiler", DataDisplayInfos.StructureObjectInfoList.Single(a => a.Id == 11).GetText(German));
+        Assert.Equal("Erdungssystem", DataDisplayInfos.ParameterInfoList.Single(a => a.Id == 2).GetText(German));
+        Assert.Equal("TT-System", DataDisplayInfos.ParameterInfoList.Single(a => a.Id == 2).ValueInfoList.Last().GetText(German));
         Assert.Equal("Sichtprüfung", DataDisplayInfos.MeasurementInspectionInfoList.Single().GetText(German));
     }
 

@@ -10,6 +10,7 @@ public class InstrumentInfoTests
     {
         using var standIn = new StandIn("""{"mode":"ipp","properties":{"20":"SIM-1","13":"7.18.1700","4":"2.1.7","21":"SIMCODE"}}""");
         using var channel = await Channel.Ethernet.OpenAsync("127.0.0.1", standIn.Port, 3000, 3000, 2);
+        Assert.IsType<Ion.Sdk.Ici.Communication.Ipp.IppInstrumentChannel>(channel.Channel);
         var info = await channel.GetInstrumentInfo();
         Assert.Contains(info.GetAllRawProperties(), p => p.Key == 20 && p.Value == "SIM-1");
         Assert.True(await channel.IsOnline());

@@ -247,7 +247,7 @@ namespace Ion.Sdk.Ici
             /// <param name="value">The value to convert.</param>
             public static string GetStatusText(GeneralStatus value)
             {
-                return sr[value];
+                return sr.TryGetValue(value, out var text) ? text : value.ToString();
             }
 
             /// <summary>

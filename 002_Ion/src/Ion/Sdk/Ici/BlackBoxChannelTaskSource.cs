@@ -289,6 +289,9 @@ namespace Ion.Sdk.Ici
 
             async void OnSingleTestFinished(object sender, BlackBoxFinishedEventArgs<IciSingleTest> args)
             {
+                // The finished worker is let go before the caller gets the result, so its next call finds no worker.
+                if (ReferenceEquals(worker, singleTestWorker))
+                    singleTestWorker = null;
                 try
                 {
                     if (args.WasCanceled)
@@ -327,10 +330,6 @@ namespace Ion.Sdk.Ici
                         singleTestChannel.TouchTestReceived -= OnTouchTestResult;
                         singleTestChannel.MeasurementResultReceived -= OnMeasurementResult;
                         singleTestChannel.GraphStreamResultReceived -= OnGraphStream;
-                    }
-                    if (ReferenceEquals(worker, singleTestWorker))
-                    {
-                        singleTestWorker = null;
                     }
                 }
             }
@@ -438,6 +437,10 @@ namespace Ion.Sdk.Ici
 
             void OnAutoSequenceFinished(object sender, BlackBoxFinishedEventArgs<BlackBoxAutoSequenceResult<IciSingleTest>> args)
             {
+                // As for a single test: the worker is let go before the caller gets the status.
+                var current = ReferenceEquals(worker, autosequenceWorker);
+                if (current)
+                    autosequenceWorker = null;
                 try
                 {
                     switch (args.WasCanceled)
@@ -474,7 +477,7 @@ namespace Ion.Sdk.Ici
                     worker.IconChanged -= Worker_IconChanged;
                     worker.ActionsChanged -= Worker_ActionsChanged;
                     worker.MeasuringStatusChanged -= Worker_MeasuringStatusChanged;
-                    if (ReferenceEquals(worker, autosequenceWorker))
+                    if (current)
                     {
                         if (worker is BlackBoxAutoSequenceWorker finishedWorker)
                         {
@@ -485,7 +488,6 @@ namespace Ion.Sdk.Ici
                             }
                             finishedWorker.CustomInspectionReceived -= OnCustomInspection;
                         }
-                        autosequenceWorker = null;
                     }
                 }
             }

@@ -1,5 +1,4 @@
 using Ion.Sdk.Idi;
-using Ion.Sdk.Idi.Persistence;
 using Ion.Sdk.Ipp;
 using Ion.Sdk.Shared;
 using System;
@@ -307,11 +306,11 @@ namespace Ion.Sdk.Ici
                 // The version is read once per worker and reused for every later Enable call.
                 if(BlackBoxProtocolVersion == null)
                     BlackBoxProtocolVersion = GetProtocolVersion(IppConnection);
-                if(!BlackBox.Tools.IsEnabled(IppConnection))
+                if(!BlackBox.BlackBoxService.QueryStatusAsync(IppConnection).GetAwaiter().GetResult())
                 {
-                    BlackBox.Tools.Enable(IppConnection, true, Configuration, BlackBoxProtocolVersion);
+                    BlackBox.BlackBoxService.EnableBlackBox(IppConnection, true, Configuration, BlackBoxProtocolVersion);
                 }
-                BlackBox.Tools.Reset(IppConnection, false);
+                BlackBox.BlackBoxService.ResetBlackBoxAsync(IppConnection, false).GetAwaiter().GetResult();
                 // Subscribed only after Reset, so device output from before the reset is not
                 // queued.
                 IppConnection.NewIppPackage += OnNewIppPackage;
@@ -329,9 +328,9 @@ namespace Ion.Sdk.Ici
                 // Unsubscribing first stops new packages being queued while the black box is being
                 // disabled.
                 IppConnection.NewIppPackage -= OnNewIppPackage;
-                if(closeBlackBox && BlackBox.Tools.IsEnabled(IppConnection))
+                if(closeBlackBox && BlackBox.BlackBoxService.QueryStatusAsync(IppConnection).GetAwaiter().GetResult())
                 {
-                    BlackBox.Tools.Enable(IppConnection, false, Configuration, BlackBoxProtocolVersion);
+                    BlackBox.BlackBoxService.EnableBlackBox(IppConnection, false, Configuration, BlackBoxProtocolVersion);
                 }
 
             }
@@ -436,7 +435,7 @@ namespace Ion.Sdk.Ici
                     {
                         if(SendQueue.TryDequeue(out BlackBoxCommand blackBoxCommand))
                         {
-                            BlackBox.Tools.SendCommand(IppConnection, blackBoxCommand);
+                            BlackBox.BlackBoxService.SendCommand(IppConnection, blackBoxCommand);
                         }
                     }
                 }

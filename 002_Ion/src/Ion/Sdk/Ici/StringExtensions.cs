@@ -14,7 +14,7 @@ namespace Ion.Sdk.Ici
 
       while ((match = matcher.Match(str)).Success)
       {
-        asciiVal = System.Convert.ToInt32(match.Value.Substring(1), 16);
+        asciiVal = System.Convert.ToInt32(match.Value.Substring(match.Value.Length - 4), 16);
         str = str.Replace(match.Value, ((char)asciiVal).ToString());
       }
       return str;

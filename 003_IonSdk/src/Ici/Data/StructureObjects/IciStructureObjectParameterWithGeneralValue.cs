@@ -1,14 +1,14 @@
 namespace Ion.Sdk.Ici.Data.StructureObjects
 {
-    internal class IciStructureObjectParameterWithGeneralValue : IciStructureObjectParameter
+    internal class IciStructureObjectParameterWithGeneralValue : Common.IciBaseParameter
     {
         public string Value { get; set; }
 
         /// <summary>
-        /// Returns the base type so callers holding an IciStructureObjectParameter get a copy of
+        /// Returns the base type so callers holding an IciBaseParameter get a copy of
         /// the same concrete kind with its Value.
         /// </summary>
-        public override IciStructureObjectParameter Copy()
+        public override Common.IciBaseParameter Copy()
         {
             return new IciStructureObjectParameterWithGeneralValue(this);
         }

@@ -37,7 +37,7 @@ namespace Ion.Sdk.Ici.Communication.Atmpx
             }
         }
 
-        protected override IEnumerable<IciAutoSequenceGroupInfo> DoWork()
+        protected override async System.Threading.Tasks.Task<IEnumerable<IciAutoSequenceGroupInfo>> DoWork()
         {
             return GetAutotestGroupList();
         }

@@ -14,7 +14,7 @@ namespace Ion.Sdk.Ici.Communication.Atmpx
             return true;
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IsOnline();
         }

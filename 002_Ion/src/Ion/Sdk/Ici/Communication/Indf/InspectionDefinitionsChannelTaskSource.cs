@@ -5,17 +5,15 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
-using IciLib.Communication;
 using Ion.Sdk.Ici.Communication.Padfx;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Ipp;
-using Ion.Tools.Common.Extensions;
 
 
 namespace Ion.Sdk.Ici.Communication.Indf
 {
-    internal sealed class InspectionDefinitionsChannelTaskSource : IInspectionDefinitionsTaskSource, IDisposable
+    internal sealed class InspectionDefinitionsChannelTaskSource : IDisposable
     {
         private readonly string fileNamePath;
 
@@ -73,12 +71,12 @@ namespace Ion.Sdk.Ici.Communication.Indf
 
             // The CRC stamp is applied after the whole tree is built, so any later change to the
             // document would not be covered by it.
-            TranslationHelper.StampDocumentWithCrc16(document, "InspectionDefinitions");
+            XmlHelpers.UpdateChecksumAttribute(document, "InspectionDefinitions");
 
             // FileMode.Create truncates an existing file, so the previous definitions are replaced
             // completely.
             using var fileStream = new FileStream(fileNamePath, FileMode.Create);
-            TranslationHelper.SerializeDocumentTo(document, fileStream);
+            XmlHelpers.SaveDocument(document, fileStream);
             fileStream.Close();
         }
     }

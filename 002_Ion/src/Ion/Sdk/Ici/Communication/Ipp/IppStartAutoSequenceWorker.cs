@@ -7,7 +7,9 @@ using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ipp;
 
-using BlackBoxResponse = Ion.Sdk.Ici.Communication.Ipp.Channel.BlackBox.BlackBoxResponse;
+using BlackBoxResponse = Ion.Sdk.Ici.BlackBoxResponse;
+using IAutoSequenceConfiguration = Ion.Sdk.Ici.Channel.BlackBox.IAutoSequenceConfiguration;
+using TouchTestMessage = Ion.Sdk.Ici.BlackBox.TouchTestMessage;
 
 namespace Ion.Sdk.Ici.Communication.Ipp
 {
@@ -106,7 +108,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 }
             };
 
-            BlackBox.Tools.SendCommand(IppConnection, command);
+            BlackBox.BlackBoxService.SendCommand(IppConnection, command);
 
             // Reset per run. The result stays GeneralError unless a status response arrives before
             // the end of the sequence.
@@ -175,7 +177,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                             // Every non-start response is merged into the current test before any
                             // event fires, so handlers see the updated test. A response arriving
                             // before any test start is merged into null.
-                            BlackBox.WriteTo(res, SingleTest);
+                            BlackBox.AddResultToMeasurement(res, SingleTest);
 
                             switch (res)
                             {

@@ -4,7 +4,9 @@ using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ipp;
 
-using BlackBoxResponse = Ion.Sdk.Ici.Communication.Ipp.Channel.BlackBox.BlackBoxResponse;
+using BlackBoxResponse = Ion.Sdk.Ici.BlackBoxResponse;
+using ISingleTestConfiguration = Ion.Sdk.Ici.Channel.BlackBox.ISingleTestConfiguration;
+using TouchTestMessage = Ion.Sdk.Ici.BlackBox.TouchTestMessage;
 
 namespace Ion.Sdk.Ici.Communication.Ipp
 {
@@ -59,7 +61,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 ConfiguratorLocation = configuration.ConfiguratorLocation
             };
 
-            BlackBox.Tools.SendCommand(IppConnection, command);
+            BlackBox.BlackBoxService.SendCommand(IppConnection, command);
         }
 
         protected override void HandleBlackBoxResponse(BlackBoxResponse response)
@@ -76,7 +78,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 case BlackBoxResponse.ISingleTestResponse res:
                     // Merging happens before any event fires, so handlers see current data. This
                     // assumes the start response came first, otherwise Result is null.
-                    BlackBox.WriteTo(res, Result);
+                    BlackBox.AddResultToMeasurement(res, Result);
 
                     switch (res)
                     {

@@ -34,8 +34,8 @@ namespace Ion.Sdk.Ici.Communication.Ipp
     {
         internal static class ReportMessages
         {
-            /// <summary>The reported path; its last segment (one trailing '' ignored) is group 1, as IppUploadAutotestGroupWorker reads it.</summary>
-            internal const string TimeLapsePath = @"([^\]*)\?";
+            /// <summary>The reported path; its last segment (one trailing '\' ignored) is group 1, as IppUploadAutotestGroupWorker reads it.</summary>
+            internal const string TimeLapsePath = @"([^\\]*)\\?";
 
             internal static string GetMessageRegex(string message) => message + "$";
         }

@@ -43,7 +43,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             }
         }
 
-        protected override IEnumerable<IciProjectInfo> DoWork()
+        protected override async System.Threading.Tasks.Task<IEnumerable<IciProjectInfo>> DoWork()
         {
             return GetProjectList();
         }

@@ -20,7 +20,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             return true;
         }
 
-        protected override bool DoWork()
+        protected override async System.Threading.Tasks.Task<bool> DoWork()
         {
             return IsOnline();
         }

@@ -581,7 +581,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
             }
 
             var (errors, uploadData) = CheckRulesAndGenerateUploadData(project, regionChildMask);
-            if (translateErrors.Any()) return null;
+            translateErrors.AddRange(errors);
 
             var data = new List<IciProjectResource>(1)
             {

@@ -123,9 +123,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
                             htmp = new DateTime(1307, 10, 13, 7, 6, 0);
                         }
 
-                        // Stored as text in day.month.year 24-hour form, for example "13.10.1307
-                        // 07:06:00" for the fixed date.
-                        inst.CalibrationDate = htmp.ToString("dd.MM.yyyy HH:mm:ss");
+                        inst.CalibrationDate = htmp;
                     }
 
                     if (s.StartsWith("12"))

@@ -29,7 +29,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
                 {
                     string answer = string.Join("\r", response);
                     if ((!answer.StartsWith("TL-CHECK1") && !answer.StartsWith("BT-CHECK1"))
-                        || !answer.Contains(FilteredCommand.OkString) || !answer.Contains("#MI3102"))
+                        || !response.Last().StartsWith(FilteredCommand.OkString) || !answer.Contains("#MI3102"))
                     {
                         return false;
                     }
@@ -46,7 +46,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
                             if (line.StartsWith("`"))
                             {
                                 var parameters = line.Split(';');
-                                bytecount = Convert.ToInt32(parameters[1]);
+                                bytecount = Convert.ToInt32(parameters[1].Split('_')[0]); // the line's own CRC may follow after '_'
                             }
                         }
 

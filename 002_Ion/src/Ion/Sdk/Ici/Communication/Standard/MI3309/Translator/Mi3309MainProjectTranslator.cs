@@ -233,8 +233,8 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
             foreach (var s in pdata)
             {
                 var myString = s;
-                if (myString.StartsWith("\0")) myString = myString.Substring(1, myString.Length - 1);
-                if (myString.StartsWith("\0")) myString = myString.Substring(2, myString.Length - 2);
+                if (myString.StartsWith("\0", StringComparison.Ordinal)) myString = myString.Substring(1, myString.Length - 1);
+                if (myString.StartsWith("\0", StringComparison.Ordinal)) myString = myString.Substring(2, myString.Length - 2);
 
                 var mytok = myString.Split(';');
 
@@ -264,7 +264,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
                         //0. Ημέρα/Μήνας/Έτος/Ώρα/Λεπτά/Δευτερόλεπτα Τελ. Δοκιμής
                         try
                         {
-                            var sec = (mytok[6].StartsWith("\0")) ? 0 : Convert.ToInt32(mytok[6]);
+                            var sec = (mytok[6].StartsWith("\0", StringComparison.Ordinal)) ? 0 : Convert.ToInt32(mytok[6]);
                             appliance.MeasurementDateTime = new DateTime(Convert.ToInt32(mytok[3]),
                                 Convert.ToInt32(mytok[2]), Convert.ToInt32(mytok[1]), Convert.ToInt32(mytok[4]),
                                 Convert.ToInt32(mytok[5]), Convert.ToInt32(sec));
