@@ -1,3 +1,4 @@
+using Ion.Sdk.Ddr;
 using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Shared;
@@ -46,19 +47,26 @@ public class AutoSequenceTests
         building.Children.Add(board);
         board.Parameters.Get("Earthing system").Set("TT");
         var sequence = BuildSequence();
+        var inspection = new PredefinedInspection(DataDisplayInfos.MeasurementInspectionInfoList.Single(), Germany);
+        inspection.Value = inspection.PredefinedValues.Last();
+        ((MeasurementAutoSequenceCommand)sequence.Steps.Single().Commands.Single()).GetTests().Add(inspection);
         board.Tests.Add(sequence);
+        workspace.Log.Add(new LogMessage { Type = LogMessageType.PAGES_ERROR, Text = "Page 2" });
 
         var project = await ((IObjectInitializer<IciProject>)workspace).ToObjectAsync();
         var copy = new Workspace().From(project);
 
         var copiedBoard = copy.StructureObjects.Single().Children.Single();
         var copied = Assert.IsType<AutoSequence>(copiedBoard.Tests.Single());
+        Assert.True(copy.Log.Single().IsPagesError());
         Assert.Equal("TT", copiedBoard.Parameters.Get("Earthing system").Value.GetText());
         Assert.Equal((sequence.Guid, "Board check"), (copied.Guid, copied.Header.Name));
         var pause = Assert.IsType<PauseAutoSequenceCommand>(copied.Header.Commands.Single());
         Assert.Equal(new[] { "5 s", "Open the board" }, pause.Parameters.Cast<AutoSequenceCommandParameter>().Select(a => a.Text));
         var step = copied.Steps.Single();
         Assert.Equal(2, step.Count);
+        var copiedInspection = ((MeasurementAutoSequenceCommand)step.Commands.Single()).Tests.OfType<PredefinedInspection>().Single();
+        Assert.Equal((inspection.Guid, "Fail"), (copiedInspection.Guid, copiedInspection.Value.GetText()));
         var measurement = Assert.Single(copied.AllMeasurements);
         Assert.Equal((2, sequence.AllMeasurements.Single().Guid, "400 V"),
             (measurement.BaseId, measurement.Guid, measurement.Parameters.Single().Value.GetText()));

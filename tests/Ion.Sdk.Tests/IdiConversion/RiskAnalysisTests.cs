@@ -1,4 +1,5 @@
 using Ion.Sdk.Ddr;
+using Ion.Sdk.Ici.Data.AutoSequences;
 using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Idi;
@@ -10,8 +11,9 @@ namespace Ion.Sdk.Tests.IdiConversion;
 // Structure object 35 of the catalogue is one that the risk analysis counts; its parameter "Date_StartEvaluation" dates it.
 public class RiskAnalysisTests
 {
-    // A building with an installation a day from 1 to 3 March, each with a voltage measurement the instrument rated
-    // as the status given for that day; the workspace comes back from Ici as it does from an instrument.
+    // A building with an installation a day from 1 March, each with a voltage measurement the instrument rated as the
+    // status given for that day (on the third day inside an auto sequence); the workspace comes back from Ici as it does
+    // from an instrument.
     private static async Task<Workspace> MeasuredWorkspace(params GeneralStatus[] statuses)
     {
         var workspace = Workspace.Create("Plant 1", Germany);
@@ -21,12 +23,13 @@ public class RiskAnalysisTests
         {
             var installation = EmptyStructureObject.Create(35, Germany);
             installation.Parameters.Get("Date_StartEvaluation").Set($"0{day}.03.2026");
-            installation.Tests.Add(new SingleTest(EmptyMeasurement.Create(2, Germany)));
+            installation.Tests.Add(day == 3 ? BuildSequence() : new SingleTest(EmptyMeasurement.Create(2, Germany)));
             building.Children.Add(installation);
         }
 
         var project = await ((IObjectInitializer<IciProject>)workspace).ToObjectAsync();
-        var measurements = project.StructureObjects.Single().Children.Select(a => ((IciSingleTest)a.Tests.Single()).Measurement).ToList();
+        var measurements = project.StructureObjects.Single().Children
+            .Select(a => a.Tests.Single() is IciAutoSequence sequence ? sequence.AllMeasurements.Single() : ((IciSingleTest)a.Tests.Single()).Measurement).ToList();
         for (var i = 0; i < statuses.Length; i++)
         {
             measurements[i].Status = statuses[i];
