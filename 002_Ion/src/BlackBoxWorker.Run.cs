@@ -42,9 +42,14 @@ internal abstract partial class BlackBoxWorker<T>
       if (Progressed == null)
         return RunSession();
 
-      lock (Progressed.Locker)
+      Progressed.Locker.Wait();
+      try
       {
         return RunSession();
+      }
+      finally
+      {
+        Progressed.Locker.Release();
       }
     });
   }

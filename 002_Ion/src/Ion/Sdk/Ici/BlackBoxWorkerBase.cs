@@ -281,9 +281,14 @@ namespace Ion.Sdk.Ici
             // channel from using the connection meanwhile.
             if(InstrumentChannel != null)
             {
-                lock(InstrumentChannel.Locker)
+                InstrumentChannel.Locker.Wait();
+                try
                 {
                     return DoLockChannelIfNecesseryAndRunBlackBoxLoop();
+                }
+                finally
+                {
+                    InstrumentChannel.Locker.Release();
                 }
             }
             else
