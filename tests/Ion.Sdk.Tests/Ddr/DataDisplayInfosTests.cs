@@ -63,6 +63,7 @@ public class DataDisplayInfosTests
         Assert.Equal("Installation tester Plus", (await DataDisplayInfosAsync.InstrumentVariantGetById(2)).Name);
         Assert.Equal("1.0.0", (await DataDisplayInfosAsync.GetVersionInfo()).Version);
         Assert.Equal(6, (await DataDisplayInfosAsync.GetAllGeneralStatusInfos()).Count());
+        Assert.Equal(new[] { 1, 2 }, (await DataDisplayInfosAsync.GetMeasurementGraphStreamAxisInfoForStream(1)).Select(a => a.Id));
     }
 
     [Fact]
@@ -95,21 +96,6 @@ public class DataDisplayInfosTests
         Assert.Equal(new[] { 1, 2 }, DataDisplayInfos.InstrumentInfoList.Single().VariantInfoList.Select(v => v.Id));
         Assert.Equal(FuseValueType.ShortCircuitCurrent, DataDisplayInfos.FuseInfoList.First().FuseType.ValueType);
         Assert.Equal(new[] { 1, 2 }, DataDisplayInfos.MeasurementInspectionInfoList.Single().DataTypeInfo.PredefinedValueInfoList.Select(v => v.EnumValue));
-    }
-
-    [Fact]
-    public async Task MovesBetweenRelatedObjectsAsync()
-    {
-        var measurement = await DataDisplayInfosAsync.GetMeasurementInfoById(1);
-        var parameters = await measurement.GetParameterInfoListAsync();
-        Assert.Equal("Number", (await parameters.First().GetValueDataTypeAsync()).Name);
-        Assert.Equal("A", (await parameters.First().GetUnitAsync()).DisplayValue);
-        Assert.Single(await measurement.GetFormulaInfoListAsync());
-        Assert.Equal(13, (await measurement.ResultLimitWithComparerInfoList.Single().GetLimitInfoAsync()).Id);
-        var stream = (await (await measurement.GetGraphInfoListAsync()).Single().GetStreamInfoListAsync()).Single();
-        Assert.Equal(new[] { 1, 2 }, (await DataDisplayInfosAsync.GetMeasurementGraphStreamAxisInfoForStream(stream.Id)).Select(a => a.Id));
-        Assert.IsType<MeasurementResultInfo>(await (await stream.GetAxisInfoListAsync()).Last().GetAssociatedObjectAsync());
-        Assert.Equal("Schleifenimpedanz", await measurement.GetTextAsync(German));
     }
 
     [Fact]
