@@ -37,6 +37,7 @@ namespace Ion.Sdk.Idi
         IciConfigurator IObjectInitializer<IciConfigurator>.ToObject()
         {
             var result = Mapper.Map<IdiContext>.From(this).To<IciConfigurator>();
+            lazy.LoadAll();
 
             result
                 .Parameters
@@ -56,6 +57,7 @@ namespace Ion.Sdk.Idi
         async Task<IciConfigurator> IObjectInitializer<IciConfigurator>.ToObjectAsync()
         {
             var result = Mapper.Map<IdiContext>.From(this).To<IciConfigurator>();
+            await lazy.LoadAllAsync();
 
             result
                 .Parameters

@@ -62,6 +62,7 @@ namespace Ion.Sdk.Idi
         IciFunction IObjectInitializer<IciFunction>.ToObject()
         {
             IciFunction result = Map<IdiContext>.From(this).To<IciFunction>();
+            lazy.LoadAll();
             result.Parameters.AddRange(parameters.Where(a => a.Value != null).Select(a => Map<IdiContext>.From(a).To<Ion.Sdk.Ici.Data.Measurements.IciParameter>()));
             return result;
         }

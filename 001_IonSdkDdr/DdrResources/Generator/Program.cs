@@ -151,7 +151,13 @@ internal static class Program
             MeasurementParameter(107, "Protection", 3, -1, "Protection", 3, 4),
             WithFormula(MeasurementParameter(108, "Fuse type", 3, -1, "Fuse type", 5, 6, 7), 2),
             // 32 is the PV module (002's Cyrolix.C.S): a key-values parameter whose values hold parameters 28 and 29.
-            MeasurementParameter(32, "PV module", 47, -1, "PV module", 320, 321));
+            MeasurementParameter(32, "PV module", 47, -1, "PV module", 320, 321),
+            // A measurement's configurator (004's Configurator 345/377/378, Connection 379-382, Function 383/384): plain texts.
+            MeasurementParameter(345, "Class_ME", 2, -1, "Class"), MeasurementParameter(377, "Configurator_FE", 2, -1, "Configurator FE"),
+            MeasurementParameter(378, "Configurator_SIO", 2, -1, "Configurator SIO"), MeasurementParameter(379, "Connection_Type", 2, -1, "Connection type"),
+            MeasurementParameter(380, "Connection_Name", 2, -1, "Connection name"), MeasurementParameter(381, "Connection_Serial_Number", 2, -1, "Serial number"),
+            MeasurementParameter(382, "Connection_Number_Of_Leads", 2, -1, "Number of leads"), MeasurementParameter(383, "AP_BF_Single_Function_Leads", 2, -1, "Function leads"),
+            MeasurementParameter(384, "AP_BF_Single_Function_Name", 2, -1, "Function name"));
         Write(new R.Measurement.MeasurementParameterValueInfo(),
             new M.MeasurementModels.MeasurementParameterValueInfo { Id = 1, Name = "230 V", KeyStringName = "230", Caption = "230 V", ParentId = 30, IsDefaultValue = true, RegionInfos = Europe(), InstrumentSupportInfoList = Support() },
             new M.MeasurementModels.MeasurementParameterValueInfo { Id = 2, Name = "400 V", KeyStringName = "400", Caption = "400 V", ParentId = 30, RegionInfos = Europe(), InstrumentSupportInfoList = Support() },

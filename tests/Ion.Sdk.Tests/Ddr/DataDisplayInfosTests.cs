@@ -30,7 +30,7 @@ public class DataDisplayInfosTests
         Assert.Equal(new[] { 1, 11, 35 }, DataDisplayInfos.StructureObjectInfoList.Select(x => x.Id));
         Assert.Empty(DataDisplayInfos.ProfileParameterInfoList);
         Assert.Empty(DataDisplayInfos.OptionalParameterInfoList);
-        Assert.Equal(new[] { 28, 29, 30, 107, 108, 32 }, DataDisplayInfos.MeasurementParameterInfoList.Select(x => x.Id));
+        Assert.Equal(new[] { 28, 29, 30, 107, 108, 32, 345, 377, 378, 379, 380, 381, 382, 383, 384 }, DataDisplayInfos.MeasurementParameterInfoList.Select(x => x.Id));
         Assert.Equal(new[] { "Zs", "Ik", "U" }, Names(DataDisplayInfos.MeasurementResultInfoList, x => x.Name));
         Assert.Equal(new[] { 13, 14 }, DataDisplayInfos.MeasurementResultLimitInfoList.Select(x => x.Id));
         Assert.Single(DataDisplayInfos.MeasurementGraphInfoList);

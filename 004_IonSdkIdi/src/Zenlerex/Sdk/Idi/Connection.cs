@@ -84,6 +84,7 @@ namespace Ion.Sdk.Idi
         IciConnection IObjectInitializer<IciConnection>.ToObject()
         {
             var target = Map<IdiContext>.From(this).To<IciConnection>();
+            this.lazy.LoadAll();
 
             target.Parameters.AddRange(this.parameters.Where(a => a.Value != null).Select(a => Map<IdiContext>.From(a).To<Ion.Sdk.Ici.Data.Measurements.IciParameter>()));
             target.Functions.AddRange(this.functions.Select(a => ObjectInitializerExtensions.ToObject<IciFunction>(a)));
@@ -94,6 +95,7 @@ namespace Ion.Sdk.Idi
         async Task<IciConnection> IObjectInitializer<IciConnection>.ToObjectAsync()
         {
             var target = Map<IdiContext>.From(this).To<IciConnection>();
+            await this.lazy.LoadAllAsync();
 
             target.Parameters.AddRange(this.parameters.Where(a => a.Value != null).Select(a => Map<IdiContext>.From(a).To<Ion.Sdk.Ici.Data.Measurements.IciParameter>()));
 
