@@ -52,8 +52,7 @@ internal class PvModuleUploadWorker : IppInstrumentChannelWorkerBase<bool>
                 IppTools.DeleteFile(ippConnection, modulesFile.Item1.FullPath, ShouldCancel);
             }
 
-            int.TryParse(IppTools.SendCommand(ippConnection, IppUtility.Commands.CreatePvModulesFilePathCommand(), ShouldCancel).Value.FirstOrDefault(v => v.Tag == IppUtility.Tags.MAX_MODULES)?.Value, out var maxModules);
-            var pvModulesToWrite = maxModules > 0 ? maxModules : _modules_.Count;
+            var pvModulesToWrite = modulesFile.Item2 > 0 ? modulesFile.Item2 : _modules_.Count;
 
             using (var memoryStream = new System.IO.MemoryStream())
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using Ion.Sdk.Ici;
 using Ion.Sdk.Ici.Communication.Ipp;
@@ -28,13 +27,12 @@ internal class PvModulesWorker2 : IppInstrumentChannelWorkerBase<int>
 
         OpenDownloadUploadMenu(client);
 
-        var file = IppTools.SendCommand(client, IppUtility.Commands.CreatePvModulesFilePathCommand(), ShouldCancel);
+        var file = IppTools.GetPvModulesFile(client, ShouldCancel);
         if (file.WasError)
             throw new InstrumentChannelCommunicationException($"Failed to get the pv_modules file. {file.ErrorNumber}", null);
         if (file.WasCanceled)
             HandlePossibleCancelRequest();
 
-        int.TryParse(file.Value.FirstOrDefault(v => v.Tag == IppUtility.Tags.MAX_MODULES)?.Value, out var maxModules);
-        return Task.FromResult(maxModules);
+        return Task.FromResult(file.Value.Item2);
     }
 }

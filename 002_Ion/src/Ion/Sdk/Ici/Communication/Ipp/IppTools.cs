@@ -491,8 +491,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         }
 
         /// <summary>
-        ///     Returns : a file pointing to the PV modules file, and the index of the rows of the PV cells order with respect to the
-        ///     modul order
+        ///     Returns : a file pointing to the PV modules file, and the maximum number of PV modules the instrument takes
         /// </summary>
         /// <param name="ippConnection"></param>
         /// <param name="shouldCancelMethod"></param>
@@ -524,12 +523,12 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                 return new IppCommandResult<(IppFileInfo, int)>(commandResult.WasCanceled, commandResult.WasError, commandResult.ErrorNumber, default((IppFileInfo, int)));
             }
 
-            // Get the index
-            v = (commandResult.Value.FirstOrDefault(v => v.Tag == "modulerow")?.Value ?? string.Empty);
+            // Get the maximum number of modules
+            v = (commandResult.Value.FirstOrDefault(v => v.Tag == IppUtility.Tags.MAX_MODULES)?.Value ?? string.Empty);
             
-            int rowindex;
-            if(int.TryParse(v, out rowindex))
-                Result.Item2 = rowindex;
+            int maxModules;
+            if(int.TryParse(v, out maxModules))
+                Result.Item2 = maxModules;
 
             return new IppCommandResult<(IppFileInfo, int)>(false, false, 0, Result);
         }
