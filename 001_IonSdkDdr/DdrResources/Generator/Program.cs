@@ -25,12 +25,33 @@ internal static class Program
     private static M.PropertiesModels.ParameterProperties Props(bool allowCustomValues = false) => new() { AllowCustomValues = allowCustomValues };
     private static List<M.InstrumentModels.InstrumentSupportInfo> Support() => new() { new M.InstrumentModels.InstrumentSupportInfo { InstrumentVariantId = 1, IsDefaultValue = true } };
     private static List<M.CommonModels.SimpleRegionInfo> Europe() => new() { new M.CommonModels.SimpleRegionInfo { Id = 1, ChildMask = 3 } };
+    private static M.CommonModels.SimpleRegionInfo Region(int id) => new() { Id = id, ChildMask = 1 };
+
+    // Makes a parameter available in region 10000 (child 1) too, the region 002's PvModule.Read gives every module.
+    private static M.MeasurementModels.MeasurementParameterInfo InPv(M.MeasurementModels.MeasurementParameterInfo parameter)
+    {
+        parameter.RegionInfoList.Add(Region(10000));
+        return parameter;
+    }
+
+    private static M.MeasurementModels.MeasurementParameterValueInfo InPv(M.MeasurementModels.MeasurementParameterValueInfo value)
+    {
+        value.RegionInfos.Add(Region(10000));
+        return value;
+    }
 
     private static M.MeasurementModels.MeasurementParameterInfo MeasurementParameter(int id, string name, int valueType, int unit, string caption, params int[] values) => new()
     {
         Id = id, Name = name, KeyStringName = name, Caption = caption, ValueDataTypeId = valueType, UnitId = unit, UnitPrefixId = -1,
         ValueInfoIds = values.ToList(), RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(),
         InstrumentSupportInfoList = Support(),
+    };
+
+    // A text parameter of the appliance (structure object 42) that 002's MI3309 translator fills, in its region 2000.
+    private static M.StructureObjectsModels.StructureParameterInfo ApplianceParameter(int id, string name, string caption) => new()
+    {
+        Id = id, Name = name, KeyStringName = name, Caption = caption, ValueDataTypeId = 2, RegionInfoList = new() { Region(2000) }, PcProperties = Pc(),
+        InstrumentProperties = Instr(), ParameterProperties = Props(true), InstrumentSupportInfoList = Support(),
     };
 
     private static M.MeasurementModels.MeasurementResultInfo Result(int id, string name, int unit, int prefix, string caption) => new()
@@ -105,12 +126,19 @@ internal static class Program
         Write(new R.Common.AreaGroupInfo(), new M.CommonModels.AreaGroupInfo { Id = 1, Name = "Installation", KeyStringName = "Installation", Caption = "Installation", RegionInfoList = Europe() });
 
         // Regions: masters 1 and 2; a child region is keyed by its master and its bit in the master's child mask.
+        // Masters 2000 and 5000 are the regions 002's MI3309 and MI3295 translators set; 10000 (child 1) is the PV modules' region.
         Write(new R.Common.RegionInfo(),
             new M.CommonModels.RegionInfo { Id = 1, Name = "Europe" },
             new M.CommonModels.RegionInfo { Id = 2, Name = "Americas" },
             new M.CommonModels.RegionInfo { Id = 11, Name = "Germany", MasterRegionInfoId = 1, MaskValue = 1 },
             new M.CommonModels.RegionInfo { Id = 12, Name = "Austria", MasterRegionInfoId = 1, MaskValue = 2 },
-            new M.CommonModels.RegionInfo { Id = 21, Name = "USA", MasterRegionInfoId = 2, MaskValue = 1 });
+            new M.CommonModels.RegionInfo { Id = 21, Name = "USA", MasterRegionInfoId = 2, MaskValue = 1 },
+            new M.CommonModels.RegionInfo { Id = 2000, Name = "Appliances" },
+            new M.CommonModels.RegionInfo { Id = 2001, Name = "Appliances", MasterRegionInfoId = 2000, MaskValue = 1 },
+            new M.CommonModels.RegionInfo { Id = 5000, Name = "All" },
+            new M.CommonModels.RegionInfo { Id = 5001, Name = "All", MasterRegionInfoId = 5000, MaskValue = 1 },
+            new M.CommonModels.RegionInfo { Id = 10000, Name = "PV modules" },
+            new M.CommonModels.RegionInfo { Id = 1, Name = "PV modules", MasterRegionInfoId = 10000, MaskValue = 1 });
         Write(new R.Translation.DataBaseRegionsInfo(),
             new Tr.DataRegionsInfo { LangId = 1, Id = 1, Name = "Europa", Caption = "Europa" },
             new Tr.DataRegionsInfo { LangId = 1, BaseId = 1, Id = 11, Name = "Deutschland", Caption = "Deutschland" },
@@ -119,13 +147,19 @@ internal static class Program
         Write(new R.Instrument.InstrumentInfo(), new M.InstrumentModels.InstrumentInfo { Id = 1, Name = "Installation tester", Code = "IT", VariantIds = new() { 1, 2 }, InRegions = Europe() });
         Write(new R.Instrument.InstrumentVariantInfo(),
             new M.InstrumentModels.InstrumentVariantInfo { Id = 1, Name = "Installation tester Standard", Code = "IT-S", InRegions = Europe() },
-            new M.InstrumentModels.InstrumentVariantInfo { Id = 2, Name = "Installation tester Plus", Code = "IT-P", InRegions = Europe() });
+            new M.InstrumentModels.InstrumentVariantInfo { Id = 2, Name = "Installation tester Plus", Code = "IT-P", InRegions = Europe() },
+            // The older families' variants, coded with the profile codes 002's InstrumentDecoderHelper gives MI3295 and MI3309.
+            new M.InstrumentModels.InstrumentVariantInfo { Id = 3, Name = "Step contact meter", Code = "OMICRON-MEPPA", InRegions = new() { Region(5000) } },
+            new M.InstrumentModels.InstrumentVariantInfo { Id = 4, Name = "Appliance tester", Code = "DeltaPAT", InRegions = new() { Region(2000) } });
 
         // Structure objects: 11 (distribution board) is a child of 1 (building).
         Write(new R.StructureObjects.StructureParameterInfo(),
             new M.StructureObjectsModels.StructureParameterInfo { Id = 1, Name = "Name", KeyStringName = "Name", Caption = "Name", ValueDataTypeId = 2, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(true), InstrumentSupportInfoList = Support() },
             new M.StructureObjectsModels.StructureParameterInfo { Id = 2, Name = "Earthing system", KeyStringName = "EarthingSystem", Caption = "Earthing system", ValueDataTypeId = 3, ValueInfoIds = new() { 1, 2 }, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(), InstrumentSupportInfoList = Support() },
-            new M.StructureObjectsModels.StructureParameterInfo { Id = 3, Name = "Date_StartEvaluation", KeyStringName = "Date_StartEvaluation", Caption = "Start of evaluation", ValueDataTypeId = 2, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(true), InstrumentSupportInfoList = Support() });
+            new M.StructureObjectsModels.StructureParameterInfo { Id = 3, Name = "Date_StartEvaluation", KeyStringName = "Date_StartEvaluation", Caption = "Start of evaluation", ValueDataTypeId = 2, RegionInfoList = Europe(), PcProperties = Pc(), InstrumentProperties = Instr(), ParameterProperties = Props(true), InstrumentSupportInfoList = Support() },
+            ApplianceParameter(64, "Appliance_Guid", "Appliance GUID"), ApplianceParameter(194, "Appliance_Id", "Appliance ID"), ApplianceParameter(195, "Appliance_Name", "Appliance name"),
+            ApplianceParameter(212, "Appliance_Location", "Location"), ApplianceParameter(215, "Test_Period", "Test period"), ApplianceParameter(255, "Appliance_Code", "Code number"),
+            ApplianceParameter(257, "Retest_Date", "Retest date"), ApplianceParameter(259, "User", "User"), ApplianceParameter(261, "Test_Date", "Test date"));
         Write(new R.StructureObjects.StructureParameterValueInfo(),
             new M.StructureObjectsModels.StructureParameterValueInfo { Id = 1, Name = "TN", KeyStringName = "TN", Caption = "TN", ParentId = 2, IsDefaultValue = true, RegionInfos = Europe() },
             new M.StructureObjectsModels.StructureParameterValueInfo { Id = 2, Name = "TT", KeyStringName = "TT", Caption = "TT", ParentId = 2, RegionInfos = Europe() });
@@ -135,7 +169,9 @@ internal static class Program
                 ParentInfoList = new() { new M.StructureObjectsModels.StructureObjectParentInfo { StructureObjectId = 1, RegionInfoList = Europe() } } },
             // 35 is one of the objects 004's RiskAnalysis counts; its parameter 3 dates the evaluation.
             new M.StructureObjectsModels.StructureObjectInfo { Id = 35, Name = "Installation", ParentIds = new() { 1 }, ParameterIds = new() { 1, 3 }, ObjectNamingParameterInfoId = 1,
-                ParentInfoList = new() { new M.StructureObjectsModels.StructureObjectParentInfo { StructureObjectId = 1, RegionInfoList = Europe() } } });
+                ParentInfoList = new() { new M.StructureObjectsModels.StructureObjectParentInfo { StructureObjectId = 1, RegionInfoList = Europe() } } },
+            // 42 is the appliance 002's MI3309 translator makes of each stored record.
+            new M.StructureObjectsModels.StructureObjectInfo { Id = 42, Name = "Appliance", ParameterIds = new() { 64, 194, 195, 212, 215, 255, 257, 259, 261 }, ObjectNamingParameterInfoId = 195 });
         Write(new R.Translation.BaseObjectStructureObjectsInfo(), Tran<Tr.ObjectStructureObjectsInfo>(1, 1, "Gebäude"), Tran<Tr.ObjectStructureObjectsInfo>(1, 11, "Verteiler"));
         Write(new R.Translation.ParameterParametersInfo(), Tran<Tr.ParameterParametersInfo>(1, 2, "Erdungssystem"));
         Write(new R.Translation.AttributeValueParametersInfo(), new Tr.AttributeValueParametersInfo { LangId = 1, BaseId = 2, Id = 2, Name = "TT-System", Caption = "TT-System" });
@@ -145,13 +181,13 @@ internal static class Program
         // parameter 108 changes, looks limit 13 up in the fuse table of the chosen type. Limit 13 applies in Germany only.
         // Parameter 107's value "Fuse" has parameter 108 as its child; 108's values have the fuse types as theirs.
         Write(new R.Measurement.MeasurementParameterInfo(),
-            MeasurementParameter(28, "Fuse rating", 6, 2, "Fuse rating"),
-            MeasurementParameter(29, "Fuse current", 6, 2, "Fuse current"),
+            InPv(MeasurementParameter(28, "Fuse rating", 6, 2, "Fuse rating")),
+            InPv(MeasurementParameter(29, "Fuse current", 6, 2, "Fuse current")),
             MeasurementParameter(30, "Nominal voltage", 3, 1, "Nominal voltage", 1, 2),
             MeasurementParameter(107, "Protection", 3, -1, "Protection", 3, 4),
             WithFormula(MeasurementParameter(108, "Fuse type", 3, -1, "Fuse type", 5, 6, 7), 2),
             // 32 is the PV module (002's Cyrolix.C.S): a key-values parameter whose values hold parameters 28 and 29.
-            MeasurementParameter(32, "PV module", 47, -1, "PV module", 320, 321),
+            InPv(MeasurementParameter(32, "PV module", 47, -1, "PV module", 320, 321)),
             // A measurement's configurator (004's Configurator 345/377/378, Connection 379-382, Function 383/384): plain texts.
             MeasurementParameter(345, "Class_ME", 2, -1, "Class"), MeasurementParameter(377, "Configurator_FE", 2, -1, "Configurator FE"),
             MeasurementParameter(378, "Configurator_SIO", 2, -1, "Configurator SIO"), MeasurementParameter(379, "Connection_Type", 2, -1, "Connection type"),
@@ -163,7 +199,7 @@ internal static class Program
             new M.MeasurementModels.MeasurementParameterValueInfo { Id = 2, Name = "400 V", KeyStringName = "400", Caption = "400 V", ParentId = 30, RegionInfos = Europe(), InstrumentSupportInfoList = Support() },
             Value(3, 107, "Fuse", ParameterChildType.MeasurementParameter, 108, true), Value(4, 107, "None", ParameterChildType.Null, null),
             Value(5, 108, "gG", ParameterChildType.FuseType, 1, true), Value(6, 108, "B", ParameterChildType.FuseType, 2), Value(7, 108, "Other", ParameterChildType.Null, null),
-            Value(320, 32, "Rating", ParameterChildType.MeasurementParameter, 28), Value(321, 32, "Current", ParameterChildType.MeasurementParameter, 29));
+            InPv(Value(320, 32, "Rating", ParameterChildType.MeasurementParameter, 28)), InPv(Value(321, 32, "Current", ParameterChildType.MeasurementParameter, 29)));
         Write(new R.Measurement.MeasurementResultInfo(), Result(1, "Zs", 3, -1, "Loop impedance"), Result(2, "Ik", 2, 2, "Short-circuit current"), Result(3, "U", 1, -1, "Voltage"));
         // Limit 13 is a fuse limit (value type 9): its values are the fuse.config sections 004's FuseConfig reads, which take its
         // predefined value from the fuse table of the type parameter 107 leads to, at parameters 29 (time) and 28 (rating).

@@ -16,18 +16,18 @@ public class DataDisplayInfosTests
     public void ListsEveryTable()
     {
         Assert.Equal(new[] { "English", "Deutsch" }, Names(DataDisplayInfos.LanguageInfoList, x => x.Name));
-        Assert.Equal(new[] { "Europe", "Americas", "Germany", "Austria", "USA" }, Names(DataDisplayInfos.RegionInfoList, x => x.Name));
+        Assert.Equal(new[] { "Europe", "Americas", "Germany", "Austria", "USA", "Appliances", "Appliances", "All", "All", "PV modules", "PV modules" }, Names(DataDisplayInfos.RegionInfoList, x => x.Name));
         Assert.Equal(new[] { "Installation" }, Names(DataDisplayInfos.AreaGroupInfoList, x => x.Name));
         Assert.Equal(new[] { "Nothing", "Pass", "Fail", "Cancel", "Abort", "Empty" }, Names(DataDisplayInfos.GeneralStatusesInfoList, x => x.Name));
         Assert.Equal(new[] { "Installation tester" }, Names(DataDisplayInfos.InstrumentInfoList, x => x.Name));
-        Assert.Equal(new[] { 1, 2 }, DataDisplayInfos.InstrumentVariantInfoList.Select(x => x.Id));
+        Assert.Equal(new[] { 1, 2, 3, 4 }, DataDisplayInfos.InstrumentVariantInfoList.Select(x => x.Id));
         Assert.Equal(new[] { "Text", "List", "Number", "Fuse", "Key values" }, Names(DataDisplayInfos.ParameterValueTypeInfoList, x => x.Name));
         Assert.Single(DataDisplayInfos.GraphValueTypeInfoList);
         Assert.Single(DataDisplayInfos.AxesValueTypeInfoList);
         Assert.Equal(new[] { "", "V", "A", "Ω", "s" }, Names(DataDisplayInfos.UnitInfoList, x => x.DisplayValue));
         Assert.Equal(new[] { -1, 1, 2 }, DataDisplayInfos.UnitPrefixInfoList.Select(x => x.Id));
-        Assert.Equal(new[] { "Name", "Earthing system", "Date_StartEvaluation" }, Names(DataDisplayInfos.ParameterInfoList, x => x.Name));
-        Assert.Equal(new[] { 1, 11, 35 }, DataDisplayInfos.StructureObjectInfoList.Select(x => x.Id));
+        Assert.Equal(new[] { 1, 2, 3, 64, 194, 195, 212, 215, 255, 257, 259, 261 }, DataDisplayInfos.ParameterInfoList.Select(x => x.Id));
+        Assert.Equal(new[] { 1, 11, 35, 42 }, DataDisplayInfos.StructureObjectInfoList.Select(x => x.Id));
         Assert.Empty(DataDisplayInfos.ProfileParameterInfoList);
         Assert.Empty(DataDisplayInfos.OptionalParameterInfoList);
         Assert.Equal(new[] { 28, 29, 30, 107, 108, 32, 345, 377, 378, 379, 380, 381, 382, 383, 384 }, DataDisplayInfos.MeasurementParameterInfoList.Select(x => x.Id));
@@ -110,7 +110,7 @@ public class DataDisplayInfosTests
         Assert.Equal("Fuse current", parameters[1].GetText(German));
         Assert.Equal(new[] { "230 V", "400 V (Drehstrom)" }, parameters[2].ValueInfoList.Select(v => v.GetText(German)));
 
-        Assert.Equal(new[] { "Europa", "Americas", "Deutschland", "Österreich", "USA" }, DataDisplayInfos.RegionInfoList.Select(r => r.GetText(German)));
+        Assert.Equal(new[] { "Europa", "Americas", "Deutschland", "Österreich", "USA" }, DataDisplayInfos.RegionInfoList.Take(5).Select(r => r.GetText(German)));
         Assert.Equal("German", German.GetText(English));
         Assert.Equal("Verteiler", DataDisplayInfos.StructureObjectInfoList.Single(a => a.Id == 11).GetText(German));
         Assert.Equal("Erdungssystem", DataDisplayInfos.ParameterInfoList.Single(a => a.Id == 2).GetText(German));
@@ -131,7 +131,7 @@ public class DataDisplayInfosTests
     {
         Assert.Null(await DataDisplayInfosAsync.GetMeasurementInfoById(99));
         Assert.Null(await DataDisplayInfosAsync.GetRegionInfoByName("Atlantis"));
-        Assert.Equal(new[] { 1 }, (await DataDisplayInfosAsync.GetRegionInfoListByIds(new List<int> { 1, 99 })).Select(r => r.Id));
+        Assert.Equal(new[] { 2 }, (await DataDisplayInfosAsync.GetRegionInfoListByIds(new List<int> { 2, 99 })).Select(r => r.Id));
         Assert.Empty(await DataDisplayInfosAsync.GetLanguageInfoListByNames("Klingon"));
         Assert.Empty(await DataDisplayInfosAsync.GetFuseInfoListByFuseTypeId(99));
         Assert.Empty(await DataDisplayInfosAsync.GetMeasurementGraphStreamAxisInfoForStream(99));

@@ -12,16 +12,27 @@ namespace Ion.Sdk.Tests.FileChannels
 
         public void Dispose() => Directory.Delete(dir, true);
 
+        // A PV module (parameter 32) in the modules' region, its values 28 (rating) and 29 (current) set.
+        internal static async Task<PvModule> PvModuleAsync(string rating, string current)
+        {
+            var module = await PvModule.CreateAsync(32, new Region(10000, 1));
+            module.ContainedParameters.Single(p => p.BaseId == 28).SetValue(rating);
+            module.ContainedParameters.Single(p => p.BaseId == 29).SetValue(current);
+            return module;
+        }
+
+        internal static string Values(PvModule module) =>
+            $"{module.BaseId}[{string.Join(";", module.ContainedParameters.Select(p => $"{p.BaseId}={p.Value?.GetText()}"))}]";
+
         [Fact]
         public async Task PvModulesWrittenToAFileReadBackTheSame()
         {
             string path = Path.Combine(dir, "pv_modules.bin");
-            var germany = new Region(1, 11);
-            await Channel.PvModule.WriteAsync(new[] { await PvModule.CreateAsync(29, germany), await PvModule.CreateAsync(28, germany) }, path);
+            await Channel.PvModule.WriteAsync(new[] { await PvModuleAsync("16", "0.4"), await PvModuleAsync("20", "5"), await PvModuleAsync("32", "1.5") }, path);
 
             var read = await Channel.PvModule.ReadAsync(path);
 
-            Assert.Equal(new[] { 29, 28 }, read.Select(m => m.BaseId));
+            Assert.Equal(new[] { "32[28=16;29=0.4]", "32[28=20;29=5]", "32[28=32;29=1.5]" }, read.Select(Values));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using Ion.Sdk.Ici;
 using Ion.Sdk.Idi;
 using Ion.Sdk.Tests.Instruments;
 using Xunit;
+using static Ion.Sdk.Tests.FileChannels.PvModuleFileTests;
 using static Ion.Sdk.Tests.InstrumentData.AutoSequenceGroupTests;
 
 namespace Ion.Sdk.Tests.InstrumentData;
@@ -28,9 +29,9 @@ public class ModuleListAndLogTests
         using var standIn = new StandIn(IppInstrument);
         using var channel = await OpenAsync(standIn);
         Assert.Empty(await channel.DownloadPvModules());
-        await Channel.PvModule.WriteAsync(await ModulesAsync(29, 28), DataFile(standIn, PvFile));
+        await Channel.PvModule.WriteAsync(new[] { await PvModuleAsync("16", "0.4"), await PvModuleAsync("20", "5") }, DataFile(standIn, PvFile));
 
-        Assert.Equal(new[] { 29, 28 }, (await channel.DownloadPvModules()).Select(m => m.BaseId));
+        Assert.Equal(new[] { "32[28=16;29=0.4]", "32[28=20;29=5]" }, (await channel.DownloadPvModules()).Select(Values));
     }
 
     [Fact]
@@ -40,9 +41,9 @@ public class ModuleListAndLogTests
         using var channel = await OpenAsync(standIn);
         await Channel.PvModule.WriteAsync(await ModulesAsync(30), DataFile(standIn, PvFile));
 
-        Assert.True(await channel.UploadPvModules(await ModulesAsync(29, 28, 30, 29)));
+        Assert.True(await channel.UploadPvModules(new[] { await PvModuleAsync("10", "0.4"), await PvModuleAsync("20", "5"), await PvModuleAsync("32", "1.5") }));
 
-        Assert.Equal(new[] { 29, 28 }, (await Channel.PvModule.ReadAsync(standIn.StorePath(PvFile))).Select(m => m.BaseId));
+        Assert.Equal(new[] { "32[28=10;29=0.4]", "32[28=20;29=5]" }, (await channel.DownloadPvModules()).Select(Values));
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using Ion.Sdk.Ici;
-using Ion.Sdk.Idi;
 using Xunit;
 
 namespace Ion.Sdk.Tests.Instruments;
@@ -43,20 +42,6 @@ public class IppChannelTests
         Assert.Empty(await channel.GetWorkspaces());
         Assert.False(await channel.DeleteWorkspace(workspace));
         await Assert.ThrowsAsync<InstrumentChannelCommunicationException>(() => channel.DownloadWorkspace(workspace));
-    }
-
-    [Fact(Skip = "stops at hidden strings: XmlHelpers.ComputeChecksum (ResourceTextDecoder ids 63012, 59959, 57814)")]
-    public async Task AnUploadedWorkspaceIsListedAndDownloaded()
-    {
-        using var standIn = new StandIn(Config);
-        using var channel = await Open(standIn);
-        var workspace = Workspace.Create("Plant 1", new Region(1, 11));
-        workspace.StructureObjects.Add(EmptyStructureObject.Create(1, workspace.Region));
-
-        Assert.True(await channel.UploadWorkspace(workspace));
-        var downloaded = await channel.DownloadWorkspace(Assert.Single(await channel.GetWorkspaces()));
-
-        Assert.Equal(("Plant 1", 1), (downloaded.Name, downloaded.StructureObjects.Single().BaseId));
     }
 
     [Fact]

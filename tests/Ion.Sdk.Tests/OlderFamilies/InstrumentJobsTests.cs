@@ -71,6 +71,21 @@ public class InstrumentJobsTests
     }
 
     [Fact]
+    public async Task Mi3309DownloadsEachStoredRecordAsAnAppliance()
+    {
+        using var standIn = Start("DeltaPAT");
+        File.WriteAllLines(Path.Combine(standIn.Store, "results.txt"),
+            new[] { "TL-CHECK1", "#MI3102;1", "1;Ann", "2;13;12;2026;10;30;0", "3;G1;x;C1;x;ID1;Drill;Workshop", "`;1", "OK" });
+        using var channel = await Channel.Ethernet.OpenAsync("127.0.0.1", standIn.Port, 3000, 3000, 2);
+
+        var workspace = await channel.DownloadWorkspace((await channel.GetWorkspaces()).Single());
+
+        var appliance = workspace.StructureObjects.Single().Children.Single();
+        Assert.Equal((42, "G1", "Drill", "Workshop", "Ann"), (appliance.BaseId, appliance.Parameters.Get("Appliance_Guid").Value.GetText(),
+            appliance.Parameters.Get("Appliance_Name").Value.GetText(), appliance.Parameters.Get("Appliance_Location").Value.GetText(), appliance.Parameters.Get("User").Value.GetText()));
+    }
+
+    [Fact]
     public async Task DownloadFailsOnAResultLineWhoseCrcIsWrong()
     {
         using var standIn = Start("OMICRON VirtualAT");
