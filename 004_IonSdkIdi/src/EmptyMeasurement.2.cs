@@ -49,53 +49,55 @@ namespace Ion.Sdk.Idi
         /// </summary>
         internal void ReCalculateStatus()
         {
+            var status = GeneralStatus.Have_Not_Init;
             foreach (var result in this.results.Where(r => { return r.IsAvailable; }))
             {
                 if (result.Status == GeneralStatus.Not_Run)
                 {
-                    this.SetStatus(GeneralStatus.Not_Run);
+                    status = GeneralStatus.Not_Run;
                     continue;
                 }
 
-                if (result.Status == GeneralStatus.Err && this.status != GeneralStatus.Not_Run)
+                if (result.Status == GeneralStatus.Err && status != GeneralStatus.Not_Run)
                 {
-                    this.SetStatus(GeneralStatus.Err);
+                    status = GeneralStatus.Err;
                 }
-                else if (result.Status == GeneralStatus.Done && this.status != GeneralStatus.Not_Run && this.status != GeneralStatus.Err)
+                else if (result.Status == GeneralStatus.Done && status != GeneralStatus.Not_Run && status != GeneralStatus.Err)
                 {
-                    this.SetStatus(GeneralStatus.Done);
+                    status = GeneralStatus.Done;
                 }
             }
 
-            if (this.results.All(r => r.Status == GeneralStatus.Have_Not_Init) && this.status != GeneralStatus.Have_Not_Init)
+            if (status != this.status)
             {
-                this.SetStatus(GeneralStatus.Have_Not_Init);
+                this.SetStatus(status);
             }
         }
 
         internal async Task ReCalculateStatusAsync()
         {
+            var status = GeneralStatus.Have_Not_Init;
             foreach (var result in this.results.Where(r => { return r.IsAvailable; }))
             {
                 if (result.Status == GeneralStatus.Not_Run)
                 {
-                    await this.SetStatusAsync(GeneralStatus.Not_Run);
+                    status = GeneralStatus.Not_Run;
                     continue;
                 }
 
-                if (result.Status == GeneralStatus.Err && this.status != GeneralStatus.Not_Run)
+                if (result.Status == GeneralStatus.Err && status != GeneralStatus.Not_Run)
                 {
-                    await this.SetStatusAsync(GeneralStatus.Err);
+                    status = GeneralStatus.Err;
                 }
-                else if (result.Status == GeneralStatus.Done && this.status != GeneralStatus.Not_Run && this.status != GeneralStatus.Err)
+                else if (result.Status == GeneralStatus.Done && status != GeneralStatus.Not_Run && status != GeneralStatus.Err)
                 {
-                    await this.SetStatusAsync(GeneralStatus.Done);
+                    status = GeneralStatus.Done;
                 }
             }
 
-            if (this.results.All(r => r.Status == GeneralStatus.Have_Not_Init) && this.status != GeneralStatus.Have_Not_Init)
+            if (status != this.status)
             {
-                await this.SetStatusAsync(GeneralStatus.Have_Not_Init);
+                await this.SetStatusAsync(status);
             }
         }
 

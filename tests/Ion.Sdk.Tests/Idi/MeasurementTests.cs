@@ -70,6 +70,10 @@ public class MeasurementTests
         ik.Value = new CustomValue("10 A");
         Assert.Equal(GeneralStatus.InLimitValid, ik.Status);
         Assert.Equal(GeneralStatus.Err, measurement.Status);
+
+        ik.Value = new CustomValue("3 kA");
+        Assert.Equal(GeneralStatus.ResultValid, ik.Status);
+        Assert.Equal(GeneralStatus.Done, measurement.Status);
     }
 
     [Fact]
