@@ -229,7 +229,8 @@ namespace Ion.Sdk.Ubasic
                             }
                         }
 
-                        var type = TokenTypesByKeyword.ContainsKey(sb.ToString()) ? TokenTypesByKeyword[sb.ToString()] : TokenType.Keyword;
+                        var type = TokenTypesByKeyword.ContainsKey(sb.ToString()) ? TokenTypesByKeyword[sb.ToString()]
+                            : Operator.TokenTypesByOperators.TryGetValue(sb.ToString(), out var operatorType) ? operatorType : TokenType.Keyword;
                         t = new Token(sb.ToString(), type, tokenizer.line);
                         tokenizer.position = startPosition;
                         break;
@@ -252,7 +253,7 @@ namespace Ion.Sdk.Ubasic
 
         internal class Operator : TextParser
         {
-            private static readonly Dictionary<string, TokenType> TokenTypesByOperators = new Dictionary<string, TokenType>
+            internal static readonly Dictionary<string, TokenType> TokenTypesByOperators = new Dictionary<string, TokenType>
             {
                 { "+", TokenType.Add },
                 { "-", TokenType.Subtract },
