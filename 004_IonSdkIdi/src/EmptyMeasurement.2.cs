@@ -47,7 +47,7 @@ namespace Ion.Sdk.Idi
         /// 全部都是 Done & able 的狀態 ，才會是 Instrument.Status.Done
         /// 以上規則依優先權排序
         /// </summary>
-        internal void ReCalculateStatus()
+        private GeneralStatus StatusOfResults()
         {
             var status = GeneralStatus.Have_Not_Init;
             foreach (var result in this.results.Where(r => { return r.IsAvailable; }))
@@ -68,6 +68,12 @@ namespace Ion.Sdk.Idi
                 }
             }
 
+            return status;
+        }
+
+        internal void ReCalculateStatus()
+        {
+            var status = this.StatusOfResults();
             if (status != this.status)
             {
                 this.SetStatus(status);
@@ -76,25 +82,7 @@ namespace Ion.Sdk.Idi
 
         internal async Task ReCalculateStatusAsync()
         {
-            var status = GeneralStatus.Have_Not_Init;
-            foreach (var result in this.results.Where(r => { return r.IsAvailable; }))
-            {
-                if (result.Status == GeneralStatus.Not_Run)
-                {
-                    status = GeneralStatus.Not_Run;
-                    continue;
-                }
-
-                if (result.Status == GeneralStatus.Err && status != GeneralStatus.Not_Run)
-                {
-                    status = GeneralStatus.Err;
-                }
-                else if (result.Status == GeneralStatus.Done && status != GeneralStatus.Not_Run && status != GeneralStatus.Err)
-                {
-                    status = GeneralStatus.Done;
-                }
-            }
-
+            var status = this.StatusOfResults();
             if (status != this.status)
             {
                 await this.SetStatusAsync(status);
