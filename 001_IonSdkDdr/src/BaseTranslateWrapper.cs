@@ -24,6 +24,10 @@ namespace Ion.Sdk.Ddr {
 				}
 			}
 
+			if (languageInfo == null) {
+				return null;
+			}
+
 			var tempTran = (TranslationModel)DataProvider.Default
 				.GetTranModelOnlyId<TTran, T>(languageInfo.Id, BaseModel.Id);
 			// A missing translation returns null, not Name.
