@@ -29,7 +29,7 @@ namespace Ion.Sdk.Ddr {
 			// ReSharper disable once VariableHidesOuterVariable
 			var documentDummyLanguageId = -1;
 			// Language -1 always returns the stored Name, with no translation lookup.
-			if (languageInfo?.Id == documentDummyLanguageId) {
+			if (languageInfo == null || languageInfo.Id == documentDummyLanguageId) {
 				return BaseModel.Name;
 			}
 
