@@ -153,9 +153,9 @@ namespace Ion.Sdk.Ddr.Repositories
 			SaveSchema("InstrumentInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.InstrumentModels.InstrumentInfo>)), folderPath);
 			SaveSchema("InstrumentVariantInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.InstrumentModels.InstrumentVariantInfo>)), folderPath);
 
-			// The translation AreaGroupInfo is written under the same file name as the Common one
-			// above. The file written later in this method is the one left on disk.
-			SaveSchema("AreaGroupInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.AreaGroupInfo>)), folderPath);
+			// The translation AreaGroupInfo is written under its own file name, so it does not
+			// replace the Common one above.
+			SaveSchema("TranslationAreaGroupInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.AreaGroupInfo>)), folderPath);
 			SaveSchema("AttributeValueMeasurementLimitInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.AttributeValueMeasurementLimitInfo>)), folderPath);
 			SaveSchema("AttributeValueMeasurementParameterInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.AttributeValueMeasurementParameterInfo>)), folderPath);
 			SaveSchema("AttributeValueParametersInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.AttributeValueParametersInfo>)), folderPath);
@@ -166,9 +166,9 @@ namespace Ion.Sdk.Ddr.Repositories
 			SaveSchema("DataRegionsInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.DataRegionsInfo>)), folderPath);
 			SaveSchema("GeneralNamedGroupInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.GeneralNamedGroupInfo>)), folderPath);
 			SaveSchema("InspectionsInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.InspectionsInfo>)), folderPath);
-			// The translation LanguageInfo is also written under the same file name as the Common
-			// one above. The later write is the one that remains.
-			SaveSchema("LanguageInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.LanguageInfo>)), folderPath);
+			// The translation LanguageInfo is also written under its own file name, so it does not
+			// replace the Common one above.
+			SaveSchema("TranslationLanguageInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.LanguageInfo>)), folderPath);
 			SaveSchema("ParameterMeasurementLimitInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.ParameterMeasurementLimitInfo>)), folderPath);
 			SaveSchema("ParameterMeasurementParameterInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.ParameterMeasurementParameterInfo>)), folderPath);
 			SaveSchema("ParameterParametersInfo.schema", Local.GetSchema(typeof(System.Collections.Generic.List<Ion.Sdk.Ddr.Models.LanguageTranslationModels.ParameterParametersInfo>)), folderPath);
