@@ -17,6 +17,7 @@ namespace Ion.Sdk.Ddr.Service
         private readonly IBaseSerialializerRepository<T> _repoService;
         private readonly object _locker = new object();
         private readonly List<T> _list = new List<T>();
+        private volatile bool _loaded;
 
         public IoLogicService(IBaseSerialializerRepository<T> repo)
         {
@@ -37,9 +38,12 @@ namespace Ion.Sdk.Ddr.Service
             // Checking outside the lock keeps later calls lock-free, and checking inside keeps two
             // threads from deserializing into the same list. An empty file leaves the list empty,
             // so every later call reads the file again.
-            if (!_list.Any())
+            if (!_loaded)
                 lock (_locker)
+                {
                     if (!_list.Any()) _repoService?.BinaryDeserialize(_list);
+                    _loaded = _list.Any();
+                }
 
             // The cached list itself is returned, so callers that change it change the cache.
             return _list;
