@@ -134,6 +134,7 @@ namespace Ion.Sdk.Ici
             // the new session.
             WasCancelRequested = false;
             WasCanceled = false;
+            this.cancellationToken = null;
             try
             {
                 return LockChannelIfNecesseryAndRunBlackBoxLoop();
@@ -194,6 +195,12 @@ namespace Ion.Sdk.Ici
             {
                 if(_isStarted == value)
                     valueSet = false;
+                else if(value)
+                {
+                    SendQueue.Clear();
+                    CancelResetEvent.Reset();
+                    SendResetEvent.Reset();
+                }
                 _isStarted = value;
             }
             return valueSet;
@@ -302,12 +309,9 @@ namespace Ion.Sdk.Ici
             bool closeBlackBox = true;
             try
             {
-                // Commands queued after a previous session ended are discarded, and stale signals
-                // are cleared so the first wait really blocks.
-                SendQueue.Clear();
+                // Commands left from a previous session are discarded when the worker is marked
+                // started, and the stale receive signal is cleared so the first wait really blocks.
                 ReceiveResetEvent.Reset();
-                CancelResetEvent.Reset();
-                SendResetEvent.Reset();
                 // The version is read once per worker and reused for every later Enable call.
                 if(BlackBoxProtocolVersion == null)
                     BlackBoxProtocolVersion = GetProtocolVersion(IppConnection);
