@@ -72,9 +72,9 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
         static string PackageFiles(string directoryPath, string zipFilename)
         {
-            // Enumerates only top-level files, and does it before the zip is created, so the zip
+            // Enumerates only top-level log files, and does it before the zip is created, so the zip
             // is not packed into itself.
-            var files = Directory.EnumerateFiles(directoryPath).ToList();
+            var files = Directory.EnumerateFiles(directoryPath).Where(f => logFiles.Contains(Path.GetFileName(f))).ToList();
 
             // Empty means nothing was downloaded; no zip is written.
             if (!files.Any()) return string.Empty;
