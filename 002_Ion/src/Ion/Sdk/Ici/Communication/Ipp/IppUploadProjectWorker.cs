@@ -155,7 +155,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         /// </summary>
         private static byte GetBinFormatVersion(InstrumentInfo info)
         {
-            if (byte.TryParse(info.GetProperty(InstrumentInfo.KnownIds.MemoryLevelSystemVersion).Value, out byte binFormatVersion))
+            if (byte.TryParse(info.GetProperty(InstrumentInfo.KnownIds.MemoryLevelSystemVersion)?.Value, out byte binFormatVersion))
                 return binFormatVersion;
             return 0;
         }
@@ -358,7 +358,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             {
                 var listResult = IppTools.GetFileList(ippConnection, IppUtility.Paths.PROJECTS_PATH, false, this.ShouldCancel, _ => { });
                 if (listResult.WasError || listResult.WasCanceled)
-                    return new IppCommandResult<string>(listResult.WasCanceled, listResult.WasCanceled, listResult.ErrorNumber, string.Empty);
+                    return new IppCommandResult<string>(listResult.WasCanceled, listResult.WasError, listResult.ErrorNumber, string.Empty);
 
                 // Existing names are compared ignoring case, so "Demo" and "demo" clash.
                 var projectNames = new HashSet<string>(listResult.Value.Where(c => c.FileType == IppFileType.Directory).Select(c => c.Name), StringComparer.OrdinalIgnoreCase);
