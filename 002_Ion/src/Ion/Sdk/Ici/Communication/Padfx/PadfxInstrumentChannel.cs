@@ -38,7 +38,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 
         protected override IInstrumentChannelWorker<IEnumerable<IciProjectInfo>> _GetProjectList()
         {
-            return new ProjectListWorker(filePath, this);
+            return new PadfxGetProjectListWorker(filePath, this);
         }
 
         protected override IInstrumentChannelWorker<IciProject> _DownloadProject(IciProjectInfo info)
