@@ -50,6 +50,10 @@ namespace Ion.Sdk.Ici.Communication.Standard
                     }
                 }
             }
+            if(!string.IsNullOrEmpty(tempResultLine))
+                resultLines.Add(tempResultLine);
+            if(!string.IsNullOrEmpty(tempNameLine))
+                nameLines.Add(tempNameLine);
             // Records are joined with "\r\r\n" and, since each already ends with "\r", the lines
             // inside a record are separated by a single "\r". Instrument lines are joined with
             // "\r" only.
