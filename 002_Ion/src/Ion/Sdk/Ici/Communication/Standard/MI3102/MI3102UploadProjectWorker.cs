@@ -28,6 +28,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
                 var translator = new Mi3102MainProjectTranslator();
                 project.Instruments.Clear();
                 var getInstrumentInfoResult = Mi3102Tools.GetInstrumentInfo(ippConnection, ShouldCancel);
+                if (getInstrumentInfoResult.WasCanceled) HandlePossibleCancelRequest();
 
                 var instrument = Factories.InstrumentFactory.ParseFromMwhValues(getInstrumentInfoResult.Value.ToList());
                 project.Instruments.Add(instrument);
