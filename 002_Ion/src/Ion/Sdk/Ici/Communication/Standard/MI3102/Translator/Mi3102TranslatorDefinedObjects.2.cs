@@ -171,10 +171,11 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
                             break;
 
                         case TranslatingEntityType.MeasParameter:
-                            // A null EntityId matches no parameter here, so the renumbering branch
-                            // below is reached only if the comparison with null succeeds.
+                            // Without an EntityId, the parameter is looked up by StartPosition.
                             var par = mes.Parameters.SingleOrDefault(x =>
-                                x.ParameterId == measurementLinkInfo.EntityId);
+                                x.ParameterId == (measurementLinkInfo.EntityId != null
+                                    ? measurementLinkInfo.EntityId.GetValueOrDefault()
+                                    : measurementLinkInfo.StartPosition));
 
                             if (par == null)
                                 break;
@@ -196,10 +197,11 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
                             break;
 
                         case TranslatingEntityType.Limit:
-                            // A null EntityId matches no limit here, so the renumbering branch
-                            // below is reached only if the comparison with null succeeds.
+                            // Without an EntityId, the limit is looked up by StartPosition.
                             var lim = mes.Limits.SingleOrDefault(x =>
-                                x.LimitId == measurementLinkInfo.EntityId);
+                                x.LimitId == (measurementLinkInfo.EntityId != null
+                                    ? measurementLinkInfo.EntityId.GetValueOrDefault()
+                                    : measurementLinkInfo.StartPosition));
 
                             if (lim == null)
                                 break;
