@@ -48,7 +48,8 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                 );
 
                 var instrumentSpecificResources = translator.Decompile(project, regionMask);
-                project.Resources.AddRange(instrumentSpecificResources);
+                var resources = project.Resources.ToList();
+                resources.AddRange(instrumentSpecificResources);
 
                 var clearInternalResult = Mi3102Tools.ClearInternalMemory(ippConnection, () => { return ShouldCancel(); });
                 if (clearInternalResult.WasCanceled) { HandlePossibleCancelRequest(); }
@@ -58,7 +59,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                 // Lines are counted, empty ones included, to match the counter in the upload loop
                 // so progress ends at 100.
                 var totalNumberOfLines = 0;
-                foreach (var resource in project.Resources)
+                foreach (var resource in resources)
                 {
                     totalNumberOfLines += Encoding.UTF8.GetString(resource.Read()).Split('\r').Length;
                 }
@@ -67,7 +68,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                 // Fast mode is turned on for the bulk upload and turned off both on cancel and at
                 // the end.
                 MI3108Tools.EnableFastMode(ippConnection, true, encoding, () => { return ShouldCancel(); });
-                foreach (var resource in project.Resources)
+                foreach (var resource in resources)
                 {
                     var splittedFile = Encoding.UTF8.GetString(resource.Read()).Split('\r');
                     foreach (var line in splittedFile)
