@@ -53,7 +53,8 @@ public class TranslatorRulesTests
         var project = await ((IObjectInitializer<IciProject>)workspace).ToObjectAsync();
         project.Instruments.Add(new Ion.Sdk.Ici.Data.IciInstrument());
 
-        Assert.Null(new Mi3295MainProjectTranslator().Decompile(project));
+        var error = Assert.Throws<TranslateException>(() => new Mi3295MainProjectTranslator().Decompile(project));
+        Assert.NotEmpty(error.Errors);
     }
 
     [Fact]

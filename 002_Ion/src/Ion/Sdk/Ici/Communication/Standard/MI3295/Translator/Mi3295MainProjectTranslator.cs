@@ -39,10 +39,10 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
 
             var dataToUpload = ChechRulesAndGenerateUploadData(project, errors);
 
-            // This returns null when the rules fail and leaves the errors uncollected by the
-            // caller; the throw further down can only be reached with an empty error list.
+            // When the rules fail the collected errors are thrown to the caller; the throw further
+            // down can only be reached with an empty error list.
             if (errors.Any())
-                return null;
+                throw new TranslateException("Errors while uploading the project!", errors);
 
             var resources = new List<IciProjectResource>
             {
@@ -516,7 +516,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
                 // The name and GuId are set only on the object at the deepest link; the names file
                 // carries the desktop GuId back, so the generated GuId is replaced by it.
                 curSl?.SetStructureObjectName(sn.Name);
-                if (curSl != null) 
+                if (curSl != null && !string.IsNullOrEmpty(sn.OriginalId)) 
                     curSl.StructureObject.Guid = sn.OriginalId;
             }
         }
