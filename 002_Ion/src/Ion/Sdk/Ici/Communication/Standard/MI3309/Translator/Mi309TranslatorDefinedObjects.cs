@@ -402,7 +402,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
         {
             // An empty result value breaks into an attached debugger and then carries on. When
             // nothing is attached, this has no effect on the outcome.
-            if (string.IsNullOrEmpty(value))
+            if (string.IsNullOrEmpty(value) && Debugger.IsAttached)
                 Debugger.Break();
 
             var valWithUnit = GetModifiedString(entityId, value, TranslatingEntityType.Result, toBeTranslated, canBeskipedOnEmpty, unitDecoding);
