@@ -24,7 +24,7 @@ namespace Ion.Sdk.Framework.Mapper
             {
                 // Fixed pattern, so for example 5 March 2024 14:07:09 gives "05.03.2024 14:07:09"
                 // whatever the current culture.
-                return ((DateTime)value).ToString("dd.MM.yyyy HH:mm:ss");
+                return ((DateTime)value).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             }
 
             return value?.ToString();
