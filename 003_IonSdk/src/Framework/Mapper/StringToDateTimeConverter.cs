@@ -43,7 +43,7 @@ namespace Ion.Sdk.Framework.Mapper
             // Formats with the same pattern Convert reads first, so a value survives a round trip
             // to whole seconds.
             if (value is DateTime)
-                return ((DateTime)value).ToString("dd.MM.yyyy HH:mm:ss");
+                return ((DateTime)value).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
             return value?.ToString();
         }
