@@ -162,6 +162,12 @@ namespace Ion.Sdk.Idi
                 }
             }
             this.digits = sb.ToString();
+            // Zero has no significant digit, so it takes the lowest exponent and ranks below
+            // every positive value whatever its prefix or notation.
+            if (sb.Length == 0)
+            {
+                this.exponent = int.MinValue;
+            }
         }
     }
 }

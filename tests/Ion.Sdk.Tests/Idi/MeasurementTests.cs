@@ -119,6 +119,8 @@ public class ValueRulesTests
     [InlineData("-5 mA", "1 mA", "Lesser")]
     [InlineData(">5 mA", "5 mA", "Greater")]
     [InlineData("5 mA", "5 mV", "Uncomparable")]
+    [InlineData("0 mA", "0.5 mA", "Lesser")]
+    [InlineData("0 A", "0.0 mA", "Equal")]
     public void ComparesNumbersWithUnits(string value, string other, string expected)
     {
         Assert.Equal(expected, NumberWithUnitValueData.From(value).CompareTo(NumberWithUnitValueData.From(other)).ToString());
