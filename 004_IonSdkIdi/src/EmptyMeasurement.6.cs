@@ -148,8 +148,9 @@ namespace Ion.Sdk.Idi
 
             await FillMembersAsync<IParameterInfo, MeasurementParameter>(inRegionSubParameterInfo, customfitdelParameters, CreateParameterFactory(false));
             // Main parameters are filled before sub-parameters, so Distinct keeps the main one
-            // when both compare equal. The survivors are appended to the existing parameters
-            // without clearing them.
+            // when both compare equal. The existing parameters are cleared and replaced by the
+            // survivors.
+            parameters.Clear();
             parameters.AddRange(customfitdelParameters.Distinct(infoComparer1));
         }
     }
