@@ -47,7 +47,7 @@ namespace Ion.Sdk.Idi
         {
             // A null Info or a null translation both fall back to the stored text; the async form
             // instead returns whatever the base yields when Info exists.
-            return this.Info?.GetText(languageInfo) ?? text;
+            return this.Info != null ? base.GetText(languageInfo) ?? text : text;
         }
 
         /// <param name="languageInfo">
