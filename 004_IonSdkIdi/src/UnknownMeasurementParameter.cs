@@ -53,9 +53,9 @@ namespace Ion.Sdk.Idi
         /// <returns>Новый экземпляр объекта.</returns>
         public override object Clone()
         {
-            // The copy goes through the general factory with this instance's Info, Region and
-            // Measurement, not through this class's constructors.
-            var result = MeasurementParameter.Create(Info, Region, Measurement);
+            // The copy goes through this class's factory with this instance's BaseId, Region and
+            // Measurement, so the id is kept even when Info is left at its default.
+            var result = Create(BaseId, Region, Measurement);
             // The value is set before nested parameters are copied into the result.
             result.Value = Value;
             CloneContainedParametersInto(result);
@@ -68,7 +68,7 @@ namespace Ion.Sdk.Idi
         /// <returns>Новый экземпляр объекта.</returns>
         public override async Task<object> CloneAsync()
         {
-            var result = await MeasurementParameter.CreateAsync(Info, Region, Measurement).ConfigureAwait(false);
+            var result = await CreateAsync(BaseId, Region, Measurement).ConfigureAwait(false);
             // Same order as Clone: value first, then nested parameters.
             await result.SetValueAsync(Value).ConfigureAwait(false);
             await CloneContainedParametersIntoAsync(result).ConfigureAwait(false);
