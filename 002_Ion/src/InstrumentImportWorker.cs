@@ -136,7 +136,7 @@ internal abstract class InstrumentImportWorker : IppInstrumentChannelWorkerBase<
 
     private static byte GetMemoryLevel(InstrumentInfo info)
     {
-        byte mLevel = byte.TryParse(info.GetProperty(InstrumentInfo.KnownIds.MemoryLevelSystemVersion).Value,
+        byte mLevel = byte.TryParse(info.GetProperty(InstrumentInfo.KnownIds.MemoryLevelSystemVersion)?.Value,
                                     out mLevel) ? mLevel : default;
         return mLevel;
     }
@@ -412,7 +412,7 @@ internal abstract class InstrumentImportWorker : IppInstrumentChannelWorkerBase<
 
             if (listResult.WasError || listResult.WasCanceled)
             {
-                return new IppCommandResult<string>(listResult.WasError, listResult.WasCanceled, listResult.ErrorNumber, string.Empty);
+                return new IppCommandResult<string>(listResult.WasCanceled, listResult.WasError, listResult.ErrorNumber, string.Empty);
             }
 
             var existingNames = new HashSet<string>(
