@@ -67,7 +67,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
                 return new LegacyProjectWorker(ippConnection, projectInfo, instrumentChannel);
 
             byte productFamily;
-            if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT).Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
+            if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT)?.Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
                 return new ModernProjectWorker(ippConnection, projectInfo, instrumentChannel, productFamily);
 
             return new LegacyProjectWorker(ippConnection, projectInfo, instrumentChannel);
@@ -77,7 +77,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
             if (protocolVersion != null && protocolVersion.CompareTo(VersionInfo.Parse("1.5.485")) >= 0)
             {
                 byte productFamily;
-                if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT).Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
+                if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT)?.Value, out productFamily) && XmlConvertInterop.IsConvertibleToXml(productFamily))
                     return new ModernProjectWorker(ippConnection, projectInfo, instrumentChannel, productFamily);
             }
 
