@@ -81,7 +81,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     // Binary transfer is used only when the reported format number parses as a
                     // byte and the converter can turn that version into XML; otherwise XML is the
                     // fallback.
-                    if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT).Value, out var instrumentBinFormatVersion)
+                    if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT)?.Value, out var instrumentBinFormatVersion)
                         && XmlConvert.CanConvertToXml(instrumentBinFormatVersion))
                     {
                         return new Binary(connection, projectInfo, channel, instrumentBinFormatVersion);
@@ -93,7 +93,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                     // one that cannot be converted all throw.
                     if (protocolVersion?.CompareTo(VersionInfo.Parse("1.6")) >= 0)
                     {
-                        if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT).Value, out var v1)
+                        if (byte.TryParse(instrumentInfo.GetProperty(InstrumentInfoProperty.BINFORMAT)?.Value, out var v1)
                             && XmlConvert.CanConvertToXml(v1))
                         {
                             return new Binary(connection, projectInfo, channel, v1);
