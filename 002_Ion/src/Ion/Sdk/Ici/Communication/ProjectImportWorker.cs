@@ -61,13 +61,18 @@ namespace Ion.Sdk.Ici.Communication
 			Mi3102MainProjectTranslator translator = new Mi3102MainProjectTranslator();
 			project.Instruments.Clear();
 			CommandResult<IEnumerable<string>> infoResult = InstrumentCommands2.GetInfo(ippConnection, new Func<bool>(this.ShouldCancel));
+			if (infoResult.WasCanceled)
+			{
+				this.HandlePossibleCancelRequest();
+			}
 			IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(infoResult.Value.ToList<string>());
 			project.Instruments.Add(instrument);
 			Encoding languageEncoding = InstrumentCommands2.GetEncoding(instrument.Language);
 			SimpleRegionInfo regionInfo = DataDisplayInfos.InstrumentVariantInfoList.Single((InstrumentVariantInfo x) => x.Code == instrument.ProfileCode).SimpleRegionInfoList[0];
 			RegionChildMask rcm = new RegionChildMask(regionInfo.Id, (long)regionInfo.ChildMask);
 			IEnumerable<IciProjectResource> resources = translator.Decompile(project, rcm);
-			project.Resources.AddRange(resources);
+			List<IciProjectResource> uploadResources = project.Resources.ToList<IciProjectResource>();
+			uploadResources.AddRange(resources);
 			CommandResult<bool> clearMemoryResult = InstrumentCommands2.ClearInternalMemory(ippConnection, new Func<bool>(this.ShouldCancel));
 			bool flag = clearMemoryResult.WasCanceled;
 			if (flag)
@@ -76,7 +81,7 @@ namespace Ion.Sdk.Ici.Communication
 			}
 			this.ReportProgress(0);
 			int totalFileCount = 0;
-			foreach (IciProjectResource file in project.Resources)
+			foreach (IciProjectResource file in uploadResources)
 			{
 				totalFileCount += Encoding.UTF8.GetString(file.Read()).Split(new char[]
 				{
@@ -84,7 +89,7 @@ namespace Ion.Sdk.Ici.Communication
 				}).Length;
 			}
 			int fileNumber = 0;
-			foreach (IciProjectResource resourceFile in project.Resources)
+			foreach (IciProjectResource resourceFile in uploadResources)
 			{
 				string[] files = Encoding.UTF8.GetString(resourceFile.Read()).Split(new char[]
 				{
