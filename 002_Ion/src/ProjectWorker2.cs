@@ -92,6 +92,10 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
 
         //Get the values from the instrument for summary info
         var infoResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+        if (infoResult.WasCanceled)
+        {
+            HandlePossibleCancelRequest();
+        }
         var instrument = InstrumentFactory.ParseFromMwhValues(infoResult.Value.ToList());
         project.Instruments.Add(instrument);
 
@@ -105,7 +109,8 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
         var userResources = translator.Decompile(project, regionChildMask);
 
         //Now remember the values retrieved
-        project.Resources.AddRange(userResources);
+        var resources = project.Resources.ToList();
+        resources.AddRange(userResources);
 
         var clearResult = InstrumentCommands2.ClearInternalMemory(connection, ShouldCancel);
         if (clearResult.WasCanceled)
@@ -117,7 +122,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
 
         //count the number of lines in total
         var totalLines = 0;
-        foreach (var item in project.Resources)
+        foreach (var item in resources)
         {
             totalLines += Encoding.UTF8.GetString(item.Read()).Split('\r').Length;
         }
@@ -126,7 +131,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
         ChannelCommands.ConfigureDebugging(connection, true, encoding, ShouldCancel);
 
         //Now send each file down to the instrument
-        foreach (var existingFileData in project.Resources)
+        foreach (var existingFileData in resources)
         {
             var splitLines = Encoding.UTF8.GetString(existingFileData.Read()).Split('\r');
             foreach (var line in splitLines)
