@@ -63,6 +63,10 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
                 iciProject.Instruments.Clear();
 
                 var response1 = InstrumentCommands2.GetInfo(ippConnection2, this.ShouldCancel);
+                if (response1.WasCanceled)
+                {
+                    this.HandlePossibleCancelRequest();
+                }
                 IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(response1.Value.ToList());
 
                 iciProject.Instruments.Add(instrument);
@@ -71,7 +75,8 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
 
                 Encoding encoding = InstrumentCommands2.GetEncoding(instrument.Language);
 
-                iciProject.Resources.AddRange(resources);
+                var uploadResources = iciProject.Resources.ToList();
+                uploadResources.AddRange(resources);
 
                 var response = InstrumentCommands2.ClearInternalMemory(ippConnection2, this.ShouldCancel);
 
@@ -82,7 +87,7 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
 
                 this.ReportProgress(0);
 
-                foreach (var instrumentDataFile in iciProject.Resources)
+                foreach (var instrumentDataFile in uploadResources)
                 {
                     var fileNames = Encoding.UTF8.GetString(instrumentDataFile.Read()).Split('\r');
 
