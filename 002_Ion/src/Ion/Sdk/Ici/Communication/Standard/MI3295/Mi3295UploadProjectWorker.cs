@@ -58,6 +58,10 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295
                 project.Instruments.Clear();
 
                 CommandResult<System.Collections.Generic.IEnumerable<string>> instrumentMwhData = Mi3102Tools.GetInstrumentInfo(ippConnection, ShouldCancel);
+                if (instrumentMwhData.WasCanceled)
+                {
+                    HandlePossibleCancelRequest();
+                }
                 var ici_instrument = Factories.InstrumentFactory.ParseFromMwhValues(instrumentMwhData.Value.ToList());
                 
                 project.Instruments.Add(ici_instrument);
@@ -66,7 +70,8 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295
 
                 var encoding = Mi3102Tools.GetEncodingByLanguage(ici_instrument.Language);
 
-                project.Resources.AddRange(resources);
+                var uploadResources = project.Resources.ToList();
+                uploadResources.AddRange(resources);
 
                 
                 // Clearing happens before any line is sent. A cancel or failure after this point
@@ -79,7 +84,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295
                 }
 
                 ReportProgress(0);
-                foreach(IciProjectResource resource in project.Resources)
+                foreach(IciProjectResource resource in uploadResources)
                 {
                     
                     // Resources are split on CR. Empty pieces, such as those left by CRLF
