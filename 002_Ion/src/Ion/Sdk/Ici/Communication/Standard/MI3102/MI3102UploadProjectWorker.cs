@@ -42,7 +42,8 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
                 var simpleRegionInfo = modelInfoCurentTimeBased.SimpleRegionInfoList[0];
                 var mask = new CommonPocoObjects.RegionChildMask(simpleRegionInfo.Id, simpleRegionInfo.ChildMask);
                 var resourceList = translator.Decompile(project, mask);
-                project.Resources.AddRange(resourceList);
+                var resources = project.Resources.ToList();
+                resources.AddRange(resourceList);
 
                 CommandResult<bool> clearInternalMemoryResult = Mi3102Tools.ClearInternalMemory(ippConnection, ShouldCancel);
                 if (clearInternalMemoryResult.WasCanceled) HandlePossibleCancelRequest();
@@ -53,11 +54,11 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
                 var totalLineCount = 0;
                 // Empty lines count toward the total, so the line counter used for progress must
                 // count them as well.
-                foreach (var resource in project.Resources)
+                foreach (var resource in resources)
                     totalLineCount += System.Text.Encoding.UTF8.GetString(resource.Read()).Split(new char[] { '\r' }).Count();
 
                 var lineCounter = 0;
-                foreach (var resource in project.Resources)
+                foreach (var resource in resources)
                 {
                     var resourseData = System.Text.Encoding.UTF8.GetString(resource.Read());
                     var resourseSplit = resourseData.Split(new char[] { '\r' });
