@@ -32,6 +32,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                 var translator = new Mi3108MainProjectTranslator();
                 project.Instruments.Clear();
                 var instrumentInfoCommandResult = Mi3102Tools.GetInstrumentInfo(ippConnection, () => { return ShouldCancel(); });
+                if (instrumentInfoCommandResult.WasCanceled) { HandlePossibleCancelRequest(); }
                 var instrument = InstrumentFactory.ParseFromMwhValues(instrumentInfoCommandResult.Value.ToList());
 
                 project.Instruments.Add(instrument);
