@@ -28,13 +28,11 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102
             {
                 // Get instrument info            
                 CommandResult<IEnumerable<string>> getInstrumentInfoResult = Mi3102Tools.GetInstrumentInfo(ippConnection, ShouldCancel);
+                if (getInstrumentInfoResult.WasCanceled) HandlePossibleCancelRequest();
 
-                // Here the info is parsed before the cancel check, unlike in the raw-data workers.
                 IciInstrument iciIistrument = Factories.InstrumentFactory.ParseFromMwhValues(getInstrumentInfoResult.Value);
                 
                 var encoding = Mi3102Tools.GetEncodingByLanguage(iciIistrument.Language);
-
-                if (getInstrumentInfoResult.WasCanceled) HandlePossibleCancelRequest();
 
                 // Get count of stored measurement results
                 var getStoredMeasurementResultCountResult = Mi3102Tools.GetStoredMeasurementResultCount(ippConnection, ShouldCancel);
