@@ -26,9 +26,9 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                 // The encoding chosen from the instrument's language is used to read every later
                 // result and name, so instrument info must be fetched first.
                 var instrumentInfoCommandResult = Mi3102Tools.GetInstrumentInfo(ippConnection, () => { return ShouldCancel(); });
+                if (instrumentInfoCommandResult.WasCanceled) { HandlePossibleCancelRequest(); }
                 var instrument = InstrumentFactory.ParseFromMwhValues(instrumentInfoCommandResult.Value.ToList());
                 var encoding = Mi3102Tools.GetEncodingByLanguage(instrument.Language);
-                if (instrumentInfoCommandResult.WasCanceled) { HandlePossibleCancelRequest(); }
 
                 var resultCountCommandResult = Mi3102Tools.GetStoredMeasurementResultCount(ippConnection, () => { return ShouldCancel(); });
                 if (resultCountCommandResult.WasCanceled) { HandlePossibleCancelRequest(); }
