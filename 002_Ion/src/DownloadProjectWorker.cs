@@ -71,14 +71,14 @@ internal class DownloadProjectWorker : InstrumentChannelWorkerBase<IciProject>
     // Read instrument info
     var instrumentInfoResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
 
-    // Read instrument type
-    var instrument = InstrumentFactory.ParseFromMwhValues(instrumentInfoResult.Value);
-    var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
-
     if (instrumentInfoResult.WasCanceled)
     {
       HandlePossibleCancelRequest();
     }
+
+    // Read instrument type
+    var instrument = InstrumentFactory.ParseFromMwhValues(instrumentInfoResult.Value);
+    var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
 
     // Read number of stored results and names
     var readNumberOfMainProjectValuesResult = InstrumentCommands2.GetStoredResultCount(connection, ShouldCancel);
