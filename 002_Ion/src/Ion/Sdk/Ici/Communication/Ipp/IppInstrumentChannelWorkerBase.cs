@@ -22,7 +22,9 @@ namespace Ion.Sdk.Ici.Communication.Ipp
       }
       else
       {
-        IInstrumentInfo info = IppTools.GetInstrumentInfo(connection, ShouldCancel, progress => { }).Value;
+        var infoResult = IppTools.GetInstrumentInfo(connection, ShouldCancel, progress => { });
+        if (infoResult.WasCanceled) HandlePossibleCancelRequest();
+        IInstrumentInfo info = infoResult.Value;
         versionInfo = m_CachedProtocolVersion = GetProtocolVersion(info);
       }
 
