@@ -512,7 +512,7 @@ internal class MeasurementTranslator
                                                      bool withUnits = true)
 
     {
-        if (string.IsNullOrEmpty(value))
+        if (string.IsNullOrEmpty(value) && Debugger.IsAttached)
             Debugger.Break();
 
         string dataValueWithUnit = Translated(id, value, ProcessingStage.Initial, unitDesc, rounding, withUnits);
