@@ -71,14 +71,15 @@ internal class ConfigDownloadChannel : IppInstrumentChannelWorkerBase<string>
     }
 
     /// <summary>
-    /// Compresses all files in a directory specified by path into a zip file.
+    /// Compresses the downloaded files in a directory specified by path into a zip file.
     /// </summary>
     /// <param name="sourceDirectoryPath">Path to directory containing the files which needs to be archived.</param>
     /// <param name="archiveFilename">Filename of the zip file.</param>
+    /// <param name="downloadedFiles">Names of the downloaded files; other files in the directory are left as they are.</param>
     /// <returns>Returns a full path of the zip file (along with it's name).</returns>
-    private static string CompressToFile(string sourceDirectoryPath, string archiveFilename)
+    private static string CompressToFile(string sourceDirectoryPath, string archiveFilename, ISet<string> downloadedFiles)
     {
-        List<string> allFiles = Directory.EnumerateFiles(sourceDirectoryPath).ToList();
+        List<string> allFiles = Directory.EnumerateFiles(sourceDirectoryPath).Where(f => downloadedFiles.Contains(Path.GetFileName(f))).ToList();
 
         if (!allFiles.Any())
         {
@@ -119,13 +120,19 @@ internal class ConfigDownloadChannel : IppInstrumentChannelWorkerBase<string>
 
         this.OpenDownloadUploadMenu(connection);
 
+        HashSet<string> downloadedFiles = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         IppCommandResult<bool> osaConfigResponse = IppTools.DownloadDirectory(
             connection,
             OsaDirectoryPaths.RootUserAppDataPath + "\\config",
             this.destinationDirectory,
             this.ShouldCancel,
             this.ReportProgress,
-            s => true);
+            s =>
+            {
+                // Instrument paths are separated by backslashes.
+                downloadedFiles.Add(s.Substring(s.LastIndexOf('\\') + 1));
+                return true;
+            });
 
         if (osaConfigResponse.WasError)
         {
@@ -137,7 +144,7 @@ internal class ConfigDownloadChannel : IppInstrumentChannelWorkerBase<string>
             this.HandlePossibleCancelRequest();
         }
 
-        return Task.FromResult(CompressToFile(this.destinationDirectory, $"config_{DateTime.Now:yyyyMMdd_HHmmss}.zip"));
+        return Task.FromResult(CompressToFile(this.destinationDirectory, $"config_{DateTime.Now:yyyyMMdd_HHmmss}.zip", downloadedFiles));
     }
 
     #endregion

@@ -77,6 +77,8 @@ public class ModuleListAndLogTests
         using var standIn = new StandIn(IppInstrument);
         using var channel = await OpenAsync(standIn);
         var target = Directory.CreateTempSubdirectory("ion-logs-").FullName;
+        var ownFile = Path.Combine(target, "notes.txt");
+        File.WriteAllText(ownFile, "mine");
         try
         {
             Assert.Equal(string.Empty, await channel.DownloadLogs(target));
@@ -86,7 +88,7 @@ public class ModuleListAndLogTests
 
             var zip = await channel.DownloadLogs(target);
 
-            Assert.Equal(new[] { zip }, Directory.GetFiles(target));
+            Assert.Equal(new[] { ownFile, zip }.Order(), Directory.GetFiles(target).Order());
             using var archive = ZipFile.OpenRead(zip);
             Assert.Equal(new[] { "ivLog.txt", "mu_log.txt" }, archive.Entries.Select(e => e.FullName).Order());
             using var reader = new StreamReader(archive.GetEntry("mu_log.txt").Open());
