@@ -67,7 +67,7 @@ namespace Ion.Sdk.Ddr
         {
             //If called with the language info supplied for just default value, 
             //we need to return only the display value.
-            if (languageInfo?.Id == -1)
+            if (languageInfo == null || languageInfo.Id == -1)
             {
                 // The service doesn't have caption data for definitions.
                 if (string.IsNullOrEmpty(BaseModel.Caption))
@@ -84,10 +84,9 @@ namespace Ion.Sdk.Ddr
                 }
             }
 
-            // Every other language id, and a null languageInfo (its Id is then null, not -1), goes
-            // to the shared parameter text lookup. Unlike the value-type and unit properties,
-            // which look up related models by id with the false flag, text resolution is delegated
-            // entirely.
+            // Every other language id goes to the shared parameter text lookup. Unlike the
+            // value-type and unit properties, which look up related models by id with the false
+            // flag, text resolution is delegated entirely.
             return BaseWrapper.Default.GetParameterText(this.BaseModel, languageInfo);
         }
     }

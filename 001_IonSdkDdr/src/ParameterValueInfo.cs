@@ -47,7 +47,7 @@ namespace Ion.Sdk.Ddr
         {
             //If called with the language info supplied for just default value, 
             //we need to return only the display value.
-            if (languageInfo?.Id == -1)
+            if (languageInfo == null || languageInfo.Id == -1)
             {
                 // The service doesn't have caption data for definitions.
                 if (string.IsNullOrEmpty(BaseModel.Caption))
@@ -63,8 +63,7 @@ namespace Ion.Sdk.Ddr
                 }
             }
 
-            // Any language id other than -1, including a null languageInfo, goes to the shared
-            // lookup for translated value text.
+            // Any language id other than -1 goes to the shared lookup for translated value text.
             return BaseWrapper.Default.GetParameterValueText(this.BaseModel, languageInfo);
         }
 
