@@ -44,7 +44,7 @@ namespace Ion.Sdk.Idi
         {
             // A text from the data display file wins; the constructor text is used only when there
             // is no Info or the file returns null for the language.
-            return this.Info?.GetText(language) ?? this.text;
+            return this.Info != null ? base.GetText(language) ?? this.text : this.text;
         }
 
         /// <summary>
