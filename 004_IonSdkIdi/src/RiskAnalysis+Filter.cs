@@ -53,10 +53,10 @@ namespace Ion.Sdk.Idi
                     yield return new MetaDatum { Key = $"{SettingBaseKey}{nameof(Disabled)}", Value = Disabled.ToString() };
 
                 if (DateFrom is not null)
-                    yield return new MetaDatum { Key = $"{SettingBaseKey}{nameof(DateFrom)}", Value = DateFrom.Value.ToString(DateTimeParseFactory.TryParseDateTimeExactFormat) };
+                    yield return new MetaDatum { Key = $"{SettingBaseKey}{nameof(DateFrom)}", Value = DateFrom.Value.ToString(DateTimeParseFactory.TryParseDateTimeExactFormat, System.Globalization.CultureInfo.InvariantCulture) };
 
                 if (DateTo is not null)
-                    yield return new MetaDatum { Key = $"{SettingBaseKey}{nameof(DateTo)}", Value = DateTo.Value.ToString(DateTimeParseFactory.TryParseDateTimeExactFormat) };
+                    yield return new MetaDatum { Key = $"{SettingBaseKey}{nameof(DateTo)}", Value = DateTo.Value.ToString(DateTimeParseFactory.TryParseDateTimeExactFormat, System.Globalization.CultureInfo.InvariantCulture) };
                 }
 
             Task<IEnumerable<MetaDatum>> IObjectInitializer<IEnumerable<MetaDatum>>.ToObjectAsync()

@@ -116,7 +116,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
                string.IsNullOrEmpty(instrument.SoftwareVersion) ? null : new XElement(Keyword.SoftwareVersion, instrument.SoftwareVersion),
                string.IsNullOrEmpty(instrument.UserData) ? null : new XElement(Keyword.UserData, instrument.UserData),
                string.IsNullOrEmpty(instrument.SerialNumber) ? null : new XElement(Keyword.SerialNumber, instrument.SerialNumber),
-               new XElement(Keyword.CalibrationDate, instrument.CalibrationDate.ToString(Ion.Sdk.Utils.DateTimeFormat.LongDateTime)),
+               new XElement(Keyword.CalibrationDate, instrument.CalibrationDate.ToString(Ion.Sdk.Utils.DateTimeFormat.LongDateTime, System.Globalization.CultureInfo.InvariantCulture)),
                string.IsNullOrEmpty(instrument.ProfileCode) ? null : new XElement(Keyword.ProfileCode, instrument.ProfileCode)
             );
         }
