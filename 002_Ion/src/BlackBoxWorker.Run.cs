@@ -63,14 +63,10 @@ internal abstract partial class BlackBoxWorker<T>
     bool disable = true;
     try
     {
-      // Commands left from an earlier session are dropped, and stale signals are cleared; a cancel
-      // requested since StartAsync stays pending.
-      outgoingCommands.Clear();
+      // Commands left from an earlier session are dropped, and the send and cancel signals
+      // cleared, when the worker is marked started; only the receive side is cleared here.
       incomingCommands.Clear();
       packageEvent.Reset();
-      if (!Notified)
-        cancelEvent.Reset();
-      commandEvent.Reset();
 
       if (StepEndDecided == null)
         StepEndDecided = ReadVersion(connection);

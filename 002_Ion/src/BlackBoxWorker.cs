@@ -823,6 +823,12 @@ internal abstract partial class BlackBoxWorker<T> : IBlackBoxResultWorker<T>, IB
     lock (Locker)
     {
       bool changed = m_isStarted != started;
+      if (changed && started)
+      {
+        outgoingCommands.Clear();
+        cancelEvent.Reset();
+        commandEvent.Reset();
+      }
       m_isStarted = started;
       return changed;
     }
