@@ -69,7 +69,7 @@ internal partial class MeasurementTranslator2
                 {
                     case TranslatingEntityType.Result:
                         var result =
-                            measSingle.Results.SingleOrDefault(singleRes => singleRes.ResultId == tempInfo.StartPosition);
+                            measSingle.Results.SingleOrDefault(singleRes => singleRes.ResultId == (tempInfo.EntityId ?? tempInfo.StartPosition));
                         if (result == null)
                             break;
 
@@ -97,7 +97,7 @@ internal partial class MeasurementTranslator2
                         break;
 
                     case TranslatingEntityType.MeasParameter:
-                        var param = measSingle.Parameters.SingleOrDefault(measSabc => measSabc.ParameterId == tempInfo.StartPosition);
+                        var param = measSingle.Parameters.SingleOrDefault(measSabc => measSabc.ParameterId == (tempInfo.EntityId ?? tempInfo.StartPosition));
                         if (param == null)
                             break;
 
@@ -130,7 +130,7 @@ internal partial class MeasurementTranslator2
                         break;
 
                     case TranslatingEntityType.Limit:
-                        var lim = measSingle.Limits.SingleOrDefault(limsAbc => limsAbc.LimitId == tempInfo.StartPosition);
+                        var lim = measSingle.Limits.SingleOrDefault(limsAbc => limsAbc.LimitId == (tempInfo.EntityId ?? tempInfo.StartPosition));
                         if (lim == null)
                             break;
 
