@@ -2233,9 +2233,9 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108.Translator
 
                             break;
                         case TranslatingEntityType.MeasParameter:
-                            // Parameters and limits are matched only by EqualId, unlike results,
-                            // which fall back to FromId.
-                            var localParameter = localMeasurement.Parameters.SingleOrDefault(x => x.ParameterId == measurementLinkInfo.EqualId);
+                            // Parameters and limits, like results, are looked up by EqualId when set,
+                            // otherwise by FromId.
+                            var localParameter = localMeasurement.Parameters.SingleOrDefault(x => x.ParameterId == (measurementLinkInfo.EqualId ?? measurementLinkInfo.FromId));
                             if (localParameter is null)
                             {
                                 break;
@@ -2266,7 +2266,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108.Translator
 
                             break;
                         case TranslatingEntityType.Limit:
-                            var localLimit = localMeasurement.Limits.SingleOrDefault(x => x.LimitId == measurementLinkInfo.EqualId);
+                            var localLimit = localMeasurement.Limits.SingleOrDefault(x => x.LimitId == (measurementLinkInfo.EqualId ?? measurementLinkInfo.FromId));
                             if (localLimit is null)
                             {
                                 break;
