@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Ion.Sdk.Tests.Instruments;
 
-// The IPP jobs of issue 9 against the instrument stand-in (and FirmwareUpdate against the update-repository stand-in).
+// The IPP jobs against the instrument stand-in (and FirmwareUpdate against the update-repository stand-in).
 public class IppChannelTests
 {
     private const string Config = """{"mode":"ipp","properties":{"20":"SIM-1","13":"7.18.1700","4":"2.1.7","14":"IT-S","16":"3","21":"SIMCODE"}}""";
