@@ -1,6 +1,6 @@
 // Hand-written in the form flatc emits for C# (Google.FlatBuffers): the `mucore` tables of the
 // instrument's custom-list file (dataFromFile.bin), read and written by Channel.CustomList
-// (CustomList.cs, CustomList.2.cs). The schema they follow, worked out from their callers:
+// (CustomList.cs, CustomList.Writers.cs). The schema they follow, worked out from their callers:
 //
 //   namespace mucore;
 //   table ParameterValue { value:string; }

@@ -1,5 +1,5 @@
 // Hand-written in the form flatc emits for C# (Google.FlatBuffers): the `mucore` tables of the
-// instrument's PV-modules file, read and written by Channel.PvModule (Channel.2.cs). The schema they
+// instrument's PV-modules file, read and written by Channel.PvModule (Channel.PvModule.cs). The schema they
 // follow, worked out from their callers:
 //
 //   namespace mucore;
