@@ -17,7 +17,7 @@ internal static class ChannelCommands
         this IppConnection connection, bool isEnabled, 
         Encoding encoding, Func<bool> hasBeenCancelled)
     {
-        var command = Settings2.ResponseFactory.ForFlag(isEnabled);
+        var command = Mi3108CommandFactory.ResponseFactory.ForFlag(isEnabled);
         var result = StandardTools.SendCommand(connection, command, encoding, hasBeenCancelled);
         // A cancelled send returns (true, false); otherwise success is reported without inspecting
         // the response.
@@ -33,7 +33,7 @@ internal static class ChannelCommands
         this IppConnection connection, string fileStem,
         Encoding encoding, Func<bool> hasBeenCancelled)
     {
-        var command = Settings2.ResponseFactory.BuildCrcTag (fileStem, encoding);
+        var command = Mi3108CommandFactory.ResponseFactory.BuildCrcTag (fileStem, encoding);
         var result = StandardTools.SendCommand (connection, command, encoding, hasBeenCancelled);
         if (result.WasCanceled)
         {
@@ -47,7 +47,7 @@ internal static class ChannelCommands
         this IppConnection connection, Encoding encoding, 
         Func<bool> hasBeenCancelled)
     {
-        var command = Settings2.ResponseFactory.Empty();
+        var command = Mi3108CommandFactory.ResponseFactory.Empty();
         var result = StandardTools.SendCommand(connection, command, encoding, hasBeenCancelled);
         if (result.WasCanceled)
         {
@@ -78,7 +78,7 @@ internal static class ChannelCommands
         this IppConnection connection, int timeOut, Encoding encoding, 
         Func<bool> hasBeenCancelled)
     {
-        var command = Settings2.ResponseFactory.FromValueSuccess(timeOut);
+        var command = Mi3108CommandFactory.ResponseFactory.FromValueSuccess(timeOut);
         var result = StandardTools.SendCommand(connection, command, encoding, hasBeenCancelled);
         if (result.WasCanceled)
         {
@@ -87,7 +87,7 @@ internal static class ChannelCommands
         try
         {
             var status = result.Value.First();
-            if (!InstrumentCommands2.HasValidChecksum(status, encoding))
+            if (!StandardInstrumentCommands.HasValidChecksum(status, encoding))
             {
                 // A status that fails the checksum check is reported as a communication failure
                 // with no inner exception, not returned to the caller.
@@ -115,7 +115,7 @@ internal static class ChannelCommands
         string expectedResponse,
         Encoding encoding, Func<bool> hasBeenCancelled)
     {
-        var command = Settings2.ResponseFactory.FromValueFailure(timeoutMilliseconds);
+        var command = Mi3108CommandFactory.ResponseFactory.FromValueFailure(timeoutMilliseconds);
         var result = StandardTools.SendCommand(
             connection, command, encoding, hasBeenCancelled);
         if (result.WasCanceled)
@@ -141,7 +141,7 @@ internal static class ChannelCommands
         this IppConnection connection, Encoding encoding, 
         Func<bool> hasBeenCancelled)
     {
-        var command = Settings2.ResponseFactory.Default();
+        var command = Mi3108CommandFactory.ResponseFactory.Default();
         var result = StandardTools.SendCommand(connection, command, encoding, hasBeenCancelled);
         if (result.WasCanceled)
         {

@@ -69,7 +69,7 @@ internal class DownloadProjectWorker : InstrumentChannelWorkerBase<IciProject>
   private Task<IciProject> DoDefaultWork(IppConnection connection)
   {
     // Read instrument info
-    var instrumentInfoResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+    var instrumentInfoResult = StandardInstrumentCommands.GetInfo(connection, ShouldCancel);
 
     if (instrumentInfoResult.WasCanceled)
     {
@@ -78,16 +78,16 @@ internal class DownloadProjectWorker : InstrumentChannelWorkerBase<IciProject>
 
     // Read instrument type
     var instrument = InstrumentFactory.ParseFromMwhValues(instrumentInfoResult.Value);
-    var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+    var encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
     // Read number of stored results and names
-    var readNumberOfMainProjectValuesResult = InstrumentCommands2.GetStoredResultCount(connection, ShouldCancel);
+    var readNumberOfMainProjectValuesResult = StandardInstrumentCommands.GetStoredResultCount(connection, ShouldCancel);
     if (readNumberOfMainProjectValuesResult.WasCanceled)
     {
       HandlePossibleCancelRequest();
     }
 
-    var readNumberOfAutomaticMeasurementsResult = InstrumentCommands2.GetStoredNameCount(connection, ShouldCancel);
+    var readNumberOfAutomaticMeasurementsResult = StandardInstrumentCommands.GetStoredNameCount(connection, ShouldCancel);
     if (readNumberOfAutomaticMeasurementsResult.WasCanceled)
     {
       HandlePossibleCancelRequest();
@@ -99,7 +99,7 @@ internal class DownloadProjectWorker : InstrumentChannelWorkerBase<IciProject>
     List<string> values = new List<string>(numberOfValues);
     for (int currentValueIndex = 1; currentValueIndex <= numberOfValues; ++currentValueIndex)
     {
-      var readMainProjectValueResult = InstrumentCommands2.ReadMeasurementResults(connection, currentValueIndex, encoding, ShouldCancel);
+      var readMainProjectValueResult = StandardInstrumentCommands.ReadMeasurementResults(connection, currentValueIndex, encoding, ShouldCancel);
       if (readMainProjectValueResult.WasCanceled)
       {
         HandlePossibleCancelRequest();
@@ -111,7 +111,7 @@ internal class DownloadProjectWorker : InstrumentChannelWorkerBase<IciProject>
     List<string> autoSeqValues = new List<string>(numberOfAutoSequences);
     for (int currentValueIndex = 1; currentValueIndex <= numberOfAutoSequences; ++currentValueIndex)
     {
-      var readAutoSeqValueResult = InstrumentCommands2.ReadMeasurementName(connection, currentValueIndex, encoding, ShouldCancel);
+      var readAutoSeqValueResult = StandardInstrumentCommands.ReadMeasurementName(connection, currentValueIndex, encoding, ShouldCancel);
       if (readAutoSeqValueResult.WasCanceled)
       {
         HandlePossibleCancelRequest();

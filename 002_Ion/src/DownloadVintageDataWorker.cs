@@ -59,7 +59,7 @@ internal class DownloadVintageDataWorker : InstrumentChannelWorkerBase<Tuple<Lis
   private Task<Tuple<List<string>, List<string>>> DoDefaultWork(IppConnection connection)
   {
     // Read instrument info
-    var instrumentInfoResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+    var instrumentInfoResult = StandardInstrumentCommands.GetInfo(connection, ShouldCancel);
     if (instrumentInfoResult.WasCanceled)
     {
       HandlePossibleCancelRequest();
@@ -67,16 +67,16 @@ internal class DownloadVintageDataWorker : InstrumentChannelWorkerBase<Tuple<Lis
 
     // Read instrument type
     var instrument = InstrumentFactory.ParseFromMwhValues(instrumentInfoResult.Value.ToList());
-    var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+    var encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
     // Read number of stored results and names
-    var readNumberOfResultsResult = InstrumentCommands2.GetStoredResultCount(connection, ShouldCancel);
+    var readNumberOfResultsResult = StandardInstrumentCommands.GetStoredResultCount(connection, ShouldCancel);
     if (readNumberOfResultsResult.WasCanceled)
     {
       HandlePossibleCancelRequest();
     }
 
-    var readNumberOfNamesResult = InstrumentCommands2.GetStoredNameCount(connection, ShouldCancel);
+    var readNumberOfNamesResult = StandardInstrumentCommands.GetStoredNameCount(connection, ShouldCancel);
     if (readNumberOfNamesResult.WasCanceled)
     {
       HandlePossibleCancelRequest();
@@ -88,7 +88,7 @@ internal class DownloadVintageDataWorker : InstrumentChannelWorkerBase<Tuple<Lis
     List<string> values = new List<string>(numberOfValues);
     for (int currentValueIndex = 1; currentValueIndex <= numberOfValues; ++currentValueIndex)
     {
-      var readValueResult = InstrumentCommands2.ReadMeasurementResults(connection, currentValueIndex, encoding, ShouldCancel);
+      var readValueResult = StandardInstrumentCommands.ReadMeasurementResults(connection, currentValueIndex, encoding, ShouldCancel);
       if (readValueResult.WasCanceled)
       {
         HandlePossibleCancelRequest();
@@ -100,7 +100,7 @@ internal class DownloadVintageDataWorker : InstrumentChannelWorkerBase<Tuple<Lis
     List<string> names = new List<string>(numberOfNames);
     for (int currentValueIndex = 1; currentValueIndex <= numberOfNames; ++currentValueIndex)
     {
-      var readNameResult = InstrumentCommands2.ReadMeasurementName(connection, currentValueIndex, encoding, ShouldCancel);
+      var readNameResult = StandardInstrumentCommands.ReadMeasurementName(connection, currentValueIndex, encoding, ShouldCancel);
       if (readNameResult.WasCanceled)
       {
         HandlePossibleCancelRequest();

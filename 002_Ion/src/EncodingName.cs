@@ -1,5 +1,5 @@
 /// <summary>
-/// Instrument language names (info property 6) that InstrumentCommands2 maps to a code page; they stand in the
+/// Instrument language names (info property 6) that StandardInstrumentCommands maps to a code page; they stand in the
 /// rows where Mi3102Tools' language table has the same code pages.
 /// </summary>
 internal static class EncodingName

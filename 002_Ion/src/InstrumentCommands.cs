@@ -23,7 +23,7 @@ internal static class InstrumentCommands
 	{
 		// The name does not say what is read; it forwards to the stored result count. Cancellation
 		// is decided only by the cancelCheck passed in.
-		return InstrumentCommands2.GetStoredResultCount(ippConnection, cancelCheck);
+		return StandardInstrumentCommands.GetStoredResultCount(ippConnection, cancelCheck);
 	}
 
 	/// <summary>
@@ -38,7 +38,7 @@ internal static class InstrumentCommands
 	{
 		// chunkLength and charset are passed through unchanged, so the caller decides the transfer
 		// size and how the bytes become text.
-		return InstrumentCommands2.ReadMeasurementResults(ippConnection, chunkLength, charset, cancelCheck);
+		return StandardInstrumentCommands.ReadMeasurementResults(ippConnection, chunkLength, charset, cancelCheck);
 	}
 
 	/// <summary>
@@ -50,7 +50,7 @@ internal static class InstrumentCommands
 	public static CommandResult<int> ReadStatusValue(IppConnection ippConnection, Func<bool> cancelCheck)
 	{
 		// Despite the name, this returns the count of stored names, not a status.
-		return InstrumentCommands2.GetStoredNameCount(ippConnection, cancelCheck);
+		return StandardInstrumentCommands.GetStoredNameCount(ippConnection, cancelCheck);
 	}
 
 	/// <summary>
@@ -65,7 +65,7 @@ internal static class InstrumentCommands
 	{
 		// Reads a single measurement name with the same chunk and encoding rules as the result
 		// lines.
-		return InstrumentCommands2.ReadMeasurementName(ippConnection, chunkLength, charset, cancelCheck);
+		return StandardInstrumentCommands.ReadMeasurementName(ippConnection, chunkLength, charset, cancelCheck);
 	}
 
 	/// <summary>

@@ -21,22 +21,22 @@ internal class InstrumentDataReader : InstrumentChannelWorkerBase<Tuple<List<str
 
     private Task<Tuple<List<string>, List<string>>> GetStoredMeasurements(IppConnection connection)
     {
-        CommandResult<IEnumerable<string>> langResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+        CommandResult<IEnumerable<string>> langResult = StandardInstrumentCommands.GetInfo(connection, ShouldCancel);
         if (langResult.WasCanceled)
         {
             HandlePossibleCancelRequest();
         }
 
         IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(langResult.Value.ToList());
-        Encoding languageEncoding = InstrumentCommands2.GetEncoding(instrument.Language);
+        Encoding languageEncoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
-        CommandResult<int> resultCountResult = InstrumentCommands2.GetStoredResultCount(connection, ShouldCancel);
+        CommandResult<int> resultCountResult = StandardInstrumentCommands.GetStoredResultCount(connection, ShouldCancel);
         if (resultCountResult.WasCanceled)
         {
             HandlePossibleCancelRequest();
         }
 
-        CommandResult<int> nameCountResult = InstrumentCommands2.GetStoredNameCount(connection, ShouldCancel);
+        CommandResult<int> nameCountResult = StandardInstrumentCommands.GetStoredNameCount(connection, ShouldCancel);
         if (nameCountResult.WasCanceled)
         {
             HandlePossibleCancelRequest();
@@ -49,7 +49,7 @@ internal class InstrumentDataReader : InstrumentChannelWorkerBase<Tuple<List<str
         List<string> results = new List<string>(resultCount);
         for (int i = 1; i <= resultCount; i++)
         {
-            CommandResult<IEnumerable<string>> readResultResult = InstrumentCommands2.ReadMeasurementResults(connection, i, languageEncoding, ShouldCancel);
+            CommandResult<IEnumerable<string>> readResultResult = StandardInstrumentCommands.ReadMeasurementResults(connection, i, languageEncoding, ShouldCancel);
             if (readResultResult.WasCanceled)
             {
                 HandlePossibleCancelRequest();
@@ -63,7 +63,7 @@ internal class InstrumentDataReader : InstrumentChannelWorkerBase<Tuple<List<str
         List<string> names = new List<string>(nameCount);
         for (int i = 1; i <= nameCount; i++)
         {
-            CommandResult<string> readNameResult = InstrumentCommands2.ReadMeasurementName(connection, i, languageEncoding, ShouldCancel);
+            CommandResult<string> readNameResult = StandardInstrumentCommands.ReadMeasurementName(connection, i, languageEncoding, ShouldCancel);
             if (readNameResult.WasCanceled)
             {
                 HandlePossibleCancelRequest();

@@ -49,7 +49,7 @@ internal class InstrumentValuesWorker :
         }
 
         var instrument = InstrumentFactory.ParseFromMwhValues(instrumentResult.Value.ToList());
-        var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+        var encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
         var fwsPrmCountResult = InstrumentCommands.ReadIntValue(ippConnection, ShouldCancel);
         if (fwsPrmCountResult.WasCanceled)

@@ -1,5 +1,5 @@
 /// <summary>
-/// A parameter entry that MeasurementTranslator2.RowTranslator.ParameterRecordFilter selects; nothing reads it yet.
+/// A parameter entry that Mi3108MeasurementTranslator.RowTranslator.ParameterRecordFilter selects; nothing reads it yet.
 /// </summary>
 internal class ParameterRecord
 {

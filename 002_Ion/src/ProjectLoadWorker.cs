@@ -34,19 +34,19 @@ internal class ProjectLoadWorker : InstrumentChannelWorkerBase<IciProject>
 
 	private Task<IciProject> ReadProject(IppConnection connection)
 	{
-		CommandResult<IEnumerable<string>> mwhValues = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+		CommandResult<IEnumerable<string>> mwhValues = StandardInstrumentCommands.GetInfo(connection, ShouldCancel);
 		if (mwhValues.WasCanceled)
 		{
 			HandlePossibleCancelRequest();
 		}
 		IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(mwhValues.Value.ToList());
-		Encoding encoding = InstrumentCommands2.GetEncoding(instrument.Language);
-		CommandResult<int> progCount = InstrumentCommands2.GetStoredResultCount(connection, ShouldCancel);
+		Encoding encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
+		CommandResult<int> progCount = StandardInstrumentCommands.GetStoredResultCount(connection, ShouldCancel);
 		if (progCount.WasCanceled)
 		{
 			HandlePossibleCancelRequest();
 		}
-		CommandResult<int> resourceCount = InstrumentCommands2.GetStoredNameCount(connection, ShouldCancel);
+		CommandResult<int> resourceCount = StandardInstrumentCommands.GetStoredNameCount(connection, ShouldCancel);
 		if (resourceCount.WasCanceled)
 		{
 			HandlePossibleCancelRequest();
@@ -57,7 +57,7 @@ internal class ProjectLoadWorker : InstrumentChannelWorkerBase<IciProject>
 		List<string> results = new List<string>(resultCount);
 		for (int i = 1; i <= resultCount; i++)
 		{
-			CommandResult<IEnumerable<string>> commandResult = InstrumentCommands2.ReadMeasurementResults(connection, i, encoding, ShouldCancel);
+			CommandResult<IEnumerable<string>> commandResult = StandardInstrumentCommands.ReadMeasurementResults(connection, i, encoding, ShouldCancel);
 			if (commandResult.WasCanceled)
 			{
 				HandlePossibleCancelRequest();
@@ -68,7 +68,7 @@ internal class ProjectLoadWorker : InstrumentChannelWorkerBase<IciProject>
 		List<string> names = new List<string>(nameCount);
 		for (int j = 1; j <= nameCount; j++)
 		{
-			CommandResult<string> commandResult2 = InstrumentCommands2.ReadMeasurementName(connection, j, encoding, ShouldCancel);
+			CommandResult<string> commandResult2 = StandardInstrumentCommands.ReadMeasurementName(connection, j, encoding, ShouldCancel);
 			if (commandResult2.WasCanceled)
 			{
 				HandlePossibleCancelRequest();

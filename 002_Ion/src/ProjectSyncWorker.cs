@@ -62,7 +62,7 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
 
                 iciProject.Instruments.Clear();
 
-                var response1 = InstrumentCommands2.GetInfo(ippConnection2, this.ShouldCancel);
+                var response1 = StandardInstrumentCommands.GetInfo(ippConnection2, this.ShouldCancel);
                 if (response1.WasCanceled)
                 {
                     this.HandlePossibleCancelRequest();
@@ -73,12 +73,12 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
 
                 var resources = translator.Decompile(iciProject);
 
-                Encoding encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+                Encoding encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
                 var uploadResources = iciProject.Resources.ToList();
                 uploadResources.AddRange(resources);
 
-                var response = InstrumentCommands2.ClearInternalMemory(ippConnection2, this.ShouldCancel);
+                var response = StandardInstrumentCommands.ClearInternalMemory(ippConnection2, this.ShouldCancel);
 
                 if (response.WasCanceled)
                 {
@@ -96,7 +96,7 @@ internal class ProjectSyncWorker : InstrumentChannelWorkerBase<bool>
                         var resourceName = fileNames[fileIndex];
                         if (!string.IsNullOrEmpty(resourceName))
                         {
-                            var uploadResponse = InstrumentCommands2.UploadStructure(ippConnection2, resourceName, encoding, this.ShouldCancel);
+                            var uploadResponse = StandardInstrumentCommands.UploadStructure(ippConnection2, resourceName, encoding, this.ShouldCancel);
                             if (uploadResponse.WasCanceled)
                             {
                                 this.HandlePossibleCancelRequest();

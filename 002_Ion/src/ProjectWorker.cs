@@ -57,7 +57,7 @@ internal class ProjectWorker :
         }
 
         var instrument = InstrumentFactory.ParseFromMwhValues(instrumentResult.Value.ToList());
-        var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+        var encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
         var eventTableSize = eventTableSizeResult.Value;
         var taskTableSize = taskTableSizeResult.Value;

@@ -35,13 +35,13 @@ internal class PvModuleLoader : InstrumentChannelWorkerBase<IEnumerable<IciPvMod
 
 	private Task<IEnumerable<IciPvModule>> ReadModules(IppConnection connection)
 	{
-		CommandResult<IEnumerable<string>> mwhValues = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+		CommandResult<IEnumerable<string>> mwhValues = StandardInstrumentCommands.GetInfo(connection, ShouldCancel);
 		if (mwhValues.WasCanceled)
 		{
 			HandlePossibleCancelRequest();
 		}
 		IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(mwhValues.Value.ToList());
-		Encoding encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+		Encoding encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 		CommandResult<int> commandResult = ChannelCommands.EstablishCommunication(connection, encoding, ShouldCancel);
 		if (commandResult.WasCanceled)
 		{

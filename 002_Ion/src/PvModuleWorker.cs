@@ -64,17 +64,17 @@ internal class PvModuleWorker : InstrumentChannelWorkerBase<bool>
         var translator = new Mi3108MainProjectTranslator();
 
         var pvModulesImages = translator.DecompilePvModules(_pvModules);
-        var pvModuleBin = pvModulesImages.FirstOrDefault(a => a.Name == Settings2.ModuleConstants.PvModulesKey);
+        var pvModuleBin = pvModulesImages.FirstOrDefault(a => a.Name == Mi3108CommandFactory.ModuleConstants.PvModulesKey);
         var lines = Encoding.UTF8.GetString(pvModuleBin.Read()).Split(new[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 
-        var infoResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+        var infoResult = StandardInstrumentCommands.GetInfo(connection, ShouldCancel);
         if (infoResult.WasCanceled)
         {
             HandlePossibleCancelRequest();
         }
 
         var instrument = InstrumentFactory.ParseFromMwhValues(infoResult.Value.ToList());
-        var currentLanguage = InstrumentCommands2.GetEncoding(instrument.Language);
+        var currentLanguage = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
         var startResult = ChannelCommands.ResetInstrument(connection, currentLanguage, ShouldCancel);
         if (startResult.WasCanceled)

@@ -186,7 +186,7 @@ internal static class Program
             MeasurementParameter(30, "Nominal voltage", 3, 1, "Nominal voltage", 1, 2),
             MeasurementParameter(107, "Protection", 3, -1, "Protection", 3, 4),
             WithFormula(MeasurementParameter(108, "Fuse type", 3, -1, "Fuse type", 5, 6, 7), 2),
-            // 32 is the PV module (002's MeasurementTranslator2.Builders): a key-values parameter whose values hold parameters 28 and 29.
+            // 32 is the PV module (002's Mi3108MeasurementTranslator.Builders): a key-values parameter whose values hold parameters 28 and 29.
             InPv(MeasurementParameter(32, "PV module", 47, -1, "PV module", 320, 321)),
             // A measurement's configurator (004's Configurator 345/377/378, Connection 379-382, Function 383/384): plain texts.
             MeasurementParameter(345, "Class_ME", 2, -1, "Class"), MeasurementParameter(377, "Configurator_FE", 2, -1, "Configurator FE"),

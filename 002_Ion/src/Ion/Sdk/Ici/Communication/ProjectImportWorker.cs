@@ -60,20 +60,20 @@ namespace Ion.Sdk.Ici.Communication
 		{
 			Mi3102MainProjectTranslator translator = new Mi3102MainProjectTranslator();
 			project.Instruments.Clear();
-			CommandResult<IEnumerable<string>> infoResult = InstrumentCommands2.GetInfo(ippConnection, new Func<bool>(this.ShouldCancel));
+			CommandResult<IEnumerable<string>> infoResult = StandardInstrumentCommands.GetInfo(ippConnection, new Func<bool>(this.ShouldCancel));
 			if (infoResult.WasCanceled)
 			{
 				this.HandlePossibleCancelRequest();
 			}
 			IciInstrument instrument = InstrumentFactory.ParseFromMwhValues(infoResult.Value.ToList<string>());
 			project.Instruments.Add(instrument);
-			Encoding languageEncoding = InstrumentCommands2.GetEncoding(instrument.Language);
+			Encoding languageEncoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 			SimpleRegionInfo regionInfo = DataDisplayInfos.InstrumentVariantInfoList.Single((InstrumentVariantInfo x) => x.Code == instrument.ProfileCode).SimpleRegionInfoList[0];
 			RegionChildMask rcm = new RegionChildMask(regionInfo.Id, (long)regionInfo.ChildMask);
 			IEnumerable<IciProjectResource> resources = translator.Decompile(project, rcm);
 			List<IciProjectResource> uploadResources = project.Resources.ToList<IciProjectResource>();
 			uploadResources.AddRange(resources);
-			CommandResult<bool> clearMemoryResult = InstrumentCommands2.ClearInternalMemory(ippConnection, new Func<bool>(this.ShouldCancel));
+			CommandResult<bool> clearMemoryResult = StandardInstrumentCommands.ClearInternalMemory(ippConnection, new Func<bool>(this.ShouldCancel));
 			bool flag = clearMemoryResult.WasCanceled;
 			if (flag)
 			{
@@ -102,7 +102,7 @@ namespace Ion.Sdk.Ici.Communication
 					bool flag2 = string.IsNullOrEmpty(file2);
 					if (!flag2)
 					{
-						CommandResult<bool> result = InstrumentCommands2.UploadStructure(ippConnection, file2, languageEncoding, new Func<bool>(this.ShouldCancel));
+						CommandResult<bool> result = StandardInstrumentCommands.UploadStructure(ippConnection, file2, languageEncoding, new Func<bool>(this.ShouldCancel));
 						this.ReportProgress(100 * fileNumber / totalFileCount);
 						bool wasCanceled = result.WasCanceled;
 						if (wasCanceled)

@@ -37,7 +37,7 @@ namespace Ion.Sdk.Ici.Communication
         internal abstract IInstrumentChannelWorker<bool> __UploadLicense( string licenseKey );
         protected override IInstrumentChannelWorker<bool> _UploadLicense( string licenseKey )
         {
-            return new LicenseUploadWorker2( IppConnection, licenseKey, this );
+            return new LicenseUploadAndRefreshWorker( IppConnection, licenseKey, this );
         }
 
 

@@ -109,7 +109,7 @@ namespace Ion.Sdk.Ici.Communication.Atmpx
 
         protected override IInstrumentChannelWorker<bool> _IsLicensed()
         {
-          return new LicenseCheckWorker3(filePath,this);
+          return new AtmpxLicenseCheckWorker(filePath,this);
         }
 
         protected override IInstrumentChannelWorker<IEnumerable<IciPvModule>> _DownloadPvModules()

@@ -15,9 +15,9 @@ namespace Ion.Sdk.Ici.Communication.Atmpx
         public static bool CopyFile(Stream inputStream, long inputLength, Stream outputStream,
             Func<bool> shouldCancelMethod, Action<int> reportProgressMethod)
         {
-            // The result and callback behaviour come from StreamCopier2 unchanged; this method
+            // The result and callback behaviour come from ProgressStreamCopier unchanged; this method
             // adds no checks of its own for null streams, a null callback or a negative length.
-            return StreamCopier2.CopyStreamWithProgress(inputStream, inputLength, outputStream,
+            return ProgressStreamCopier.CopyStreamWithProgress(inputStream, inputLength, outputStream,
                 shouldCancelMethod, reportProgressMethod);
         }
     }

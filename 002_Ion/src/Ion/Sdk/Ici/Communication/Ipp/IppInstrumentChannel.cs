@@ -33,7 +33,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         #region --- _GetProjectList ---
         protected override IInstrumentChannelWorker<IEnumerable<IciProjectInfo>> _GetProjectList()
         {
-            return new ProjectListWorker2(IppConnection, this);
+            return new IppProjectListWorker(IppConnection, this);
         }
         #endregion
 
@@ -75,7 +75,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         protected override IInstrumentChannelWorker<bool> _DeleteAutotestGroup(IciAutoSequenceGroupInfo info)
         {
             // Deleting a group uses AutoSequenceGroupWorker, while downloading one uses
-            // AutoSequenceGroupWorker2. Swapping these two would run the other operation.
+            // AutoSequenceGroupExportWorker. Swapping these two would run the other operation.
             return new AutoSequenceGroupWorker(IppConnection, info, this);
         }
         #endregion
@@ -90,7 +90,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         #region --- _DownloadAutotestGroup ---
         protected override IInstrumentChannelWorker<IciAutoSequenceGroup> _DownloadAutotestGroup(IciAutoSequenceGroupInfo info)
         {
-            return new AutoSequenceGroupWorker2(IppConnection, info, this);
+            return new AutoSequenceGroupExportWorker(IppConnection, info, this);
         }
         #endregion
 
@@ -138,7 +138,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         #region --- _IsLicensed ---
         protected override IInstrumentChannelWorker<bool> _IsLicensed()
         {
-            return new LicenseCheckWorker2(IppConnection, this);
+            return new IppLicenseCheckWorker(IppConnection, this);
         }
         #endregion
 
@@ -184,9 +184,9 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         #region --- _GetMaxPvModules ---
         protected override IInstrumentChannelWorker<int> _GetMaxPvModules()
         {
-            // The limit and the module list come from different workers: PvModulesWorker2 and
+            // The limit and the module list come from different workers: PvModuleLimitWorker and
             // PvModulesWorker.
-            return new PvModulesWorker2(IppConnection, this);
+            return new PvModuleLimitWorker(IppConnection, this);
         }
         #endregion
 

@@ -16,12 +16,12 @@ namespace Ion.Sdk.Ici.Communication.Standard
 
         protected override IInstrumentChannelWorker<bool> _IsOnline()
         {
-            return new PresenceCheckWorker2(IppConnection, this);
+            return new StandardPresenceCheckWorker(IppConnection, this);
         }
 
         protected override IInstrumentChannelWorker<bool> _IsLicensed()
         {
-            return new LicenseCheckWorker4(IppConnection, this);
+            return new StandardLicenseCheckWorker(IppConnection, this);
         }
 
         protected override IInstrumentChannelWorker<IEnumerable<IciProjectInfo>> _GetProjectList()

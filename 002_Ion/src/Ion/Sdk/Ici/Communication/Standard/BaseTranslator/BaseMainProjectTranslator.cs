@@ -203,7 +203,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
             sw.Start();
 
             var regionChMask = GetRegionAndMask(project.InRegion);
-            var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+            var encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
             foreach (var line in ddoMeasurementLines)
             {
@@ -334,7 +334,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
                 region.ChildRegionId = (uint)regionInfo.Value.GetChildRegions().Last();
             }
             var regionChMask = GetRegionAndMask(region);
-            var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+            var encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
             var lineCount = 0;
             foreach (var line in trList)

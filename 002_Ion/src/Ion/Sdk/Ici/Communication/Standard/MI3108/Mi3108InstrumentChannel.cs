@@ -19,16 +19,16 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
 
         protected override IInstrumentChannelWorker<bool> _UploadProject(IciProject project)
         {
-            return new ProjectWorker2(this.IppConnection, project, this);
+            return new Mi3108ProjectSendWorker(this.IppConnection, project, this);
         }
 
         /// <summary>
-        /// Workspace and single-project uploads share ProjectWorker2, so both go through the same
+        /// Workspace and single-project uploads share Mi3108ProjectSendWorker, so both go through the same
         /// upload path.
         /// </summary>
         protected override IInstrumentChannelWorker<bool> _UploadProject(Workspace workspace)
         {
-            return new ProjectWorker2(this.IppConnection, workspace, this);
+            return new Mi3108ProjectSendWorker(this.IppConnection, workspace, this);
         }
         protected override IInstrumentChannelWorker<bool> _DeleteProject(IciProjectInfo info)
         {

@@ -25,7 +25,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
             (IppConnection ippConnection,
              Func<bool> shouldCancelMethod)
         {
-            return InstrumentCommands2.GetStoredResultCount(ippConnection, shouldCancelMethod);
+            return StandardInstrumentCommands.GetStoredResultCount(ippConnection, shouldCancelMethod);
         }
 
         public static CommandResult<IEnumerable<String>> ReadMeasurementResult
@@ -33,7 +33,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
              Int32 number,
              Func<bool> shouldCancelMethod)
         {
-            return InstrumentCommands2.ReadMeasurementResults(ippConnection, number, Encoding.UTF8, shouldCancelMethod);
+            return StandardInstrumentCommands.ReadMeasurementResults(ippConnection, number, Encoding.UTF8, shouldCancelMethod);
         }
 
         public static CommandResult<IEnumerable<String>> GetAutoTest(IppConnection ippConnection, Int32 number, Func<bool> shouldCancelMethod)
@@ -48,7 +48,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
             {
                 foreach (var line in result.Value)
                 {
-                    var ok = InstrumentCommands2.HasValidChecksum(line, encoding);
+                    var ok = StandardInstrumentCommands.HasValidChecksum(line, encoding);
                     if (!ok)
                         throw new InstrumentChannelCommunicationException(default(Exception));
                 }

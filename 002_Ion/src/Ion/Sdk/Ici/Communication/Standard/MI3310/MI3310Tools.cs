@@ -17,7 +17,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3310
         /// <returns>The result-number.</returns>
         public static CommandResult<int> GetStoredMeasurementResultCount(IppConnection ippConnection, Func<bool> shouldCancelMethod)
         {
-            return InstrumentCommands2.GetStoredResultCount(ippConnection, shouldCancelMethod);
+            return StandardInstrumentCommands.GetStoredResultCount(ippConnection, shouldCancelMethod);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3310
         /// <returns>The result-string.</returns>
         public static CommandResult<IEnumerable<string>> ReadMeasurementResult(IppConnection ippConnection, int number, Func<bool> shouldCancelMethod)
         {
-            return InstrumentCommands2.ReadMeasurementResults(ippConnection, number, System.Text.Encoding.UTF8, shouldCancelMethod);
+            return StandardInstrumentCommands.ReadMeasurementResults(ippConnection, number, System.Text.Encoding.UTF8, shouldCancelMethod);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3102.Translator
         /// </summary>
         private static void CreateTranslatorList()
         {
-            DefinedObjects.AddRange(MeasurementTranslator2.DefinedObjects);
+            DefinedObjects.AddRange(Mi3108MeasurementTranslator.DefinedObjects);
         }
 
         /// <summary>

@@ -16,19 +16,19 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108.Translator
         protected override IciTest TranslateString(string[] dataIn, int? protVer, int regionMask, long childRegionMask,
             List<MeasurementTranslateError> errors)
         {
-            return MeasurementTranslator2.TranslateTest(dataIn, protVer, regionMask,
+            return Mi3108MeasurementTranslator.TranslateTest(dataIn, protVer, regionMask,
                 childRegionMask, errors);
         }
 
         protected override IciMeasurement TranslateToAutoTest(List<IciMeasurement> measurements, int autoTestId,
             RegionChildMask regionChMask)
         {
-            return MeasurementTranslator2.BuildMeasurement(measurements, autoTestId, regionChMask);
+            return Mi3108MeasurementTranslator.BuildMeasurement(measurements, autoTestId, regionChMask);
         }
 
         protected override IciPvModule TranslatePvModuleString(string[] data, IciRegion region)
         {
-            return MeasurementTranslator2.BuildPvModule(data, region);
+            return Mi3108MeasurementTranslator.BuildPvModule(data, region);
         }
 
         protected override GeneralStatus GetGeneralStatusFromDictionary(string statusValue)

@@ -6,7 +6,7 @@ using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Shared;
 
-internal partial class MeasurementTranslator2
+internal partial class Mi3108MeasurementTranslator
 {
     /// <summary>
     /// Adds the value of a general value parameter to a generic value parameter, if a value is set.

@@ -4,11 +4,11 @@ using Ion.Sdk.Ici;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ipp;
 
-internal class PvModulesWorker2 : IppInstrumentChannelWorkerBase<int>
+internal class PvModuleLimitWorker : IppInstrumentChannelWorkerBase<int>
 {
     private readonly IppConnection connection;
 
-    public PvModulesWorker2(IppConnection connection, InstrumentChannel instrumentChannel) 
+    public PvModuleLimitWorker(IppConnection connection, InstrumentChannel instrumentChannel) 
         : base(instrumentChannel)
     {
         this.connection = connection;

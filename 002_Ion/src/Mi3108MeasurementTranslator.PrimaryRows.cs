@@ -7,7 +7,7 @@ using Ion.Sdk.Ici.Data.Tests;
 using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 
-internal partial class MeasurementTranslator2
+internal partial class Mi3108MeasurementTranslator
 {
     private static (string[], string[], string[]) ComputeCoefficientTables(ref GraphContext context)
     {

@@ -9,7 +9,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reactive;
 
-internal partial class MeasurementTranslator2
+internal partial class Mi3108MeasurementTranslator
 {
     private static void AddHeaderResults(Ion.Sdk.Ici.Data.Measurements.IciMeasurement measurement, System.String[] values, System.Int32 offset)
     {

@@ -2,7 +2,7 @@ using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ici.Communication.Standard;
 using Ion.Sdk.Ipp;
 
-internal class PresenceCheckWorker2 : Ion.Sdk.Ici.Communication.InstrumentChannelWorkerBase<bool>
+internal class StandardPresenceCheckWorker : Ion.Sdk.Ici.Communication.InstrumentChannelWorkerBase<bool>
 {
     #region Fields
 
@@ -51,7 +51,7 @@ internal class PresenceCheckWorker2 : Ion.Sdk.Ici.Communication.InstrumentChanne
 
     #region Constructor
 
-    public PresenceCheckWorker2(IppConnection ippConnection, Ion.Sdk.Ici.InstrumentChannel instrumentChannel)
+    public StandardPresenceCheckWorker(IppConnection ippConnection, Ion.Sdk.Ici.InstrumentChannel instrumentChannel)
         : base(instrumentChannel)
     {
         this.ippConnection = ippConnection;

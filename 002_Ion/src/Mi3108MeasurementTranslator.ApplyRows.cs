@@ -5,7 +5,7 @@ using Ion.Sdk.Ici.Communication.Standard.BaseTranslator;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
-internal partial class MeasurementTranslator2
+internal partial class Mi3108MeasurementTranslator
 {
     private sealed partial class RowTranslator
     {

@@ -5,7 +5,7 @@ using Ion.Sdk.Ici.Data.Common;
 using Ion.Sdk.Ici.Data;
 using Ion.Sdk.Ici.Data.Tests;
 
-internal partial class MeasurementTranslator2
+internal partial class Mi3108MeasurementTranslator
 {
     private sealed partial class RowTranslator
     {
@@ -143,7 +143,7 @@ internal partial class MeasurementTranslator2
             var resultCount = ParseResultRecord(measurement, columns, start + 28, formatVersion.GetValueOrDefault());
 
             var graphCount = int.Parse(columns[start + 28 + resultCount]);
-            MeasurementTranslator2.BuildGraphs(measurement, columns, start + 28 + resultCount + 1, graphCount);
+            Mi3108MeasurementTranslator.BuildGraphs(measurement, columns, start + 28 + resultCount + 1, graphCount);
 
             if (formatVersion >= 3)
             {

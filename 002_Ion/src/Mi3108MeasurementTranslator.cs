@@ -7,7 +7,7 @@ using Ion.Sdk.Shared;
 /// <summary>
 /// Holds the translator definitions for the instrument's data records.
 /// </summary>
-internal partial class MeasurementTranslator2
+internal partial class Mi3108MeasurementTranslator
 {
     /// <summary>
     /// The registered translator definitions (registered on first use); the MI3102 translator shares them.

@@ -16,7 +16,7 @@ using Ion.Sdk.Ipp;
 /// <summary>
 /// Class that will perform the communication necessary to send a project to the connected instrument.
 /// </summary>
-internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
+internal class Mi3108ProjectSendWorker : InstrumentChannelWorkerBase<bool>
 {
     #region Private member variables
 
@@ -44,7 +44,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
     /// <param name="connection">The ipp connection to use</param>
     /// <param name="project">The project to send</param>
     /// <param name="parent">The parent communication channel.</param>
-    public ProjectWorker2(IppConnection connection, IciProject project, InstrumentChannel parent) : base(parent)
+    public Mi3108ProjectSendWorker(IppConnection connection, IciProject project, InstrumentChannel parent) : base(parent)
     {
         _connection = connection;
 
@@ -58,7 +58,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
     /// <param name="connection">The ipp connection to use</param>
     /// <param name="workspace">The initialized workspace.</param>
     /// <param name="parent">The parent communication channel.</param>
-    public ProjectWorker2(IppConnection connection, Workspace workspace, InstrumentChannel parent) : base(parent)
+    public Mi3108ProjectSendWorker(IppConnection connection, Workspace workspace, InstrumentChannel parent) : base(parent)
     {
         _connection = connection;
 
@@ -91,7 +91,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
         project.Instruments.Clear();
 
         //Get the values from the instrument for summary info
-        var infoResult = InstrumentCommands2.GetInfo(connection, ShouldCancel);
+        var infoResult = StandardInstrumentCommands.GetInfo(connection, ShouldCancel);
         if (infoResult.WasCanceled)
         {
             HandlePossibleCancelRequest();
@@ -100,7 +100,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
         project.Instruments.Add(instrument);
 
         //Decode the language
-        var encoding = InstrumentCommands2.GetEncoding(instrument.Language);
+        var encoding = StandardInstrumentCommands.GetEncoding(instrument.Language);
 
         var simpleRegionInfo = DataDisplayInfos.InstrumentVariantInfoList.Single(a => a.Code == instrument.ProfileCode).SimpleRegionInfoList[0];
         var regionChildMask = new RegionChildMask(simpleRegionInfo.Id, (long)simpleRegionInfo.ChildMask);
@@ -112,7 +112,7 @@ internal class ProjectWorker2 : InstrumentChannelWorkerBase<bool>
         var resources = project.Resources.ToList();
         resources.AddRange(userResources);
 
-        var clearResult = InstrumentCommands2.ClearInternalMemory(connection, ShouldCancel);
+        var clearResult = StandardInstrumentCommands.ClearInternalMemory(connection, ShouldCancel);
         if (clearResult.WasCanceled)
         {
             HandlePossibleCancelRequest();

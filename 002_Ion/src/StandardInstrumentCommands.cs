@@ -8,7 +8,7 @@ using Ion.Sdk.Ici.Communication.Standard;
 using Ion.Sdk.Ici.Communication.Standard.MI3102;
 using Ion.Sdk.Ipp;
 
-internal static class InstrumentCommands2
+internal static class StandardInstrumentCommands
 {
     /// <summary>
     /// A private dictionary mapping an encoding name to its <seealso cref="System.Text.Encoding"/> object.
@@ -50,7 +50,7 @@ internal static class InstrumentCommands2
         { "Win-1252/WEC/FR/BE", Encoding.GetEncoding(1252) }
     });
 
-    static InstrumentCommands2()
+    static StandardInstrumentCommands()
     {
         StandardUtility.RegisterEncodingProvider();
     }

@@ -3,7 +3,7 @@ using System.IO;
 using System.Reactive;
 using JetBrains.Annotations;
 
-internal static class StreamCopier2
+internal static class ProgressStreamCopier
 {
     /// <summary>
     /// Copies <see cref="Stream"/> object to <see cref="Stream"/> object stated. <c>inStream</c> will be read from current position and incremented by <paramref name="length"/> number of bytes.

@@ -2,7 +2,7 @@ using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ipp;
 using System.Threading.Tasks;
 
-internal class LicenseCheckWorker4 : Ion.Sdk.Ici.Communication.InstrumentChannelWorkerBase<bool>
+internal class StandardLicenseCheckWorker : Ion.Sdk.Ici.Communication.InstrumentChannelWorkerBase<bool>
 {
     #region Fields
 
@@ -24,7 +24,7 @@ internal class LicenseCheckWorker4 : Ion.Sdk.Ici.Communication.InstrumentChannel
     /// <summary>
     /// Constructor
     /// </summary>
-    public LicenseCheckWorker4(IppConnection ippConnection, Ion.Sdk.Ici.InstrumentChannel instrumentChannel) : base(instrumentChannel)
+    public StandardLicenseCheckWorker(IppConnection ippConnection, Ion.Sdk.Ici.InstrumentChannel instrumentChannel) : base(instrumentChannel)
     {
         this.ippConnection = ippConnection;
     }

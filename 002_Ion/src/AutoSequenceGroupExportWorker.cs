@@ -11,7 +11,7 @@ using Ion.Sdk.Ici.Communication.Atmpx;
 using Ion.Sdk.Ici.Communication.Ipp;
 using IciInfo = Ion.Sdk.Ici.InstrumentChannel;
 
-internal class AutoSequenceGroupWorker2 : IppInstrumentChannelWorkerBase<IciAutoSequenceGroup>
+internal class AutoSequenceGroupExportWorker : IppInstrumentChannelWorkerBase<IciAutoSequenceGroup>
 {
   private IppConnection m_connection;
   private IciAutoSequenceGroupInfo m_info;
@@ -48,9 +48,9 @@ internal class AutoSequenceGroupWorker2 : IppInstrumentChannelWorkerBase<IciAuto
   #region Public constructors 
 
   /// <summary>
-  /// Instantiate an AutoSequenceGroupWorker2 object.
+  /// Instantiate an AutoSequenceGroupExportWorker object.
   /// </summary>
-  public AutoSequenceGroupWorker2(IppConnection connection, IciAutoSequenceGroupInfo info, IciInfo instrument)
+  public AutoSequenceGroupExportWorker(IppConnection connection, IciAutoSequenceGroupInfo info, IciInfo instrument)
     : base(instrument)
   {
     m_connection = connection;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Ion.Sdk.Ipp;
 
-internal static class Settings2
+internal static class Mi3108CommandFactory
 {
     public class ResponseFactory
     {

@@ -3,11 +3,11 @@ using Ion.Sdk.Ici.Communication;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ipp;
 
-class LicenseCheckWorker2 : InstrumentChannelWorkerBase<bool>
+class IppLicenseCheckWorker : InstrumentChannelWorkerBase<bool>
 {
   IppConnection m_Connection;
 
-  public LicenseCheckWorker2(IppConnection connection, InstrumentChannel channel)
+  public IppLicenseCheckWorker(IppConnection connection, InstrumentChannel channel)
     : base(channel)
   {
     m_Connection = connection;

@@ -8,7 +8,7 @@ using Ion.Sdk.Ici.Data.Projects;
 using Ion.Sdk.Ici.Communication.Ipp;
 using Ion.Sdk.Ipp;
 
-internal class ProjectListWorker2 : InstrumentChannelWorkerBase<IEnumerable<IciProjectInfo>>
+internal class IppProjectListWorker : InstrumentChannelWorkerBase<IEnumerable<IciProjectInfo>>
 {
     private IppConnection connection;
 
@@ -17,7 +17,7 @@ internal class ProjectListWorker2 : InstrumentChannelWorkerBase<IEnumerable<IciP
         return IppTools.UseIppCommunication(connection, DoWork);
     }
 
-    public ProjectListWorker2(IppConnection connection, InstrumentChannel instrumentChannel) : base(instrumentChannel)
+    public IppProjectListWorker(IppConnection connection, InstrumentChannel instrumentChannel) : base(instrumentChannel)
     {
         this.connection = connection;
     }

@@ -11,7 +11,7 @@ using Ion.Sdk.Ici.Data.Measurements;
 using Ion.Sdk.Ici.Data.Modules;
 using Ion.Sdk.Ici.Data.VintageGenObjects;
 
-internal partial class MeasurementTranslator2
+internal partial class Mi3108MeasurementTranslator
 {
     private static readonly List<TranslatorDefinedObject> translatorDefinedObjects = [];
     private static readonly List<TranslatedTestGroup> measurementRecords = [];

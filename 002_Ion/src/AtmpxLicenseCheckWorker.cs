@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 using Ion.Sdk.Ici;
 using Ion.Sdk.Ici.Communication;
 
-internal class LicenseCheckWorker3 : InstrumentChannelWorkerBase<bool>
+internal class AtmpxLicenseCheckWorker : InstrumentChannelWorkerBase<bool>
 {
     private string filePath;
     private bool GetValidLicense()
@@ -17,7 +17,7 @@ internal class LicenseCheckWorker3 : InstrumentChannelWorkerBase<bool>
         return Task.FromResult(this.GetValidLicense());
     }
 
-    public LicenseCheckWorker3(string filePath, InstrumentChannel instrumentChannel)
+    public AtmpxLicenseCheckWorker(string filePath, InstrumentChannel instrumentChannel)
         : base(instrumentChannel)
     {
         this.filePath = filePath;

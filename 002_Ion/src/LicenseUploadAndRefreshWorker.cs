@@ -8,7 +8,7 @@ using Ion.Sdk.Ipp;
 /// Uploads a licence key, then re-reads the instrument details so the cache reflects the new
 /// licence.
 /// </summary>
-internal class LicenseUploadWorker2 : InstrumentChannelWorkerBase<bool>
+internal class LicenseUploadAndRefreshWorker : InstrumentChannelWorkerBase<bool>
 {
     private readonly IppConnection ippConnection;
 
@@ -40,7 +40,7 @@ internal class LicenseUploadWorker2 : InstrumentChannelWorkerBase<bool>
         return success;
     }
 
-    public LicenseUploadWorker2(
+    public LicenseUploadAndRefreshWorker(
         IppConnection communicationServer,
         string licenseKey,
         SerialInstrumentChannelBase serialInstrumentChannel )
