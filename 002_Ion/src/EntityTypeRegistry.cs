@@ -8,8 +8,7 @@ internal class EntityTypeRegistry
 {
 	public static TranslatingEntityDescriptor Find(TranslatingEntityType entityType, int entityId)
 	{
-		bool flag = EntityTypeRegistry.entityTypes == null;
-		if (flag)
+		if (EntityTypeRegistry.entityTypes == null)
 		{
 			EntityTypeRegistry.entityTypes = EntityTypeRegistry.LoadEntityTypes();
 		}
@@ -31,8 +30,7 @@ internal class EntityTypeRegistry
 			foreach (XElement xelement3 in xelement2.Elements("TranslatingRule"))
 			{
 				string text = xelement3.Attribute("Type")?.Value;
-				bool flag = text == null;
-				if (flag)
+				if (text == null)
 				{
 					throw new InvalidOperationException();
 				}

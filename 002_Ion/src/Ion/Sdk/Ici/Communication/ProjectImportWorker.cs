@@ -21,8 +21,7 @@ namespace Ion.Sdk.Ici.Communication
 		public ProjectImportWorker(IppConnection ippConnection, IciProject iciProject, InstrumentChannel instrumentChannel) : base(instrumentChannel)
 		{
 			this._ippConnection = ippConnection;
-			bool flag = iciProject == null;
-			if (flag)
+			if (iciProject == null)
 			{
 				throw new ArgumentNullException("iciProject");
 			}
@@ -32,8 +31,7 @@ namespace Ion.Sdk.Ici.Communication
 		public ProjectImportWorker(IppConnection ippConnection, Workspace workspace, InstrumentChannel instrumentChannel) : base(instrumentChannel)
 		{
 			this._ippConnection = ippConnection;
-			bool flag = workspace == null;
-			if (flag)
+			if (workspace == null)
 			{
 				throw new ArgumentNullException("workspace");
 			}
@@ -42,8 +40,7 @@ namespace Ion.Sdk.Ici.Communication
 
 		protected override async Task<bool> DoWork()
 		{
-			bool flag = this._project == null;
-			if (flag)
+			if (this._project == null)
 			{
 				IciProject project = await this._workspace.ToObjectAsync<IciProject>();
 				this._project = project;
@@ -74,8 +71,7 @@ namespace Ion.Sdk.Ici.Communication
 			List<IciProjectResource> uploadResources = project.Resources.ToList<IciProjectResource>();
 			uploadResources.AddRange(resources);
 			CommandResult<bool> clearMemoryResult = StandardInstrumentCommands.ClearInternalMemory(ippConnection, new Func<bool>(this.ShouldCancel));
-			bool flag = clearMemoryResult.WasCanceled;
-			if (flag)
+			if (clearMemoryResult.WasCanceled)
 			{
 				this.HandlePossibleCancelRequest();
 			}
@@ -99,8 +95,7 @@ namespace Ion.Sdk.Ici.Communication
 				{
 					string file2 = files[i];
 					fileNumber++;
-					bool flag2 = string.IsNullOrEmpty(file2);
-					if (!flag2)
+					if (!string.IsNullOrEmpty(file2))
 					{
 						CommandResult<bool> result = StandardInstrumentCommands.UploadStructure(ippConnection, file2, languageEncoding, new Func<bool>(this.ShouldCancel));
 						this.ReportProgress(100 * fileNumber / totalFileCount);

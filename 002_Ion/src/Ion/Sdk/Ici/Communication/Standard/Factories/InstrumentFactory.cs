@@ -16,83 +16,71 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 			for (int i = 0; i < list.Count; i++)
 			{
 				MwhPositionValue mwhPositionValue = InstrumentFactory.ParseMwhEntry(list[i]);
-				bool flag = mwhPositionValue.Position == 1;
-				if (flag)
+				if (mwhPositionValue.Position == 1)
 				{
 					iciInstrument.InstrumentCode = mwhPositionValue.Value;
 				}
 				else
 				{
-					bool flag2 = mwhPositionValue.Position == 2;
-					if (flag2)
+					if (mwhPositionValue.Position == 2)
 					{
 						iciInstrument.Name = mwhPositionValue.Value;
 					}
 					else
 					{
-						bool flag3 = mwhPositionValue.Position == 3;
-						if (flag3)
+						if (mwhPositionValue.Position == 3)
 						{
 							iciInstrument.MiName = mwhPositionValue.Value;
 						}
 						else
 						{
-							bool flag4 = mwhPositionValue.Position == 4;
-							if (flag4)
+							if (mwhPositionValue.Position == 4)
 							{
 								iciInstrument.SoftwareVersion = mwhPositionValue.Value;
 							}
 							else
 							{
-								bool flag5 = mwhPositionValue.Position == 5;
-								if (flag5)
+								if (mwhPositionValue.Position == 5)
 								{
 									iciInstrument.HardwareVersion = mwhPositionValue.Value;
 								}
 								else
 								{
-									bool flag6 = mwhPositionValue.Position == 6;
-									if (flag6)
+									if (mwhPositionValue.Position == 6)
 									{
 										iciInstrument.Language = mwhPositionValue.Value;
 									}
 									else
 									{
-										bool flag7 = mwhPositionValue.Position == 7;
-										if (flag7)
+										if (mwhPositionValue.Position == 7)
 										{
 											iciInstrument.SerialNumber = mwhPositionValue.Value;
 										}
 										else
 										{
-											bool flag8 = mwhPositionValue.Position == 8;
-											if (flag8)
+											if (mwhPositionValue.Position == 8)
 											{
 												iciInstrument.UserData = mwhPositionValue.Value;
 											}
 											else
 											{
-												bool flag9 = mwhPositionValue.Position == 10;
-												if (flag9)
+												if (mwhPositionValue.Position == 10)
 												{
 													iciInstrument.DocVersion = mwhPositionValue.Value;
 												}
 												else
 												{
-													bool flag10 = mwhPositionValue.Position == 11;
-													if (flag10)
+													if (mwhPositionValue.Position == 11)
 													{
 														iciInstrument.CalibrationDate = DateTimeParseFactory.ParseDateTimeExact(mwhPositionValue.Value.Replace(" ", string.Empty));
 													}
 													else
 													{
-														bool flag11 = mwhPositionValue.Position == 12;
-														if (flag11)
+														if (mwhPositionValue.Position == 12)
 														{
 															string value = mwhPositionValue.Value.Replace(" ", string.Empty);
 															int numberOfMemoryLevels;
-															bool flag12 = !int.TryParse(value, out numberOfMemoryLevels);
-															if (flag12)
+															if (!int.TryParse(value, out numberOfMemoryLevels))
 															{
 																throw new Exception("Error during Number of Memory Levels parsing : " + value);
 															}
@@ -100,53 +88,45 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 														}
 														else
 														{
-															bool flag13 = mwhPositionValue.Position == 13;
-															if (flag13)
+															if (mwhPositionValue.Position == 13)
 															{
 																text = mwhPositionValue.Value.Replace(" ", string.Empty);
 															}
 															else
 															{
-																bool flag14 = mwhPositionValue.Position == 14;
-																if (flag14)
+																if (mwhPositionValue.Position == 14)
 																{
 																	iciInstrument.ProfileCode = mwhPositionValue.Value.Replace(" ", string.Empty);
 																}
 																else
 																{
-																	bool flag15 = mwhPositionValue.Position == 15;
-																	if (flag15)
+																	if (mwhPositionValue.Position == 15)
 																	{
 																		iciInstrument.CommProtocolVersion = mwhPositionValue.Value.Replace(" ", string.Empty);
 																	}
 																	else
 																	{
-																		bool flag16 = mwhPositionValue.Position == 16;
-																		if (flag16)
+																		if (mwhPositionValue.Position == 16)
 																		{
 																			iciInstrument.BinaryMemoryLevelSystemVersion = mwhPositionValue.Value.Replace(" ", string.Empty);
 																		}
 																		else
 																		{
-																			bool flag17 = mwhPositionValue.Position == 17;
-																			if (flag17)
+																			if (mwhPositionValue.Position == 17)
 																			{
 																				string[] array = mwhPositionValue.Value.Replace(" ", string.Empty).Split(new char[] { ':' });
-																				bool flag18 = array.Length == 2;
-																				if (flag18)
+																				if (array.Length == 2)
 																				{
 																					iciInstrument.Licences.Add(InstrumentFactory.ParseLicense(array));
 																				}
 																			}
 																			else
 																			{
-																				bool flag19 = mwhPositionValue.Position == 20;
-																				if (flag19)
+																				if (mwhPositionValue.Position == 20)
 																				{
 																					string text2 = mwhPositionValue.Value.Replace(" ", string.Empty);
 																					int instrumentDbId;
-																					bool flag20 = !int.TryParse(text2, out instrumentDbId);
-																					if (flag20)
+																					if (!int.TryParse(text2, out instrumentDbId))
 																					{
 																						throw new Exception("Error during 20 row parsing : " + text2);
 																					}
@@ -154,8 +134,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 																				}
 																				else
 																				{
-																					bool flag21 = mwhPositionValue.Position == 22;
-																					if (flag21)
+																					if (mwhPositionValue.Position == 22)
 																					{
 																						iciInstrument.FuseVersion = mwhPositionValue.Value;
 																					}
@@ -177,16 +156,14 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 					}
 				}
 			}
-			bool flag22 = string.IsNullOrEmpty(iciInstrument.ProfileCode);
-			if (flag22)
+			if (string.IsNullOrEmpty(iciInstrument.ProfileCode))
 			{
 				iciInstrument.StructureGuId = text;
 			}
 			else
 			{
 				OldInstrumentFamilyId oldInstrumentFamilyId = InstrumentDecoderHelper.DecodeOldInstrumentFamilyFromProfileCode(iciInstrument.ProfileCode);
-				bool flag23 = oldInstrumentFamilyId >= OldInstrumentFamilyId.EurotestXe && oldInstrumentFamilyId <= OldInstrumentFamilyId.EurotestXe + 4;
-				if (flag23)
+				if (oldInstrumentFamilyId >= OldInstrumentFamilyId.EurotestXe && oldInstrumentFamilyId <= OldInstrumentFamilyId.EurotestXe + 4)
 				{
 					iciInstrument.StructureGuId = text;
 				}
@@ -202,8 +179,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 		private static InstrumentLicences ParseLicense(string[] data)
 		{
 			int id;
-			bool flag = !int.TryParse(data[0], out id);
-			if (flag)
+			if (!int.TryParse(data[0], out id))
 			{
 				string text = "error during license parsing : {0}";
 				object[] array = data;
@@ -219,8 +195,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 		internal static InstrumentFactory.MwhPositionValue ParseMwhEntry(string dataIn)
 		{
 			int num = 2;
-			bool flag = dataIn.Length < 3;
-			if (flag)
+			if (dataIn.Length < 3)
 			{
 				num = 1;
 			}

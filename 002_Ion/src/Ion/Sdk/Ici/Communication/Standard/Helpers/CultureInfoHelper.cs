@@ -8,8 +8,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.Helpers
 		public static string GetCultureInfoFixedString(string strIn)
 		{
 			string text;
-			bool flag = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator == ".";
-			if (flag)
+			if (Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator == ".")
 			{
 				text = strIn.Replace(",", ".");
 			}

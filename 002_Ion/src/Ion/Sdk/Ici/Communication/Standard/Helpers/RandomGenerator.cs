@@ -21,8 +21,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.Helpers
 				}
 				else
 				{
-					bool flag2 = num2 <= 100 && num2 > 50;
-					if (flag2)
+					if (num2 <= 100 && num2 > 50)
 					{
 						c = Convert.ToChar(Convert.ToInt32(Math.Floor(26.0 * RandomGenerator.random.NextDouble() + 97.0)));
 					}
