@@ -57,7 +57,7 @@ namespace Ion.Sdk.Ici.Communication
 		{
 			Mi3102MainProjectTranslator translator = new Mi3102MainProjectTranslator();
 			project.Instruments.Clear();
-			CommandResult<IEnumerable<string>> infoResult = StandardInstrumentCommands.GetInfo(ippConnection, new Func<bool>(this.ShouldCancel));
+			CommandResult<IEnumerable<string>> infoResult = StandardInstrumentCommands.GetInfo(ippConnection, this.ShouldCancel);
 			if (infoResult.WasCanceled)
 			{
 				this.HandlePossibleCancelRequest();
@@ -70,7 +70,7 @@ namespace Ion.Sdk.Ici.Communication
 			IEnumerable<IciProjectResource> resources = translator.Decompile(project, rcm);
 			List<IciProjectResource> uploadResources = project.Resources.ToList<IciProjectResource>();
 			uploadResources.AddRange(resources);
-			CommandResult<bool> clearMemoryResult = StandardInstrumentCommands.ClearInternalMemory(ippConnection, new Func<bool>(this.ShouldCancel));
+			CommandResult<bool> clearMemoryResult = StandardInstrumentCommands.ClearInternalMemory(ippConnection, this.ShouldCancel);
 			if (clearMemoryResult.WasCanceled)
 			{
 				this.HandlePossibleCancelRequest();
@@ -97,7 +97,7 @@ namespace Ion.Sdk.Ici.Communication
 					fileNumber++;
 					if (!string.IsNullOrEmpty(file2))
 					{
-						CommandResult<bool> result = StandardInstrumentCommands.UploadStructure(ippConnection, file2, languageEncoding, new Func<bool>(this.ShouldCancel));
+						CommandResult<bool> result = StandardInstrumentCommands.UploadStructure(ippConnection, file2, languageEncoding, this.ShouldCancel);
 						this.ReportProgress(100 * fileNumber / totalFileCount);
 						bool wasCanceled = result.WasCanceled;
 						if (wasCanceled)

@@ -808,7 +808,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
 
                 using (var output = new FileStream(pathPc, FileMode.Create))
                 {
-                    var downloadResult = DownloadFile(ippConnection, fileInfos, output, shouldCancelMethod, new Action<int>(reportProgressMethodSubCopy));
+                    var downloadResult = DownloadFile(ippConnection, fileInfos, output, shouldCancelMethod, reportProgressMethodSubCopy);
 
                     if ((downloadResult.WasError) || (downloadResult.WasCanceled))
                         return new IppCommandResult<bool>(downloadResult.WasCanceled, downloadResult.WasError, downloadResult.ErrorNumber, false);
@@ -863,7 +863,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
                         reportProgressMethod(Convert.ToInt32(progressIndicator.PercentComplete));
                     }
 
-                    var result = UploadFile(ippConnection, input, fileToUpload, shouldCancelMethod, new Action<int>(reportProgressMethodSubCopy));
+                    var result = UploadFile(ippConnection, input, fileToUpload, shouldCancelMethod, reportProgressMethodSubCopy);
 
                     if ((result.WasError) || (result.WasCanceled))
                         return new IppCommandResult<bool>(result.WasCanceled, result.WasError, result.ErrorNumber, false);
