@@ -440,16 +440,9 @@ internal abstract partial class BlackBoxWorker<T> : IBlackBoxResultWorker<T>, IB
     //In this case we ignore the cancel flag.
     Notified = false;
     IsCanceled = false;
+    cancelationToken = null;
 
-    try
-    {
-      var worker = ExecuteAsync();
-      return worker;
-    }
-    finally
-    {
-      TrySetStarted(false);
-    }
+    return ExecuteAsync();
   }
 
   /// <summary>
@@ -652,7 +645,14 @@ internal abstract partial class BlackBoxWorker<T> : IBlackBoxResultWorker<T>, IB
   [DebuggerStepThrough]
   private async Task<T> ExecuteAsync()
   {
-    return await RunAsync();
+    try
+    {
+      return await RunAsync();
+    }
+    finally
+    {
+      TrySetStarted(false);
+    }
   }
 
   /// <summary>

@@ -135,4 +135,22 @@ public class BlackBoxRunTests
         var done = await blackBox.StartAsync(new SingleTest(measurement), touchTestEnabled: false).WaitAsync(Timeout);
         Assert.Equal("16", done.Measurement.Results.Get(2).Value?.GetText());
     }
+
+    // A worker run through GetResultAsync stays started until its test ends, so it can be cancelled meanwhile.
+    [Fact]
+    public async Task AWorkerAwaitedThroughItsResultCanBeCancelledWhileItRuns()
+    {
+        using var standIn = new StandIn(Instrument);
+        var source = await Channel.Ethernet.OpenAsync("127.0.0.1", standIn.Port, 3000, 3000, 2);
+        var configuration = (Channel.BlackBox.ISingleTestConfiguration)Channel.BlackBox.Create(source);
+        var test = await ((IObjectInitializer<Ion.Sdk.Ici.Data.Tests.IciSingleTest>)Voltage("230 V")).ToObjectAsync();
+        var worker = ((InstrumentChannel)source.Channel).StartSingleTest(test, configuration);
+
+        var run = worker.GetResultAsync();
+        Assert.True(worker.IsStarted);
+        worker.Cancel();
+
+        await Assert.ThrowsAsync<SdkStateException>(() => run.WaitAsync(Timeout));
+        Assert.False(worker.IsStarted);
+    }
 }
