@@ -40,7 +40,7 @@ internal static class ChannelCommands
             return new CommandResult<bool> (true, false);
         }
 
-        return new CommandResult<bool> (false, true);
+        return new CommandResult<bool> (false, result.ErrorLevel.GetValueOrDefault() == 0);
     }
 
     public static CommandResult<int> EstablishCommunication(

@@ -147,6 +147,11 @@ internal class Mi3108ProjectSendWorker : InstrumentChannelWorkerBase<bool>
                     ChannelCommands.ConfigureDebugging(connection, false, encoding, ShouldCancel);
                     HandlePossibleCancelRequest();
                 }
+                if (!requestTask.Value)
+                {
+                    ChannelCommands.ConfigureDebugging(connection, false, encoding, ShouldCancel);
+                    throw new InstrumentChannelCommunicationException();
+                }
             }
         }
         ChannelCommands.ConfigureDebugging(connection, false, encoding, ShouldCancel);

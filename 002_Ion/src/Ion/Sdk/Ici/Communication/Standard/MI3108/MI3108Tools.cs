@@ -51,7 +51,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                 return new CommandResult<bool>(true, false);
             }
 
-            return new CommandResult<bool>(false, true);
+            return new CommandResult<bool>(false, commandResult.ErrorLevel.GetValueOrDefault() == 0);
         }
 
         /// <summary>

@@ -97,6 +97,12 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3108
                             MI3108Tools.EnableFastMode(ippConnection, false, encoding, () => { return ShouldCancel(); });
                             HandlePossibleCancelRequest();
                         }
+
+                        if (!commandResult.Value)
+                        {
+                            MI3108Tools.EnableFastMode(ippConnection, false, encoding, () => { return ShouldCancel(); });
+                            throw new InstrumentChannelCommunicationException();
+                        }
                     }
                 }
 
