@@ -24,6 +24,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
       {
         var infoResult = IppTools.GetInstrumentInfo(connection, ShouldCancel, progress => { });
         if (infoResult.WasCanceled) HandlePossibleCancelRequest();
+        if (infoResult.WasError) throw new InstrumentChannelCommunicationException($"ERROR {infoResult.ErrorNumber}");
         IInstrumentInfo info = infoResult.Value;
         versionInfo = m_CachedProtocolVersion = GetProtocolVersion(info);
       }
