@@ -42,7 +42,7 @@ internal static class StandardInstrumentCommands
         { "Win-1252/WEC/ES", Encoding.GetEncoding(1254) },
         { "Win-1250/WEC/SK", Encoding.GetEncoding(1250) },
         { "Latin1Half-Win1252/WEC/PT", Encoding.GetEncoding(1252) },
-        { "Win-1252/WEC/TR", Encoding.GetEncoding(1255) },
+        { "Win-1252/WEC/TR", Encoding.GetEncoding(1254) },
         { "Win-1251/WEC/RU", Encoding.GetEncoding(1251) },
         { "Win-1251/WEC/BG", Encoding.GetEncoding(1251) },
         { "Win-1253/WEC/GR", Encoding.GetEncoding(1253) },

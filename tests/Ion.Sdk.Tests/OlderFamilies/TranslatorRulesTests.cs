@@ -57,6 +57,19 @@ public class TranslatorRulesTests
         Assert.NotEmpty(error.Errors);
     }
 
+    // The instrument's info lines, the values with units and the code page a Turkish instrument names.
+    [Fact]
+    public void ReadsInstrumentLinesValuesWithUnitsAndTheTurkishCodePage()
+    {
+        var instrument = Ion.Sdk.Ici.Communication.Standard.Factories.InstrumentFactory.ParseFromMwhValues(new[] { "14.IT-S", "2:A" });
+        Assert.Equal(("IT-S", "A"), (instrument.ProfileCode, instrument.Name));
+
+        Assert.Equal(("12.3", "V"), ValueAndUnitHandler.GetValueAndUnit("12.3 V"));
+        Assert.Equal("230:V", ValueAndUnitHandler.GetDataValueWithUnit("230V"));
+
+        Assert.Equal(1254, StandardInstrumentCommands.GetEncoding("Win-1252/WEC/TR").CodePage);
+    }
+
     [Fact]
     public void Mi3309BuildsAnApplianceFromItsHeaderLines()
     {

@@ -72,11 +72,11 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
 
         public static (string, string) GetValueAndUnit(string text)
         {
-            Regex regex = new Regex(@"((-?\d+\.?\d*)+(\s*)\D*)");
+            Regex regex = new Regex(@"((-?\d+\.?\d*)+(\s*)(\D*))");
             var match = regex.Match(text);
 
             return match.Success
-                ?(match.Groups[2].Value, match.Groups[5].Value)
+                ?(match.Groups[2].Value, match.Groups[4].Value)
                 :("","");
         }
     }

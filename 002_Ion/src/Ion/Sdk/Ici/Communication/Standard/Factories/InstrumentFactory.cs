@@ -206,21 +206,21 @@ namespace Ion.Sdk.Ici.Communication.Standard.Factories
 				string text2 = dataIn.Substring(num2 + 1, dataIn.Length - num2 - 1).Trim();
 				return new InstrumentFactory.MwhPositionValue(Convert.ToInt32(text), text2);
 			}
-			num2 = dataIn.IndexOf(':', 1, 3);
+			num2 = dataIn.IndexOf(':', 1, Math.Min(3, dataIn.Length - 1));
 			if (num2 > -1)
 			{
 				string text3 = dataIn.Substring(0, num2).Trim();
 				string text4 = dataIn.Substring(num2 + 1, dataIn.Length - num2 - 1).Trim();
 				return new InstrumentFactory.MwhPositionValue(Convert.ToInt32(text3), text4);
 			}
-			num2 = dataIn.IndexOf(';', 1, 3);
+			num2 = dataIn.IndexOf(';', 1, Math.Min(3, dataIn.Length - 1));
 			if (num2 > -1)
 			{
 				string text5 = dataIn.Substring(0, num2).Trim();
 				string text6 = dataIn.Substring(num2 + 1, dataIn.Length - num2 - 1).Trim();
 				return new InstrumentFactory.MwhPositionValue(Convert.ToInt32(text5), text6);
 			}
-			num2 = dataIn.IndexOf('-', 1, 3);
+			num2 = dataIn.IndexOf('-', 1, Math.Min(3, dataIn.Length - 1));
 			if (num2 > -1)
 			{
 				string text7 = dataIn.Substring(0, num2).Trim();
