@@ -151,6 +151,7 @@ internal class Mi3295TranslatorDefinedObjects
                     smeg.Streams[0].Points.Add(p);
                     AddResultToMeasurement(((IciSingleTest)measurement).Measurement, GetResult(298, measuredPotentialList.First()));
                 }
+                ((IciSingleTest)measurement).Measurement.Graphs.Add(smeg);
             }
             if (unit.EndsWith("FT"))
             {
@@ -178,6 +179,7 @@ internal class Mi3295TranslatorDefinedObjects
                     smeg.Streams[0].Points.Add(p);
                     AddResultToMeasurement(((IciSingleTest)measurement).Measurement, GetResult(298, measuredPotentialList.First()));
                 }
+                ((IciSingleTest)measurement).Measurement.Graphs.Add(smeg);
             }
             // Strips the "st" suffix from this field before storing it as parameter 226, whose
             // unit is "deg".
