@@ -59,6 +59,26 @@ public class IppChannelTests
         channel.Dispose();
     }
 
+    // The texts of IPP replies and commands: a value may hold colons, and dates go in English whatever the culture.
+    [Fact]
+    public void IppTextsKeepColonsInValuesAndEnglishMonthNames()
+    {
+        var values = Ion.Sdk.Ici.Communication.TaggedValue.DeserializeValues("VALUE:C:\\data\\pv.bin;TIME:12:30").ToList();
+        Assert.Equal(new[] { ("VALUE", "C:\\data\\pv.bin"), ("TIME", "12:30") }, values.Select(v => (v.Tag, v.Value)));
+
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            var command = Ion.Sdk.Ici.Communication.Ipp.IppUtility.Commands.CreateSetDateTimeOnTheInstrumentCommand(new DateTime(2026, 3, 5, 14, 7, 0));
+            Assert.EndsWith("DATE_TIME=5 Mar 2026  14:07", command.Serialize());
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
     [Fact]
     public async Task FirmwareUpdateReadsTheManifestThroughTheProxy()
     {

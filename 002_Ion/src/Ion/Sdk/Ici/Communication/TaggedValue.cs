@@ -25,7 +25,7 @@ namespace Ion.Sdk.Ici.Communication
 
 		private static readonly Regex tokenRegex = new Regex(@"^\s*([^: ]+):(.*)$", RegexOptions.Compiled);
 
-                private static readonly Regex tagRegex = new Regex(@"(.+):(.*)|([^\:\;]+)$", RegexOptions.Compiled);
+                private static readonly Regex tagRegex = new Regex(@"(.+?):(.*)|([^\:\;]+)$", RegexOptions.Compiled);
 
         #endregion fields
 

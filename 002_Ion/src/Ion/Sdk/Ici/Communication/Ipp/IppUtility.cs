@@ -238,7 +238,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp {
       public static IppCommand CreateSetDateTimeOnTheInstrumentCommand(DateTime dtm) {
         return new IppCommand(
           "DU;SET_DATE_TIME",
-          "DATE_TIME=" + dtm.ToString("d MMM yyyy  HH:mm"),
+          "DATE_TIME=" + dtm.ToString("d MMM yyyy  HH:mm", System.Globalization.CultureInfo.InvariantCulture),
           IppCommandResultType.Done,
           IppCommandErrorType.Standard,
           null);
