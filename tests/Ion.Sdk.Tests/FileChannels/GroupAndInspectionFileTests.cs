@@ -50,5 +50,16 @@ namespace Ion.Sdk.Tests.FileChannels
 
             Assert.Equal(("insp-1", "Visual check", 2, "before use"), (inspection.Guid, inspection.Name, inspection.Scope, inspection.Comment));
         }
+
+        [Fact]
+        public void CustomInspectionIsWrittenWhileAChildHasNoGuidYet()
+        {
+            var inspection = new Ion.Sdk.Ici.Data.Tests.IciCustomInspection { Guid = "insp-1", Name = "Visual check" };
+            inspection.Children.Add(new Ion.Sdk.Ici.Data.Tests.IciCustomInspection { Name = "Cable", DataType = 1, Status = Ion.Sdk.Ddr.GeneralStatus.Pass, Parent = inspection });
+
+            var element = Ion.Sdk.Ici.Communication.Padfx.PadfxTranslator.GenerateCustomInspection(inspection);
+
+            Assert.Equal(2, element.DescendantsAndSelf(element.Name).Count());
+        }
     }
 }

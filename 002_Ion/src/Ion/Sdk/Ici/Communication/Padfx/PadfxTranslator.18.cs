@@ -58,7 +58,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             var numerical = predefinedValues.FirstOrDefault(i => i.EnumValue == (int)inspection.Status) ?? predefinedValues.FirstOrDefault(i => i.EnumValue == 5);
 
             return new XElement(PadfxFormatConstants.CustomInspection_Element,
-                         new XAttribute(PadfxFormatConstants.CustomInspection_GuidAttb, inspection.Guid),
+                         new XAttribute(PadfxFormatConstants.CustomInspection_GuidAttb, inspection.Guid ?? string.Empty),
                          new XElement(PadfxFormatConstants.CustomInspection_Parent, inspection.Parent?.Guid ?? "EMPTY_GUID"),
                          new XElement(PadfxFormatConstants.CustomInspection_Name, inspection.Name),
                          new XElement(PadfxFormatConstants.CustomInspection_DataType, inspection.DataType),

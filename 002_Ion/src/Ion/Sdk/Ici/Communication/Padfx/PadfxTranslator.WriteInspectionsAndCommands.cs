@@ -80,7 +80,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
             var predefinedValue = measurementInfo.PredefinedValueInfoList.FirstOrDefault(x => x.EnumValue == (int)inspection.Status) ?? measurementInfo.PredefinedValueInfoList.FirstOrDefault(x => x.Id == PadfxSchema.TestCustomInspection.PredefinedValueInfoDefaultIndex);
 
             return new XElement(PadfxSchema.TestCustomInspection.Self,
-            new XAttribute(PadfxSchema.TestCustomInspection.Guid, inspection.Guid),
+            new XAttribute(PadfxSchema.TestCustomInspection.Guid, inspection.Guid ?? ""),
             new XElement(PadfxSchema.TestCustomInspection.ParentGuid, inspection.Parent?.Guid ?? PadfxSchema.TestCustomInspection.GuidDefaultValue),
             new XElement(PadfxSchema.TestCustomInspection.Name, inspection.Name),
             new XElement(PadfxSchema.TestCustomInspection.DataType, inspection.DataType),
