@@ -55,7 +55,7 @@ namespace Ion.Sdk.Ici
                                                 new XElement(XNames.AgentName, "Ion Inspection Creation API"), 
                                                 new XElement(XNames.AgentVersion, typeof(InspectionSource).Assembly.GetName().Version.ToString()),
                                                 new XElement(XNames.FxStdValueSetVersion, versionInfo),
-                                                new XElement(XNames.TimestampUtc, DateTime.Now.ToString("dd.MM.yyyy hh:mm:ss")));
+                                                new XElement(XNames.TimestampUtc, DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss")));
                                                 
             var innerElements = await Task.WhenAll(inspectionDefinitions.Select(x => BuildInspectionElementAsync(x)));
             var customInspections = new XElement(XNames.CustomInspections, innerElements);
