@@ -131,12 +131,13 @@ namespace Ion.Sdk.Ici
             {
                 if (Math.Abs(this._value - value) > 0 && value >= this._minimumValue && value <= this._maximumValue)
                 {
+                    // a value can only be shown when the indicator is not indeterminate; this is set
+                    // first, as leaving the indeterminate state puts the value back to the minimum
+                    IsIndeterminate = false;
+
                     this.SetProperty(ref this._value, value);
 
                     this.OnPropertyChanged();
-
-                    // a value can only be shown when the indicator is not indeterminate
-                    IsIndeterminate = false;
                 }
             }
         }
