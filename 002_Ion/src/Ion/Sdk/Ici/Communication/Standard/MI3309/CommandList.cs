@@ -1,7 +1,7 @@
 namespace Ion.Sdk.Ici.Communication.Standard.MI3309
 {
     /// <summary>
-    /// Texts that open the instrument's reply when an auto-test read runs past the last stored auto-test.
+    /// Texts at the end of the instrument's auto-test reply that the read filter in Mi3309Utility looks for.
     /// </summary>
     internal static class CommandList
     {

@@ -20,8 +20,8 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309
                                   filter: lines =>
                                                       {
                                                           var all = String.Join("", lines);
-                                                          var endsWithEnd = all.StartsWith(CommandList.RDAUT);
-                                                          var endsWithPrevious = all.StartsWith(CommandList.DG);
+                                                          var endsWithEnd = all.EndsWith(CommandList.RDAUT);
+                                                          var endsWithPrevious = all.EndsWith(CommandList.DG);
                                                           var ok = !endsWithEnd && !endsWithPrevious;
                                                           return ok;
                                                       },
