@@ -141,7 +141,7 @@ public class BlackBoxRunTests
     public async Task AWorkerAwaitedThroughItsResultCanBeCancelledWhileItRuns()
     {
         using var standIn = new StandIn(Instrument);
-        var source = await Channel.Ethernet.OpenAsync("127.0.0.1", standIn.Port, 3000, 3000, 2);
+        using var source = await Channel.Ethernet.OpenAsync("127.0.0.1", standIn.Port, 3000, 3000, 2);
         var configuration = (Channel.BlackBox.ISingleTestConfiguration)Channel.BlackBox.Create(source);
         var test = await ((IObjectInitializer<Ion.Sdk.Ici.Data.Tests.IciSingleTest>)Voltage("230 V")).ToObjectAsync();
         var worker = ((InstrumentChannel)source.Channel).StartSingleTest(test, configuration);
