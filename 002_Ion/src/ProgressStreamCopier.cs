@@ -38,7 +38,7 @@ internal static class ProgressStreamCopier
             {
                 return true;
             }
-            actualLength = inStream.Read (buffer, 0, buffer.Length);
+            actualLength = inStream.Read (buffer, 0, (int) Math.Min (buffer.Length, totalLength - totalRead));
             totalRead += actualLength;
             if (actualLength == 0)
             {

@@ -58,6 +58,16 @@ namespace Ion.Sdk.Tests.FileChannels
         }
 
         [Fact]
+        public void CopiesOnlyTheAskedLengthOfALongerStream()
+        {
+            var source = new MemoryStream(new byte[3000]);
+            var target = new MemoryStream();
+
+            Assert.True(ProgressStreamCopier.CopyStreamWithProgress(source, 1500, target, null, null));
+            Assert.Equal((1500L, 1500L), (target.Length, source.Position));
+        }
+
+        [Fact]
         public async Task FileChannelsFailOnAMissingFile()
         {
             await Assert.ThrowsAsync<InvalidOperationException>(() => Channel.Padfx.ReadAsync(Path.Combine(dir, "none.ppp")));
