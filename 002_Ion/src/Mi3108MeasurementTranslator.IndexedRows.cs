@@ -147,7 +147,7 @@ internal partial class Mi3108MeasurementTranslator
 
             if (formatVersion >= 3)
             {
-                AddHeaderResults(measurement, columns, start + resultCount + 1 + 6 * graphCount);
+                AddHeaderResults(measurement, columns, start + 28 + resultCount + 1 + 6 * graphCount);
             }
         }
 
