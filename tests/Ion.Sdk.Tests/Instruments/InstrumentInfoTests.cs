@@ -15,4 +15,18 @@ public class InstrumentInfoTests
         Assert.Contains(info.GetAllRawProperties(), p => p.Key == 20 && p.Value == "SIM-1");
         Assert.True(await channel.IsOnline());
     }
+
+    [Fact]
+    public async Task AChannelThatCannotReadTheInfoClosesItsConnection()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var accepted = listener.AcceptTcpClientAsync();
+        await Assert.ThrowsAsync<CommunicationChannelCreationException>(() => Channel.Ethernet.OpenAsync("127.0.0.1", ((System.Net.IPEndPoint)listener.LocalEndpoint).Port, 200, 200, 1));
+        using var peer = await accepted;
+        listener.Stop();
+        var stream = peer.GetStream();
+        stream.ReadTimeout = 3000;
+        while (stream.Read(new byte[64]) > 0) { }
+    }
 }

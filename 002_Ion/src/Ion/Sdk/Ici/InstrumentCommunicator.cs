@@ -152,13 +152,15 @@ namespace Ion.Sdk.Ici
         internal static async Task<InstrumentChannel> CreateEthernetCommunicationChannelAsync(string hostNameOrAddress, int portNumber, int sendTimeout = 10000, int receiveTimeout = 10000, int retries = 3)
         {
             var logger = new Logger().ForContextMember(typeof(InstrumentCommunicator));
+            EthernetIppLink? ippLink = null;
+            IppConnection? ippConnection = null;
 
             try
             {
                 logger.Debug("Attempting to create ethernet IPP link to {Host} on port {Port}", hostNameOrAddress, portNumber);
                 var settings = new ChannelAddress(sendTimeout, receiveTimeout, retries);
-                var ippLink = new EthernetIppLink(hostNameOrAddress, portNumber);
-                var ippConnection = IppTools.CreateAndOpenIppConnection(ippLink, settings);
+                ippLink = new EthernetIppLink(hostNameOrAddress, portNumber);
+                ippConnection = IppTools.CreateAndOpenIppConnection(ippLink, settings);
 
                 var channel = await GetCommunicationChannel(ippConnection);
                 logger.Information("Ethernet IPP link to {Host} on port {Port} successfully created", hostNameOrAddress, portNumber);
@@ -166,6 +168,8 @@ namespace Ion.Sdk.Ici
             }
             catch (Exception ex)
             {
+                ippLink?.Dispose();
+                ippConnection?.Dispose();
                 logger.Error(ex, "Failed to create IPP link to {Host} on port {Port}", hostNameOrAddress, portNumber);
                 throw new CommunicationChannelCreationException(hostNameOrAddress, portNumber, ex);
             }
