@@ -182,7 +182,7 @@ namespace Ion.Sdk.Ipp
 
 		public class Utf8Encoder : IEncoder
 		{
-			private readonly byte[] specialValues = { 0x7E, 0x5E, 0x0D, 0x23, 0xFF, 0xFE, 0xFD };
+			private readonly byte[] specialValues = { 0x7E, 0x5E, 0x0D, 0x23, 0x7B, 0x7D, 0xFF, 0xFE, 0xFD };
 
 			public IList<byte> Encode(IList<byte> values)
 			{

@@ -118,9 +118,12 @@ public class IppConnectionTests : IDisposable
             peer.Send("~AGp--0O^");
             Assert.Equal("~SpG--1{Aworld}!AB82^", peer.Next());
             peer.Send("~AGp--1O^");
+            Assert.StartsWith("~SpG--0{A#7Ba#7D}!", peer.Next());
+            peer.Send("~AGp--0O^");
         });
         Assert.Equal(SendResult.Ok, conn.SendPackage(IppPackageHelper.CreateStandardPackage("hello")));
         Assert.Equal(SendResult.Ok, conn.SendPackage(IppPackageHelper.CreateStandardPackage("world")));
+        Assert.Equal(SendResult.Ok, conn.SendPackage(IppPackageHelper.CreateStandardPackage("{a}")));
         await t;
     }
 
