@@ -57,9 +57,7 @@ namespace Ion.Sdk.Idi
                 {
                     AutoSequenceCommand command = list[index];
 
-                    AddToList(value, a => list[index] = a);
-
-                    command.ownerList = null;
+                    AddToList(value, a => { list[index] = a; command.ownerList = null; });
                 }
             }
 

@@ -127,8 +127,7 @@ namespace Ion.Sdk.Idi
 				set
 				{
 					var oldItem = list[index];
-					AddToList(value, (a) => list[index] = a);
-					oldItem.ownerList = null;
+					AddToList(value, (a) => { list[index] = a; oldItem.ownerList = null; });
 				}
 			}
 

@@ -131,8 +131,7 @@ namespace Ion.Sdk.Idi
         {
           var oldItem = this.list[index];
 
-          this.AddToList(value, delegate(AutoSequenceTreeViewNode item) { this.list[index] = item; });
-          oldItem.ownerList = null;
+          this.AddToList(value, delegate(AutoSequenceTreeViewNode item) { this.list[index] = item; oldItem.ownerList = null; });
         }
       }
 

@@ -550,8 +550,7 @@ namespace Ion.Sdk.Idi
                 set
                 {
                     var existing = list[index];
-                    AddToList(value, (a) => list[index] = a);
-                    existing.ownerList = null;
+                    AddToList(value, (a) => { list[index] = a; existing.ownerList = null; });
                 }
             }
 
