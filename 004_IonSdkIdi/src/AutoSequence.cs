@@ -251,6 +251,6 @@ namespace Ion.Sdk.Idi
             => AllMeasurements;
         
         IEnumerable<IInspection> IAutoSequence.GetAllInspections()
-            => Steps.SelectMany(a => a.Commands.OfType<MeasurementAutoSequenceCommand>().SelectMany(c => c.Tests.OfType<IInspection>()));
+            => Tests.OfType<IInspection>();
     }
 }
