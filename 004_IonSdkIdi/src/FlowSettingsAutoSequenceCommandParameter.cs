@@ -52,7 +52,7 @@ namespace Ion.Sdk.Idi
                 s += Enum.GetName(typeof(FlowType), fts[j]);
                 if (j != fts.Length - 1)
                 {
-                    s += string.Empty;
+                    s += ";";
                 }
             }
 

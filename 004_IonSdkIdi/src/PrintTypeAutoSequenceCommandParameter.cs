@@ -50,7 +50,7 @@ namespace Ion.Sdk.Idi
                 s += Enum.GetName(typeof(PrintType), pts[j]);
                 if (j != pts.Length - 1)
                 {
-                    s += string.Empty;
+                    s += ";";
                 }
             }
 
