@@ -65,7 +65,7 @@ namespace Ion.Sdk.Idi
 
         internal OperationAfterEndOfTestAutoSequenceCommandParameter(OperationType value)
         {
-			defaultValue = this.value;
+			defaultValue = value;
 
 			this.value = value;
 		}

@@ -77,6 +77,48 @@ public class AutoSequenceTests
     }
 
     [Fact]
+    public void ReplacingACommandInItsListLeavesEachCommandWhereItStands()
+    {
+        var sequence = BuildSequence();
+        var commands = sequence.Header.GetCommands();
+        var pause = commands[0];
+
+        commands[0] = pause;
+        commands[0] = null;
+        Assert.Equal(0, pause.Index);
+
+        var other = StandardAutoSequenceCommand.Get(9);
+        commands[0] = other;
+        Assert.Equal((-1, 0), (pause.Index, other.Index));
+    }
+
+    [Fact]
+    public void ListsTheInspectionsOfTheHeaderTheStepsAndTheFooter()
+    {
+        var sequence = BuildSequence();
+        var inHeader = new PredefinedInspection(DataDisplayInfos.MeasurementInspectionInfoList.Single(), Germany);
+        var inStep = new PredefinedInspection(DataDisplayInfos.MeasurementInspectionInfoList.Single(), Germany);
+        var headerCommand = new MeasurementAutoSequenceCommand();
+        headerCommand.GetTests().Add(inHeader);
+        sequence.Header.GetCommands().Add(headerCommand);
+        ((MeasurementAutoSequenceCommand)sequence.Steps.Single().Commands.Single()).GetTests().Add(inStep);
+
+        Assert.Equal(new IInspection[] { inHeader, inStep }, ((IAutoSequence)sequence).GetAllInspections());
+    }
+
+    [Fact]
+    public void CombinedFlowAndPrintFlagsReadBackFromTheirText()
+    {
+        var flow = new FlowSettingsAutoSequenceCommandParameter { Flow = FlowSettingsAutoSequenceCommandParameter.FlowType.End_Status | FlowSettingsAutoSequenceCommandParameter.FlowType.Alarm };
+        var print = new PrintTypeAutoSequenceCommandParameter { Type = PrintTypeAutoSequenceCommandParameter.PrintType.AutoSave | PrintTypeAutoSequenceCommandParameter.PrintType.AutoPrint };
+
+        var flowCopy = (FlowSettingsAutoSequenceCommandParameter)AutoSequenceCommandParameter.From(new IciAutoSequenceCommandParameter { Id = 17, Value = flow.Text });
+        var printCopy = (PrintTypeAutoSequenceCommandParameter)AutoSequenceCommandParameter.From(new IciAutoSequenceCommandParameter { Id = 21, Value = print.Text });
+
+        Assert.Equal((flow.Flow, print.Type), (flowCopy.Flow, printCopy.Type));
+    }
+
+    [Fact]
     public async Task AGroupGoesToIciAndBackWithItsTree()
     {
         var group = new AutoSequenceGroup();
