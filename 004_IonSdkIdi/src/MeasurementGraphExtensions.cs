@@ -20,7 +20,7 @@ namespace Ion.Sdk.Idi
                 if (info.DisplayUnitAndPrefix)
                     unit = info.UnitPrefix.GetText(language);
 
-                title = $"{info.GetText(Configuration.DefaultLanguage)} [{unit}]";
+                title = $"{info.GetText(language)} [{unit}]";
             }
 
             return title;
@@ -40,7 +40,7 @@ namespace Ion.Sdk.Idi
                 if (info.DisplayUnitAndPrefix)
                     unit = await (await info.GetUnitPrefixAsync()).GetTextAsync(language);
 
-                title = $"{await info.GetTextAsync(await Configuration.GetDefaultLanguageAsync())} [{unit}]";
+                title = $"{await info.GetTextAsync(language)} [{unit}]";
             }
 
             return title;

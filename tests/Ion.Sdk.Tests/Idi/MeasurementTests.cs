@@ -77,6 +77,17 @@ public class MeasurementTests
     }
 
     [Fact]
+    public async Task GivesAGraphAxisTitleInTheAskedLanguage()
+    {
+        var axisInfo = DataDisplayInfos.MeasurementInfoList.Single(a => a.Id == 1).GraphInfoList.Single().StreamInfoList.Single().AxisInfoList.Last();
+        var axis = new MeasurementGraphStreamAxis(axisInfo, Germany);
+        var german = DataDisplayInfos.LanguageInfoList.Single(a => a.Id == 1);
+
+        Assert.StartsWith("Schleifenimpedanz [", axis.GetTitle(german));
+        Assert.StartsWith("Schleifenimpedanz [", await axis.GetTitleAsync(german));
+    }
+
+    [Fact]
     public async Task ClonesAMeasurement()
     {
         var measurement = EmptyMeasurement.Create(2, Germany);
