@@ -49,7 +49,7 @@ namespace Ion.Sdk.Idi
                 return null;
             }
 
-            string prefixText = unitAndPrefixText.Replace(unitInfo1.CodedValue, "");
+            string prefixText = unitAndPrefixText.Substring(0, unitAndPrefixText.Length - unitInfo1.CodedValue.Length);
 
             IUnitPrefixInfo unitPrefixInfo = null;
 
@@ -80,7 +80,7 @@ namespace Ion.Sdk.Idi
                 return null;
             }
 
-            string prefixText = unitAndPrefixText.Replace(unitInfo1.CodedValue, "");
+            string prefixText = unitAndPrefixText.Substring(0, unitAndPrefixText.Length - unitInfo1.CodedValue.Length);
 
             IUnitPrefixInfo unitPrefixInfo = null;
 
