@@ -287,7 +287,7 @@ namespace Ion.Sdk.Ubasic
             var terminators = new HashSet<TokenType>(blockTerminators);
 
             var statements = new List<Node>();
-            while (this.tokens.Current.Type != TokenType.End && terminators.Contains(this.tokens.Current.Type) == false)
+            while (this.tokens.Current.Type != TokenType.End && this.tokens.Current.Type != TokenType.Eof && terminators.Contains(this.tokens.Current.Type) == false)
                statements.Add(this.Generate());
 
             return new Node.Block(statements);

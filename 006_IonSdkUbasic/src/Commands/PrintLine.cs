@@ -12,13 +12,13 @@ namespace Ion.Sdk.Ubasic.Commands
 		/// <summary>
 		/// Requests the printing of the value promoted to PrintLine to the screen, followed by a new line.
 		/// </summary>
-		/// <returns>A completed task holding true.</returns>
+		/// <returns>True.</returns>
 		public override object Evaluate()
 		{
 			var value = Parser.SymbolTable.Get(Base64Helper.FromBase64String("dmFsdWU="));
 			Parser.InterlayerInterface.PrintLine(value);
 
-			return Task.FromResult((object)true);
+			return true;
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace Ion.Sdk.Ubasic.Commands
 			var program = Parser.SymbolTable.Get(Base64Helper.FromBase64String("cHJvZ3JhbQ=="));
 			Parser.InterlayerInterface.SetAvailable((string)program);
 
-			return Task.FromResult((object)true);
+			return true;
 		}
 
 		/// <summary>

@@ -102,6 +102,7 @@ public class InterpreterTests
     [InlineData("a = 0\nb = 0\nif a < b and b < 10 or a == 0 than\n x = 1\notherwise\n x = 2\nend", 1)]
     [InlineData("n = 0\nwhile n < 3\n n = n + 1\ndie\nx = n", 3)]
     [InlineData("n = 5\nwhile n < 3\n n = n + 1\ndie\nx = n", 5)]
+    [InlineData("if 2 > 1 than\n x = 1", 1)]              // the script ends inside the branch
     public void Branches_and_loops_follow_their_condition(string script, int expected)
     {
         Assert.Equal(expected, Run(script));
