@@ -39,7 +39,7 @@ internal static class StandardInstrumentCommands
         { "Unknown-Win1250", Encoding.GetEncoding(1250) },
         { "Latin2-Win1252/WEC/PT", Encoding.GetEncoding(1252) },
         { "Unknown-Win1252", Encoding.GetEncoding(1252) },
-        { "Win-1252/WEC/ES", Encoding.GetEncoding(1254) },
+        { "Win-1252/WEC/ES", Encoding.GetEncoding(1252) },
         { "Win-1250/WEC/SK", Encoding.GetEncoding(1250) },
         { "Latin1Half-Win1252/WEC/PT", Encoding.GetEncoding(1252) },
         { "Win-1252/WEC/TR", Encoding.GetEncoding(1254) },

@@ -57,7 +57,7 @@ public class TranslatorRulesTests
         Assert.NotEmpty(error.Errors);
     }
 
-    // The instrument's info lines, the values with units and the code page a Turkish instrument names.
+    // The instrument's info lines, the values with units and the code pages a Turkish and a Spanish instrument name.
     [Fact]
     public void ReadsInstrumentLinesValuesWithUnitsAndTheTurkishCodePage()
     {
@@ -66,8 +66,10 @@ public class TranslatorRulesTests
 
         Assert.Equal(("12.3", "V"), ValueAndUnitHandler.GetValueAndUnit("12.3 V"));
         Assert.Equal("230:V", ValueAndUnitHandler.GetDataValueWithUnit("230V"));
+        Assert.Equal("230V", ValueAndUnitHandler.AddUnitIfMissing("230", "V"));
 
         Assert.Equal(1254, StandardInstrumentCommands.GetEncoding("Win-1252/WEC/TR").CodePage);
+        Assert.Equal(1252, StandardInstrumentCommands.GetEncoding("Win-1252/WEC/ES").CodePage);
     }
 
     [Fact]
@@ -91,5 +93,15 @@ public class TranslatorRulesTests
         var error = new Mi3309MainProjectTranslator().ParseToStructureObjectWithMeasurements("1;Operator*00", new Ion.Sdk.Ici.Data.IciInstrument(), 0, 0, out _, new List<MeasurementTranslateError>());
 
         Assert.Equal(TranslateErrors.ParsingCrcError, error.Error);
+    }
+
+    // The names of an MI3309 auto test group, past the ninth too, read back as they were written.
+    [Fact]
+    public void Mi3309AutoTestNamesReadBackAsWritten()
+    {
+        var names = Enumerable.Range(1, 10).Select(i => "Drill " + i).ToList();
+        var lines = new MI3309AutoTestEncoder(names.Select(n => new Ion.Sdk.Ici.Data.InstrumentSpecific.Delta.DeltaAutoTest { Name = n }).ToList()).Encode();
+
+        Assert.Equal(names, new MI3309AutoTestDecoder(lines.SelectMany(l => l).ToList()).Decode().Select(a => a.Name));
     }
 }

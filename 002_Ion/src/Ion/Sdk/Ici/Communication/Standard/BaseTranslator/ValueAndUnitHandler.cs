@@ -45,7 +45,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
                     return value.Replace("M", "mega");
 
                 default:
-                    return value + "reference";
+                    return value;
             }
         }
 

@@ -19,7 +19,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3309.Translator
 			{
 				if (s.StartsWith("#"))
 				{
-					dat = new DeltaAutoTest() { Name = s.Substring(2, s.Length - 2) };
+					dat = new DeltaAutoTest() { Name = s.Substring(s.IndexOf(' ') + 1) };
 					ret.Add(dat);
 				}
 				if (s.StartsWith("@")) dat.MeasurementStringLines.Add(s);
