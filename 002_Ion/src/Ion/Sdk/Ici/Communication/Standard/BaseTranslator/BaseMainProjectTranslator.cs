@@ -527,7 +527,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
                 var resultChildMask = (long?)regionRep?.ChildRegionMask & chMask.ChildMask;
                 if (resultChildMask == chMask.ChildMask)
                 {
-                    return translator.InstrumentOriginalObjectId;
+                    return translator.TranslatedObjectId;
                 }
             }
 

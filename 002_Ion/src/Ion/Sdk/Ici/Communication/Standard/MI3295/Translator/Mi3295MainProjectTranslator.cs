@@ -593,10 +593,11 @@ namespace Ion.Sdk.Ici.Communication.Standard.MI3295.Translator
                 var tsts = new List<IciTest>();
                 foreach (var measurementLine in eXeObj.MeasurementLines)
                 {
-                    // Every test in one block gets the same GuId, because it is built from the
-                    // block's date, serial and measurement GuId.
+                    // The GuId is built from the block's date, serial and measurement GuId; the
+                    // tests after the first in a block add their place in it, so each stays apart.
                     var globalTestId = CreateMeasurementGuId(eXeObj.MeasurementDateTime,
                         instrument.SerialNumber, eXeObj.MeasurementGuId);
+                    if (tsts.Count > 0) globalTestId += "-" + tsts.Count;
 
                     var tst = Mi3295TranslatorDefinedObjects.TranslateString(measurementLine, regionMask,
                         childRegionMask,
