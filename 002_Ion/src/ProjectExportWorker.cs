@@ -187,7 +187,7 @@ abstract class ProjectExportWorker : IppInstrumentChannelWorkerBase<IciProject>
             ".dirt", 
             ".ldb", 
             ".ddc", 
-            "ddm", 
+            ".ddm", 
             ".ddq", 
             ".phd", 
             ".bto", 

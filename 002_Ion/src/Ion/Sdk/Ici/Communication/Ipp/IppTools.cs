@@ -486,7 +486,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             }
             else
             {
-                return new IppCommandResult<IppFileInfo>(commandResult.WasCanceled, commandResult.WasError, commandResult.ErrorNumber, null);
+                return new IppCommandResult<IppFileInfo>(getFileSize.WasCanceled, getFileSize.WasError, getFileSize.ErrorNumber, null);
             }
         }
 
@@ -520,7 +520,7 @@ namespace Ion.Sdk.Ici.Communication.Ipp
             }
             else
             {
-                return new IppCommandResult<(IppFileInfo, int)>(commandResult.WasCanceled, commandResult.WasError, commandResult.ErrorNumber, default((IppFileInfo, int)));
+                return new IppCommandResult<(IppFileInfo, int)>(getFileSize.WasCanceled, getFileSize.WasError, getFileSize.ErrorNumber, default((IppFileInfo, int)));
             }
 
             // Get the maximum number of modules
