@@ -112,6 +112,7 @@ namespace Ion.Sdk.Idi
 					if (comparer == ValueDataCompareResult.Uncomparable)
 					{
 						Status = GeneralStatus.InResultValid;
+						return;
 					}
 
 					if (resultLimitsWithComparerInfo.Comparer == ">")
@@ -183,6 +184,7 @@ namespace Ion.Sdk.Idi
 					if (comparer == ValueDataCompareResult.Uncomparable)
 					{
 						Status = GeneralStatus.InResultValid;
+						return;
 					}
 					if (resultLimitsWithComparerInfo.Comparer == ">")
 					{

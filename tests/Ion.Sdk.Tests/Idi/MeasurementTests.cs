@@ -55,7 +55,8 @@ public class MeasurementTests
         Assert.Equal(GeneralStatus.Undefined, ik.Status);
     }
 
-    // Limit 13 holds Ik from below (comparer ">"): at or under it the result fails and so does the measurement.
+    // Limit 13 holds Ik from below (comparer ">"): at or under it the result fails and so does the measurement; a value in
+    // another unit cannot be compared with it.
     [Fact]
     public void GivesResultAndMeasurementStatusFromLimits()
     {
@@ -74,6 +75,10 @@ public class MeasurementTests
         ik.Value = new CustomValue("3 kA");
         Assert.Equal(GeneralStatus.ResultValid, ik.Status);
         Assert.Equal(GeneralStatus.Done, measurement.Status);
+
+        // A value that cannot be held against the limit is not valid.
+        ik.Value = new CustomValue("10 V");
+        Assert.Equal(GeneralStatus.InResultValid, ik.Status);
     }
 
     [Fact]
