@@ -75,7 +75,11 @@ namespace Ion.Sdk.Ipp {
 						}
 						if (!tcpClient.Connected) {
 							tcpClient.Close();
-							SetupTcpClient();
+							try {
+								SetupTcpClient();
+							} catch (Exception) {
+								break;
+							}
 						}
 					}
 				}
@@ -140,7 +144,9 @@ namespace Ion.Sdk.Ipp {
 				tcpClient.Close();
 			}
 
-			receivingThread.Join();
+			if (receivingThread != Thread.CurrentThread) {
+				receivingThread.Join();
+			}
 
 			lock (clientLocker) {
 				tcpClient = null;

@@ -548,6 +548,7 @@ namespace Ion.Sdk.Ipp
         private bool doingHandshake;
 
         private bool inReceiving;
+        private Thread receivingThread;
 
         public event NewIppPackageEventHandler NewIppPackage;
 
@@ -843,6 +844,7 @@ namespace Ion.Sdk.Ipp
             byte[] data;
 
             this.inReceiving = true;
+            this.receivingThread = Thread.CurrentThread;
 
             DebugWriter.TraceWorkflow("Start", DebugWriter.DebugLevelOption.Normal);
 
@@ -1491,7 +1493,7 @@ namespace Ion.Sdk.Ipp
 
             DebugWriter.TraceWorkflow(String.Format("Communication is in reading {0}", this.inReceiving), DebugWriter.DebugLevelOption.Normal);
 
-            while (this.inReceiving)
+            while (this.inReceiving && this.receivingThread != Thread.CurrentThread)
             {
                 Thread.Sleep(10);
             }

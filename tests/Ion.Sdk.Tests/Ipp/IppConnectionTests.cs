@@ -207,6 +207,20 @@ public class IppConnectionTests : IDisposable
         Assert.Equal(SendResult.Timeout, conn.SendPackage(IppPackageHelper.CreateStandardPackage("x")));
     }
 
+    // A subscriber closes the connection from inside its handler of a new package.
+    [Fact]
+    public void NewPackageHandler_ClosesTheConnection()
+    {
+        var c = Open();
+        Handshake();
+        conn = null;
+        var closed = new ManualResetEventSlim();
+        c.NewIppPackage += (s, e) => { c.Close(); closed.Set(); };
+        peer.Send("~SGp--0{Ahi}!3AC6^");
+        Assert.True(closed.Wait(3000));
+        Assert.False(c.IsOpen);
+    }
+
     [Fact]
     public void Open_NoPeer_ThrowsUnableToOpen()
     {
