@@ -13,7 +13,7 @@ internal static class StandardInstrumentCommands
     /// <summary>
     /// A private dictionary mapping an encoding name to its <seealso cref="System.Text.Encoding"/> object.
     /// </summary>
-    private static readonly Lazy<Dictionary<string, Encoding>> EncodingMapper = new Lazy<Dictionary<string, Encoding>>(() => new Dictionary<string, Encoding>
+    private static readonly Lazy<Dictionary<string, Encoding>> EncodingMapper = new Lazy<Dictionary<string, Encoding>>(() => new Dictionary<string, Encoding>(StringComparer.OrdinalIgnoreCase)
     {
         { EncodingName.ansi_1252, Encoding.GetEncoding(1252) },
         { EncodingName.win_1250, Encoding.GetEncoding(1250) },
@@ -73,8 +73,9 @@ internal static class StandardInstrumentCommands
             var isSucceed = false;
 
             crc = new Crc16();
-            var crcToCompare = crc.CalculateCrc16(encoding.GetBytes(data[0]));
-            isSucceed = string.CompareOrdinal(data[1], crcToCompare.ToString("X4")) == 0;
+            var crcStart = toValidate.LastIndexOf('_');
+            var crcToCompare = crc.CalculateCrc16(encoding.GetBytes(toValidate.Substring(0, crcStart)));
+            isSucceed = string.CompareOrdinal(toValidate.Substring(crcStart + 1), crcToCompare.ToString("X4")) == 0;
             return isSucceed;
         }
         else

@@ -59,6 +59,18 @@ public class IppChannelTests
         channel.Dispose();
     }
 
+    // A canceled info query gives no protocol version, which the jobs that read it take as "not known".
+    [Fact]
+    public void ACanceledInfoQueryGivesNoProtocolVersion()
+    {
+        using var standIn = new StandIn(Config);
+        var connection = Ion.Sdk.Ici.Communication.Ipp.IppTools.CreateAndOpenIppConnection(
+            new Ion.Sdk.Ipp.EthernetIppLink("127.0.0.1", standIn.Port), new ChannelAddress(3000, 3000, 2));
+
+        Assert.Null(Ion.Sdk.Ici.Communication.Ipp.IppTools.GetProtocolVersion(connection, () => true));
+        connection.Close();
+    }
+
     // The texts of IPP replies and commands: a value may hold colons, and dates go in English whatever the culture.
     [Fact]
     public void IppTextsKeepColonsInValuesAndEnglishMonthNames()

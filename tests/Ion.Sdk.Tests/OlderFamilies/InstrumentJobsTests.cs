@@ -63,7 +63,7 @@ public class InstrumentJobsTests
     {
         using var standIn = Start("OMICRON VirtualAT", "_");
         File.WriteAllLines(Path.Combine(standIn.Store, "results.txt"),
-            new[] { "TL-CHECK1", "#MI3102;BOOK;2", "`;1", "OK", "", "TL-CHECK1", "#MI3102;3;4", "#MI3102;5;6", "`;2", "OK" });
+            new[] { "TL-CHECK1", "#MI3102;BOOK_A;2", "`;1", "OK", "", "TL-CHECK1", "#MI3102;3;4", "#MI3102;5;6", "`;2", "OK" });
         using var channel = await Channel.Ethernet.OpenAsync("127.0.0.1", standIn.Port, 3000, 3000, 2);
         var workspace = (await channel.GetWorkspaces()).Single();
 

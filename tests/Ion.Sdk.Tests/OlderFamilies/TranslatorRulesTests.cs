@@ -57,7 +57,7 @@ public class TranslatorRulesTests
         Assert.NotEmpty(error.Errors);
     }
 
-    // The instrument's info lines, the values with units and the code pages a Turkish and a Spanish instrument name.
+    // The instrument's info lines, the values with units and the code pages a Turkish, a Spanish and a British instrument name.
     [Fact]
     public void ReadsInstrumentLinesValuesWithUnitsAndTheTurkishCodePage()
     {
@@ -70,6 +70,7 @@ public class TranslatorRulesTests
 
         Assert.Equal(1254, StandardInstrumentCommands.GetEncoding("Win-1252/WEC/TR").CodePage);
         Assert.Equal(1252, StandardInstrumentCommands.GetEncoding("Win-1252/WEC/ES").CodePage);
+        Assert.Equal(1252, StandardInstrumentCommands.GetEncoding("Win-1252/WEC/GB").CodePage);
     }
 
     [Fact]

@@ -1060,6 +1060,8 @@ namespace Ion.Sdk.Ici.Communication.Ipp
         public static VersionInfo GetProtocolVersion(IppConnection connection, Func<bool> shouldCancelMethod)
         {
             var result = GetInstrumentInfo(connection, shouldCancelMethod, progress => { }).Value;
+            if (result is null)
+                return null;
 
             var properties = ((IInstrumentInfo)result).GetAllProperties();
 

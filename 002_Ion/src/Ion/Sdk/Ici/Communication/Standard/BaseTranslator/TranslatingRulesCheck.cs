@@ -60,7 +60,7 @@ namespace Ion.Sdk.Ici.Communication.Standard.BaseTranslator
             if (dataIn.StartsWith("\\\\") | dataIn.StartsWith("\\"))
                 dataIn = dataIn.Substring(1, dataIn.Length - 1);
             if (dataIn.StartsWith("//") || dataIn.StartsWith("/"))
-                dataIn = dataIn.Substring(2, dataIn.Length - 2);
+                dataIn = dataIn.Substring(dataIn.StartsWith("//") ? 2 : 1);
             string tempString = dataIn.Replace("/", "--fs").Replace("\\", "--bs");
             tempString = tempString.Replace(ResourceTextDecoder.DecodeText("", 62832), ResourceTextDecoder.DecodeText("", 57828)).Replace(ResourceTextDecoder.DecodeText("", 58042), ResourceTextDecoder.DecodeText("", 61654));
             tempString = tempString.Replace(ResourceTextDecoder.DecodeText("", 63554), ResourceTextDecoder.DecodeText("", 57828)).Replace(ResourceTextDecoder.DecodeText("", 61186), ResourceTextDecoder.DecodeText("", 61654));
