@@ -57,6 +57,17 @@ namespace Ion.Sdk.Tests.FileChannels
             Assert.IsType<InvalidDataException>(error);
         }
 
+        // A workspace names a structure object's resource by its path in the file, with either separator.
+        [Theory]
+        [InlineData("photos/a.otx")]
+        [InlineData("photos\\a.otx")]
+        public void PadfxStructureObjectResourcesKeepTheirFolder(string path)
+        {
+            var resource = Ion.Sdk.Ici.Communication.Padfx.PadfxTranslator.ExtractStructureResource(new System.Xml.Linq.XElement("Resource", path));
+
+            Assert.Equal(("a.otx", "photos"), (resource.Name, resource.RelativePath));
+        }
+
         [Fact]
         public void CopiesOnlyTheAskedLengthOfALongerStream()
         {

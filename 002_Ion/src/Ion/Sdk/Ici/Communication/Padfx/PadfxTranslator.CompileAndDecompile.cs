@@ -22,7 +22,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 		{
 			xmlValidatorBasic = new XmlSchemaValidator("padfx", string.Empty);
 			xmlValidatorFull = new XmlSchemaValidator("padfx", string.Empty);
-			ResourceRegex = new Regex(@"(?<File>[^/]+\.(otx|oas|oal|bif))", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+			ResourceRegex = new Regex(@"(?<File>[^/\\]+\.(otx|oas|oal|bif))", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		}
 
 		#endregion Private Fields
@@ -103,7 +103,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 					for (int i = 0; i < sobj.Resources.Count; i++)
 					{
 						var res = sobj.Resources[i];
-						var resourceKey = res.RelativePath + '/' + res.Name;
+						var resourceKey = res.RelativePath.Replace('\\', '/') + '/' + res.Name;
 						if (resourceIndex.ContainsKey(resourceKey))
 						{
 							var resource = resourceIndex[resourceKey];
@@ -192,7 +192,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
 					for (int i = 0; i < sobj.Resources.Count; i++)
 					{
 						var res = sobj.Resources[i];
-						var resourceKey = res.RelativePath + '/' + res.Name;
+						var resourceKey = res.RelativePath.Replace('\\', '/') + '/' + res.Name;
 						if (resourceIndex.ContainsKey(resourceKey))
 						{
 							var resource = resourceIndex[resourceKey];

@@ -66,7 +66,7 @@ namespace Ion.Sdk.Ici.Communication.Padfx
         public static IciProjectResource ExtractStructureResource(XElement element)
         {
             var match = ResourceRegex.Match(element.Value);
-            IciProjectResource resource = match.Success ? new IciProjectResource.Buffer(match.Groups[2].Value, match.Groups[1].Value, Array.Empty<byte>()) : new IciProjectResource.Buffer(element.Value, "", Array.Empty<byte>());
+            IciProjectResource resource = match.Success ? new IciProjectResource.Buffer(match.Groups["File"].Value, element.Value.Substring(0, match.Index).TrimEnd('/', '\\'), Array.Empty<byte>()) : new IciProjectResource.Buffer(element.Value, "", Array.Empty<byte>());
             return resource;
         }
 
