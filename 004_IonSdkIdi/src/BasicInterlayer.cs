@@ -212,7 +212,7 @@ namespace Ion.Sdk.Idi
             var percentHi = this.ResolveValueData(memberPercentHi);
             var nominal = this.ResolveValueData(memberNominal);
 
-            if (memberType == MemberType.Result && string.IsNullOrEmpty(testResult.ToText()))
+            if (testResult == null || memberType == MemberType.Result && string.IsNullOrEmpty(testResult.ToText()))
             {
                 return (int)GeneralStatus.Undefined;
             }
@@ -230,7 +230,7 @@ namespace Ion.Sdk.Idi
             var percentHi = await this.ResolveValueDataAsync(memberPercentHi);
             var nominal = await this.ResolveValueDataAsync(memberNominal);
 
-            if (memberType == MemberType.Result && string.IsNullOrEmpty(testResult.ToText()))
+            if (testResult == null || memberType == MemberType.Result && string.IsNullOrEmpty(testResult.ToText()))
             {
                 return (int)GeneralStatus.Undefined;
             }

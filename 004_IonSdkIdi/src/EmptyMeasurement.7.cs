@@ -44,7 +44,7 @@ namespace Ion.Sdk.Idi
         {
             await memberValueChangedCommand.ExecuteAsync(() =>
             {
-                source.As<IParameterInfo>()?.FusingEntity.UnregisterSuppressorClients();
+                source.As<IParameterInfo>()?.FusingEntity?.UnregisterSuppressorClients();
 
                 return Task.CompletedTask;
             });
@@ -118,7 +118,7 @@ namespace Ion.Sdk.Idi
 
             status = value;
 
-            OnPropertyChanged(nameof(status));
+            OnPropertyChanged(nameof(Status));
         }
 
         #endregion

@@ -486,6 +486,7 @@ namespace Ion.Sdk.Idi
                 secondValue = secondValue * -1;
             }
 
+            secondValue = secondValue * (valueData.UnitPrefixInfo?.Factor ?? 1) / (UnitPrefixInfo?.Factor ?? 1);
             double result = firstValue + secondValue;
             return CreateFrom(result, this);
         }
@@ -621,8 +622,11 @@ namespace Ion.Sdk.Idi
             if( !double.TryParse(lowerTolerance.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out double lowerPercent  )) { return GeneralStatus.UNDEF; }
             if( !double.TryParse(upperTolerance.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out double upperPercent  )) { return GeneralStatus.UNDEF; }
 
-            double lowerValue = compareTargetValue - compareTargetValue * (lowerPercent / 100);
-            double upperValue = compareTargetValue + compareTargetValue * (upperPercent / 100);
+            compareTargetValue *= (target.IsNegative ? -1 : 1) * target.UnitPrefixInfo.Factor;
+            measuredValue      *= (       IsNegative ? -1 : 1) *        UnitPrefixInfo.Factor;
+
+            double lowerValue = compareTargetValue - Math.Abs(compareTargetValue) * (lowerPercent / 100);
+            double upperValue = compareTargetValue + Math.Abs(compareTargetValue) * (upperPercent / 100);
 
             if( lowerValue < measuredValue && upperValue > measuredValue ) { return GeneralStatus.OK; }
 

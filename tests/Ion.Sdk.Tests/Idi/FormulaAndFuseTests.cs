@@ -68,6 +68,17 @@ public class FormulaAndFuseTests
         Assert.Contains("L13", e.Message);
     }
 
+    // What formulas compute with: a sum takes each value's prefix, and a tolerance check of a member that isn't there is undefined.
+    [Fact]
+    public async Task FormulaSumsKeepPrefixesAndAMissingMemberIsUndefined()
+    {
+        Assert.Equal("1.5 kV", NumberWithUnitValueData.From("1 kV").CalculateSum(NumberWithUnitValueData.From("500 V")).ToText());
+
+        var interlayer = new Ion.Sdk.Idi.BasicInterlayer(new ScriptedObject.Index(null));
+        Assert.Equal((int)GeneralStatus.Undefined, interlayer.ComparePercentLoHi("R1", "5", "5", "10 V"));
+        Assert.Equal((int)GeneralStatus.Undefined, await interlayer.ComparePercentLoHiAsync("P1", "5", "5", "10 V"));
+    }
+
     // Limit 14 holds U from above (comparer "<"): at or over it the result fails.
     [Fact]
     public void FailsAResultAtOrOverALimitFromAbove()
