@@ -339,7 +339,7 @@ namespace Ion.Sdk.Ubasic
                if (this.tokens.Current.Type != TokenType.RightBracket)
                {
                   arrayValues.Add(this.Expression());
-                  while (this.tokens.Current.Type != TokenType.RightBracket)
+                  while (this.tokens.Current.Type != TokenType.RightBracket && this.tokens.Current.Type != TokenType.Eof)
                      arrayValues.Add(this.Expression(TokenType.Comma));
                }
 

@@ -128,7 +128,7 @@ namespace Ion.Sdk.Ubasic
 
                 if (startPosition == position)
                 {
-                    break;
+                    throw new Interpreter.UnknownLanguageConstructException(string.Format(Properties.Resources.Interpreter_GenerateStatements_DetailText, Properties.Resources.Interpreter_GenerateStatements_Message, line, TokenType.Unknown, sourceCode[position]));
                 }
             }
 

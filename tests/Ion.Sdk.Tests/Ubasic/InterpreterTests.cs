@@ -130,11 +130,21 @@ public class InterpreterTests
         Assert.Equal(expected, interlayer.Calls);
     }
 
+    // The parser reads to the end of a script that ends inside an array.
+    [Fact]
+    public void An_array_that_the_script_ends_inside_keeps_its_values()
+    {
+        var run = Task.Run(() => Run("a = [4, 5"));
+        Assert.True(run.Wait(TimeSpan.FromSeconds(10)));
+        Assert.Equal(new object[] { 4, 5 }, Assert.IsType<List<object>>(run.Result));
+    }
+
     [Fact]
     public void Errors_surface_as_exceptions()
     {
         var ex = Assert.Throws<Interpreter.UnknownLanguageConstructException>(() => Run("x = 1\n x + 1"));
         Assert.Contains("Line 2", ex.Message);
+        Assert.Throws<Interpreter.UnknownLanguageConstructException>(() => Run("x = 1.5"));     // a character no token reads
         Assert.Throws<ArgumentException>(() => Run("x = y"));
         Assert.Throws<FileNotFoundException>(() => new Interpreter(new RecordingInterlayer()).LoadFromFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bas")));
         Assert.Throws<InvalidOperationException>(() => new Interpreter(new RecordingInterlayer()).Run());
